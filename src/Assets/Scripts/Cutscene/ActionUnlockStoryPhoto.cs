@@ -1,0 +1,92 @@
+using System;
+using System.Xml;
+using Assets.Scripts.Quests;
+using UnityEngine;
+
+namespace Assets.Scripts.Cutscene
+{
+    /// <summary>
+    /// Unlocks a story photo in the journal by id and finishes within Start.
+    /// </summary>
+    class ActionUnlockStoryPhoto : ActionBase
+    {
+        public string photoId;
+
+        public ActionUnlockStoryPhoto()
+        {
+        }
+
+        public override void Start()
+        {
+            base.Start();
+            UnlockStoyPhoto();
+            Finish();
+        }
+
+        public override void Finish()
+        {
+            base.Finish();
+        }
+
+        public override void ForceFinish()
+        {
+            UnlockStoyPhoto();
+            // The unlock happens before the base call, so a skipped step still unlocks the photo.
+            base.ForceFinish();
+        }
+
+        private void UnlockStoyPhoto()
+        {
+            // If the photoid element was absent, photoId is null and is passed on as is.
+            GameController.Instance.Journal.UnlockStoryPhoto(photoId);
+        }
+
+        public override bool ReadXml(XmlReader subtree, Quest parent, ActionStage stage)
+        {
+            base.ReadXml(subtree, parent, stage);
+
+            string parameterName = string.Empty;
+            string parameterValue = string.Empty;
+
+            try
+            {
+                subtree.MoveToContent();
+                while (subtree.Read())
+                {
+                    if (subtree.NodeType == XmlNodeType.Element)
+                    {
+                        parameterName = subtree.Name;
+                        subtree.Read();
+                        parameterValue = subtree.Value;
+
+                        switch (parameterName)
+                        {
+                            case "photoid":
+                                // The value is taken verbatim, so whitespace inside the element
+                                // becomes part of the id.
+                                photoId = parameterValue;
+                                break;
+
+                            case "donotwaitforfinish":
+                                DoNotWaitForFinish = Convert.ToBoolean(parameterValue);
+                                break;
+
+                            default:
+                                Debug.LogFormat("Unknown parameter: {0} : {1}", parameterName, parameterValue);
+                                break;
+                        }
+                    }
+                }
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e.Message);
+                Debug.LogErrorFormat("{0} {1}", parameterName, parameterValue);
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Match3Engine
+{
+    /// <summary>
+    /// Tutorial for level 71: highlights a pair of cells and explains them.
+    /// </summary>
+    public class Level71FUEController : FUEController
+    {
+        protected override IEnumerator TutorRoutine()
+        {
+            SessionAssistant.main.showHint = false;
+
+            // Showing item
+            FUEStepFieldState data = LoadFUEStepData("FUE_Level71");
+
+            List<Chip> lockedChips = GetChipsFromAvailSlots(data.availSlotsPos);
+            foreach (Chip c in lockedChips)
+                c.lockReplace = true;
+
+            DisableSlotColliders();
+            yield return new WaitUntil(() => FieldCamera.Instance.IsFieldShown);
+
+            HUDController.DisableButtons();
+
+            Slot centerSlot = FieldAssistant.main.GetSlot(data.centerSlotPos.x, data.centerSlotPos.y);
+            Slot nearSlot = FieldAssistant.main.GetSlot(data.nearSlotPos.x, data.nearSlotPos.y);
+            Vector3 centerSlotPos = FieldCamera.Instance.camera.WorldToScreenPoint(centerSlot.transform.position);
+            Vector3 nearSlotPos = FieldCamera.Instance.camera.WorldToScreenPoint(nearSlot.transform.position);
+            float scale = CalcScaleForSlot(Vector3.Distance(centerSlotPos, nearSlotPos));
+            // The mask center moves down half a cell so the double-width hole sits between the
+            // center slot and the slot below it.
+            centerSlotPos.y -= Vector3.Distance(centerSlotPos, nearSlotPos) / 2;
+            UIImageMaskController mask = CreateMask(data.maskPrefab, centerSlotPos, 0f, 1f, scale * 2f, scale, 1);
+
+            UIMatch3FUEWindow popup = ShowPopup(data.popupPrefab, data.popupShownPos, data.popupHidePos);
+            popup.ShowTextBox(data.popupText);
+
+            yield return new WaitForSeconds(0.8f);
+            foreach (Chip c in lockedChips)
+                if (c != null) c.lockReplace = false;
+
+            // The arrow sits a quarter of the way from the slot toward the popup and is rotated to
+            // point at the slot; the +180° flips a prefab that points the other way by default.
+            GameObject arrow = FindPrefabAndInstantiate("Arrow_Show", data.prefabs, UIMainController.Instance.windowsRoot);
+            if (arrow != null)
+            {
+                Vector3 vec = centerSlotPos - popup.transform.position;
+                arrow.transform.position = Vector3.Lerp(centerSlotPos, popup.transform.position, 0.25f);
+                arrow.transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Atan2(vec.y, vec.x) * Mathf.Rad2Deg + 180f);
+                // The arrow is moved to the top of the window root so the mask and popup do not
+                // cover it.
+                arrow.GetComponent<RectTransform>().SetAsLastSibling();
+            }
+
+            yield return StartCoroutine(WaitUntilClick(mask));
+
+            HidePopup(popup, 0.6f);
+            HideMask(mask, 0.5f);
+
+            if (arrow != null) Destroy(arrow);
+
+            yield return new WaitForSeconds(0.7f);
+
+            EnableSlotColliders();
+            HUDController.EnableButtons();
+
+            SessionAssistant.main.showHint = true;
+
+            FinishTutor();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using TMPro;
+
+public class TextStyleEnableGradient : TextStyleBase
+{
+    [SerializeField]
+    private bool _value;
+
+    public override void ApplyStyle(TMP_Text textElement)
+    {
+        textElement.enableVertexGradient = _value;
+    }
+}

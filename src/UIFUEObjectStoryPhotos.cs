@@ -1,0 +1,25 @@
+public class UIFUEObjectStoryPhotos : UIFUEObject
+{
+    private UIQuestJournalWindow _journalWindow;
+
+    public override void OnOpen(UIGameFUEWindow fueWindow)
+    {
+        base.OnOpen(fueWindow);
+
+        _journalWindow = UIMainController.Instance.GetWindow<UIQuestJournalWindow>("Journal");
+        _journalWindow.PreventWindowEscape(true);
+        var gameWindow =
+            UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
+        gameWindow.ForceOpenJournal();
+    }
+
+    public void OnHistoryPhotosTabClick()
+    {
+        // Closes the overlay and enables escape again before opening the story photo tab.
+        _fueWindow.CloseWindow();
+
+        _journalWindow.PreventWindowEscape(false);
+        _journalWindow.OpenStoryPhotoTab(true);
+    }
+    
+}
