@@ -3,9 +3,6 @@ using System.Linq;
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.UI.Windows;
-using Assets.Scripts.UI.Windows.Data;
-using Assets.Scripts.Common.Constants;
-using Assets.Scripts.Environment.Data;
 using Assets.Scripts.Core;
 
 /// <summary>

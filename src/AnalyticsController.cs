@@ -4,7 +4,6 @@ using Assets.Scripts.Core;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using com.tinylabproductions.TLPLib.Android;
 using SimpleJSON;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using com.tinylabproductions.TLPLib.Android;
 
 /// <summary>
 /// Reports install attribution for milestone levels and validated purchases only. With _disabled

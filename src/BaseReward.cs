@@ -7,8 +7,20 @@ public abstract class BaseReward
 {
     protected int _amount;
 	
-	public abstract void ReceiveReward();
-	public abstract string GetUIPrefabName();
+	/// <summary>
+	/// A reward with nothing of this game's to give (the FY currency) receives nothing.
+	/// </summary>
+	public virtual void ReceiveReward()
+	{
+	}
+
+	/// <summary>
+	/// Rewards that are never shown as an item have no prefab.
+	/// </summary>
+	public virtual string GetUIPrefabName()
+	{
+		throw new System.NotSupportedException();
+	}
 	
 	public BaseReward() : this(0)
 	{

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.UI;
-using Assets.Scripts.Extensions;
 using Assets.Scripts.Quests;
 using Facebook.Unity;
 using SimpleJSON;

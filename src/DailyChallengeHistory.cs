@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Match3;
 
 /// <summary>
 /// Saved daily-challenge progress keyed by challenge id, plus one tutorial step shared by all

@@ -5,6 +5,7 @@ using System.Text;
 using Assets.Scripts.Core;
 using Assets.Scripts.Cutscene;
 using Assets.Scripts.Server;
+using Match3;
 using SimpleJSON;
 using UnityEngine;
 
@@ -428,7 +429,7 @@ public class DailyChallengeSystem
                 {
                     x.OpenWindow();
                     x.LoadFUE(fueName, parameters);
-                }, priority: GameEventsPriority.High, tag: fueName));
+                }, priority: GameEventsPriority.High, namePostfix: fueName));
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.Core;
-using DataResources.BankData;
 using Facebook.Unity;
 using SimpleJSON;
 

@@ -1,5 +1,4 @@
 using Assets.Scripts.Server;
-using DataResources.BankData;
 using Facebook.Unity;
 using SimpleJSON;
 

@@ -260,7 +260,7 @@ public static class FacebookActions
                 int loginCoins = ResourceManager.GetGameSettings().facebook_login_reward_coins;
                 MonoSingleton<GameController>.Instance.AddFbRewardCoins(loginCoins);
                 UIRewardWindow rewardWindow = UIMainController.Instance.GetWindow<UIRewardWindow>("RewardReceived");
-                rewardWindow.ChangeRewardPopUp(UIRewardType.Coins, loginCoins);
+                rewardWindow.ChangeRewardPopUp(UIRewardType.Coins, loginCoins, 0);
                 rewardWindow.OpenPopup(x => { });
                 // The reward type is reset after paying out, so later logins in the same session
                 // grant no coins. It is not reset on failure, so the next attempt still pays.

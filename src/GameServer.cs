@@ -674,7 +674,7 @@ public class GameServer
 					
 					Debug.Log("Received transaction id = " + payId + " " + isTest);
 					
-					callback(isTest ? ValidationResult.TestPurchase : ValidationResult.Ok);
+					callback(isTest ? ValidationResult.SuccessTest : ValidationResult.Success);
 				}
 				else
 				{

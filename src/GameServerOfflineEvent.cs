@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Tools.Utils;
-using Assets.Scripts.GameLogic.GroundsSystem;
 
 /// <summary>
 /// Kinds of game-server events. Each maps to a fixed wire string in GameServerOfflineEvent.type.

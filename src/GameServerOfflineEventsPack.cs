@@ -42,11 +42,11 @@ public class GameServerOfflineEventsPack : IGameServerCredentials
     {
         // Events added while a request was in flight stay Waiting, so only the ones in that
         // request are reset.
-        _list.ForEach(x => { if (x.Status == GameServerOfflineEventStatus.Sent) x.Status = GameServerOfflineEventStatus.Waiting; });
+        _list.ForEach(x => { if (x.Status == GameServerOfflineEventStatus.OnSend) x.Status = GameServerOfflineEventStatus.NotSeen; });
     }
     public void RemoveSentEvents()
     {
-        _list.RemoveAll(x => x.Status == GameServerOfflineEventStatus.Sent);
+        _list.RemoveAll(x => x.Status == GameServerOfflineEventStatus.OnSend);
     }
 
     public void SendAll()
@@ -56,12 +56,12 @@ public class GameServerOfflineEventsPack : IGameServerCredentials
 
         // Any Sent event means a request is still in flight, so the whole batch waits for its
         // callback.
-        if (_list.Any(x => x.Status == GameServerOfflineEventStatus.Sent))
+        if (_list.Any(x => x.Status == GameServerOfflineEventStatus.OnSend))
             return;
 
         // Marking every event Sent before the request makes a second SendAll a no-op until the
         // callback settles the batch.
-        _list.ForEach(x => x.Status = GameServerOfflineEventStatus.Sent);
+        _list.ForEach(x => x.Status = GameServerOfflineEventStatus.OnSend);
 
         GameServer.Instance.TrackOfflineEvent(this, x =>
         {

@@ -508,10 +508,10 @@ public class HUDController : MonoSingleton<HUDController>
         aliceWin.ShowAlice(happy);
     }
 
-    public static void HideAlice(bool happy)
+    public static void HideAlice(bool clearChat)
     {
         var aliceWin = UIMainController.Instance.GetWindow<UIMatch3AliceWindow>("Match3Alice");
-        aliceWin.HideAlice(happy);
+        aliceWin.HideAlice(clearChat);
     }
 
     public static void ShowBoosterPanel()

@@ -1,4 +1,3 @@
-using DataResources.BankData;
 using UnityEngine;
 
 public class StoreProductData

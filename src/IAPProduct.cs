@@ -1,5 +1,4 @@
 using System.Linq;
-using DataResources.BankData;
 using SimpleJSON;
 
 public class IAPProduct

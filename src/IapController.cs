@@ -108,7 +108,7 @@ public class IapController : MonoSingleton<IapController>
     {
         WebGLUtils.AppFocus();
         var bankPopup = UIMainController.Instance.GetWindow("BankPopup");
-        if (bankPopup.CurrentState == UIBaseWindow.eWindowState.Active)
+        if (bankPopup.CurrentState == UIBaseWindow.WindowState.Opened)
         {
             bankPopup.CloseWindow();
         }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.UI.Main.Iap;
 using SimpleJSON;
-using Stores;
 using UnityEngine;
 using UnityEngine.Purchasing;
 

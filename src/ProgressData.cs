@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SocialServices;
+using static SocialServices;
 using UnityEngine;
 
 /// <summary>

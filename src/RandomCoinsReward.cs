@@ -27,6 +27,11 @@ public class RandomCoinsReward : BaseReward
         MonoSingleton<GameController>.Instance.AddRewardCoins(amount);
     }
 
+    public override string GetUIPrefabName()
+    {
+        return "coins";
+    }
+
     public override bool ReadAdditionalParamsFromXml(XmlReader subtree)
     {
         // A missing attribute gives null, which Convert turns into 0.

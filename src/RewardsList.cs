@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SimpleJSON;
 
-public class RewardWithWeight {
-    public BaseReward reward;
-    public int weight;
-}
-
 /// <summary>
 /// Builds rewards from a JSON array; a bad type name or amount throws and stops the whole list.
 /// </summary>

@@ -1,4 +1,4 @@
-using Assets.Scripts.Core.StorageController;
+using static Assets.Scripts.Core.StorageController;
 using Assets.Scripts.Quests;
 using System;
 using System.Collections.Generic;

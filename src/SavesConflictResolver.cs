@@ -83,7 +83,7 @@ public class SavesConflictResolver
 			{
 				OnConflictResolved(cc, ResolveResult.GetServerSaves);
 			}
-			else if (cc.behaviour.GetAutoMergeBehaviour() == AutoMerge.Match && IsSavesMainDataMatch(cc.localState, serverSave.state))
+			else if (cc.behaviour.GetAutoMergeBehaviour() == AutoMergeBehaviour.KeepLocalSaves && IsSavesMainDataMatch(cc.localState, serverSave.state))
 			{
 				OnConflictResolved(cc, ResolveResult.KeepLocalSaves);
 			}

@@ -1,4 +1,4 @@
-using SocialServices;
+using static SocialServices;
 
 public class SocialServicesUserAccount : UserAccount
 {

@@ -152,7 +152,7 @@ public class SpecialOffersController
             var combinedSpecialOffer = so as CombinedSpecialOffer;
             if (combinedSpecialOffer != null)
             {
-                foreach (SpecialOfferMiniPack sompo in combinedSpecialOffer.MiniPacksArray)
+                foreach (SpecialOfferMiniPack sompo in combinedSpecialOffer.miniPacks)
                 {
                     var storeSpecialOfferMiniPack = sompo as StoreSpecialOfferMiniPack;
                     if (storeSpecialOfferMiniPack != null)

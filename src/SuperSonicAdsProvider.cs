@@ -1,6 +1,5 @@
 using UnityEngine;
 using Supersonic;
-using Assets.Scripts.Environment.Data;
 
 public class SuperSonicAdsProvider : MonoSingleton<SuperSonicAdsProvider>, IAdsProvider {
 

@@ -1,7 +1,5 @@
 using Assets.Scripts.Cutscene;
 using DG.Tweening;
-using MoreMountains.CorgiEngine;
-using MoreMountains.Tools;
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -1,4 +1,3 @@
-using Scripts.CharacterSystem;
 using UnityEngine;
 using UnityEngine.UI;
 

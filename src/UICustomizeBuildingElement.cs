@@ -1,4 +1,3 @@
-using Options;
 using UnityEngine;
 using UnityEngine.UI;
 

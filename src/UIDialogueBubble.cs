@@ -1,4 +1,3 @@
-using Plugins.CharacterSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

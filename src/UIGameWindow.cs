@@ -1,6 +1,5 @@
 using Assets.Scripts.Core;
 using Assets.Scripts.Cutscene;
-using Assets.Scripts.Social;
 using DG.Tweening;
 using Match3Engine;
 using System;

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Core.Facebook;
-using Assets.Scripts.Core.Modes;
-using Assets.Scripts.Core.Storage;
 using Assets.Scripts.Core.UI;
 using Facebook.Unity;
-using RSG;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

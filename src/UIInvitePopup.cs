@@ -1,4 +1,3 @@
-using Assets.Scripts.Core.Facebook;
 using Assets.Scripts.Core.UI;
 using Facebook.Unity;
 using TMPro;

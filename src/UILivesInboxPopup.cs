@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Core.Facebook;
 using Assets.Scripts.Core.UI;
-using Assets.Scripts.Core.Utility;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Events;
@@ -76,7 +74,7 @@ public class UILivesInboxPopup : UIPopupWindow
         List<string> askers = new List<string>();
         RequestsContainer.Foreach(x =>
         {
-            if (x.Origin.Type == RequestInfo.RequestType.Ask) {
+            if (x.Origin.Type == RequestInfo.RequestType.Request) {
                 askers.Add(x.Origin.Sender.Id);
             }
         });

@@ -1,5 +1,3 @@
-using Assets.Scripts.Core.Ads;
-using Assets.Scripts.Core.Storage;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Facebook;
 using Assets.Scripts.Core.UI;
 using UnityEngine;
 using UnityEngine.UI;

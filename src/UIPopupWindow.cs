@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Core.Common;
 using UnityEngine;
 
 public delegate void PopupCallback(PopupCallbackParameters popupCallbackParameters);
@@ -22,6 +21,7 @@ public enum PopupCallbackType
 public class PopupCallbackParameters : EventArgs
 {
 	public PopupCallbackType CallbackType = PopupCallbackType.None;
+	public object CustomData;
 }
 
 /// <summary>

@@ -75,7 +75,7 @@ public class UIQuestNotification : MonoBehaviour
 		});
 		// Only the right-side banner drives the game window's notifications panel, both when shown
 		// and when hidden.
-		UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel.PlayElementAnimation(enable: true);
+		UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel.PlayElementAnimation(show: true);
 	}
 
 	private void ShowNotificationLeft()
@@ -113,7 +113,7 @@ public class UIQuestNotification : MonoBehaviour
 			elementRectTransform.anchoredPosition = v2;
 		}, rightHiddenPosition, animDuration);
 		TweenSettingsExtensions.OnComplete(_tweener, SetGameObjectNotActive);
-		UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel.PlayElementAnimation(enable: false);
+		UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel.PlayElementAnimation(show: false);
 	}
 
 	private void HideNotificationLeft()

@@ -9,7 +9,7 @@ public class UIRateUsPopUp : UIBaseWindow
 		// The flag is set and saved before the rate-us handling runs, so the click is recorded
 		// even if that step fails.
 		MonoSingleton<StorageController>.Instance.Progress.EverClickRateUs = true;
-		MonoSingleton<StorageController>.Instance.SaveAll(forceSave: false);
+		MonoSingleton<StorageController>.Instance.SaveAll(fromMatch3: false);
 		GameReminders.RateUsProcess();
 	}
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Assets.Scripts.Core.Facebook;
 
 public class UIResolveConfirmationPopup : UISimplePopupWindow
 {

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Core.Facebook;
 using TMPro;
 using UnityEngine;
 

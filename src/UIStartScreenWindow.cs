@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MoreMountains.CorgiEngine;
 using TMPro;
-using MoreMountains.Tools;
 
 public class UIStartScreenWindow : UIBaseWindow
 {

@@ -1,4 +1,4 @@
-using SocialServices;
+using static SocialServices;
 using UnityEngine;
 
 public class Entry : MonoBehaviour

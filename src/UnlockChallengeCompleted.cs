@@ -1,6 +1,6 @@
 using System;
 using Assets.Scripts.Core;
-using Assets.Scripts.DailyChallenge.Items;
+using Match3;
 using System.Xml;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using Facebook.Unity;
-using SocialServices;
+using static SocialServices;
 
 public class UserAccountData
 {

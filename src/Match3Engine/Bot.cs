@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Match3Engine;
-using Match3Engine.Boosts;
 using UnityEngine;
 
 namespace Match3Engine

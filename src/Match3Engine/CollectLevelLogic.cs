@@ -188,7 +188,7 @@ namespace Match3Engine
             }
             for (int i = 0; i < collectingData.Count; i++)
             {
-                UI.HUDController.AddSlotToCollectPanel(collectingData[i].id, collectingData[i].need);
+                HUDController.AddSlotToCollectPanel(collectingData[i].id, collectingData[i].need);
             }
             // _collecting is only replaced after the HUD slots exist, and OnInitialized fires
             // last.
@@ -255,7 +255,7 @@ namespace Match3Engine
             // wait for the board to settle.
             SessionAssistant.main.processing++;
 
-            var slotPos = UI.HUDController.GetCollectPanelSlotPos(data.id);
+            var slotPos = HUDController.GetCollectPanelSlotPos(data.id);
 
             float maxDuration = 0f;
 
@@ -338,7 +338,7 @@ namespace Match3Engine
                 if(col.id == slotId)
                 {
                     col.collected += count;
-                    UI.HUDController.SetCollectPanelSlotData(slotId, col.collected, col.need);
+                    HUDController.SetCollectPanelSlotData(slotId, col.collected, col.need);
                     if (go != null)
                     {
                         var poolable = go.GetComponent<IUnityPoolable>();
@@ -365,7 +365,7 @@ namespace Match3Engine
                 if (col.id == slotId)
                 {
                     col.collected += count;
-                    UI.HUDController.SetCollectPanelSlotData(slotId, col.collected, col.need);
+                    HUDController.SetCollectPanelSlotData(slotId, col.collected, col.need);
                     if (go != null)
                     {
                         GameObject.Destroy(go);
@@ -383,7 +383,7 @@ namespace Match3Engine
         {
             foreach (var col in _collecting)
             {
-                UI.HUDController.SetCollectPanelSlotData(col.id, col.collected, col.need);
+                HUDController.SetCollectPanelSlotData(col.id, col.collected, col.need);
             }
         }
 

@@ -30,7 +30,7 @@ namespace Match3Engine
                 {
                     // Capacity is reserved at once so that several chips flying in the same move
                     // cannot overfill one bottle.
-                    b.ReserveCapacity();
+                    b.ReserveCapacity(1f);
                     StartCoroutine(CollectChipRoutine(b, data));
                     return true;
                 }
@@ -70,7 +70,7 @@ namespace Match3Engine
                 GameObject.Destroy(flyChip);
             }
 
-            bottle.FillIn();
+            bottle.FillIn(1f);
             yield return new WaitForSeconds(0.2f);
 
             SessionAssistant.main.processing--;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Core;
 using DG.Tweening;
-using Gameplay.GUI;
 using Match3Engine;
 using UnityEngine;
 using UnityEngine.Events;
@@ -412,7 +411,7 @@ namespace Match3Engine {
         /// Every instance is tracked so OnDestroy can remove it. Matching is by exact prefab name,
         /// and the first match wins. A missing name returns null with nothing created.
         /// </summary>
-        protected virtual GameObject FindPrefabAndInstantiate(string name, GameObject[] prefabs, Transform parent) {
+        protected virtual GameObject FindPrefabAndInstantiate(string name, GameObject[] prefabs, Transform parent = null) {
             if (_createdObjects == null) {
                 _createdObjects = new List<GameObject>();
             }
@@ -519,7 +518,7 @@ namespace Match3Engine {
         /// Waits until the mask is tapped or duration seconds pass. The flag is cleared before and
         /// after, so a tap from an earlier step cannot end this wait or the next one.
         /// </summary>
-        protected IEnumerator WaitUntilClick(UIImageMaskController mask, float duration) {
+        protected IEnumerator WaitUntilClick(UIImageMaskController mask, float duration = float.MaxValue) {
             var elapsedTime = Time.time;
             mask.clicked = false;
             yield return new WaitUntil(() => { return (Time.time - elapsedTime) >= duration || mask.clicked; });

@@ -59,7 +59,7 @@ namespace Match3Engine
 				yield return new WaitForSeconds (0.5f);
 
 				GameObject arrow = FindAndInstantiateArrow ("Arrow_Show", data.prefabs, centerSlotPos,
-					                   popup.transform.position, rotationThreshold: 0.2f);
+					                   popup.transform.position, offset: 0.2f);
 
 				yield return StartCoroutine (WaitUntilClick (mask, 5f));
 

@@ -9,7 +9,7 @@ using SimpleJSON;
 using Assets.Scripts.Cutscene;
 using Assets.Scripts.Server;
 using CharacterSystem;
-using SocialServices;
+using static SocialServices;
 
 
 namespace Assets.Scripts.Core

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using CharacterSystem;
-using Assets.Scripts.UI._2D;
 using UnityEngine;
 
 namespace Assets.Scripts.Cutscene

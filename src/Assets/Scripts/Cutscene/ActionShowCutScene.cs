@@ -5,7 +5,6 @@ namespace Assets.Scripts.Cutscene
     using System;
     using UnityEngine;
     using Quests;
-    using Windows;
 
     /// <summary>
     /// Opens the cutscene view unless the dialogue window is already showing, then waits until that
@@ -40,8 +39,8 @@ namespace Assets.Scripts.Cutscene
         public override void Update()
         {
             // This step never closes the window itself. It ends only once something else moves the
-            // window to CLOSED.
-            if(_dialogueWindow.CurrentState == UICharacterDialogueWindow.State.CLOSED) 
+            // window to Closed.
+            if(_dialogueWindow.CurrentState == UIBaseWindow.WindowState.Closed) 
             {
                 Finish();
             }

@@ -5,7 +5,6 @@ namespace Assets.Scripts.Cutscene
     using System;
     using UnityEngine;
     using Quests;
-    using Windows;
 
     /// <summary>
     /// Shows one line in the dialogue window and finishes when its text animation stops playing.

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 namespace Assets.Scripts.Cutscene
 {
-    using Controllers;
 
     /// <summary>
     /// Reports the achievement named in XML and finishes within Start.

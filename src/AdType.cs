@@ -1,0 +1,7 @@
+/// <summary>
+/// Kinds of ads the game shows.
+/// </summary>
+public enum AdType
+{
+    RewardedVideo
+}

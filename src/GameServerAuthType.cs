@@ -1,0 +1,9 @@
+/// <summary>
+/// Schemes of the Authorization header sent to the game server.
+/// </summary>
+public enum GameServerAuthType
+{
+    Session,
+    Bearer,
+    Facebook
+}

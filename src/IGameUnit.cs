@@ -1,0 +1,11 @@
+/// <summary>
+/// A part of the game that GameController resets and tells about scene changes.
+/// </summary>
+public interface IGameUnit
+{
+    void OnGameReset();
+
+    void OnGameStart();
+
+    void OnLevelChanged(string levelName);
+}

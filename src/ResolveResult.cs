@@ -1,0 +1,8 @@
+/// <summary>
+/// Which side of a save conflict survives.
+/// </summary>
+public enum ResolveResult
+{
+    KeepLocalSaves,
+    GetServerSaves
+}

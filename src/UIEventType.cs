@@ -1,0 +1,12 @@
+public enum UIEventType
+{
+    AdsUpdated,
+    BoosterPurchased,
+    ChallengeUpdated,
+    GameEventCompleted,
+    GameEventStarted,
+    MessagesCounterUpdated,
+    OffersExpired,
+    ProductPurchased,
+    SelectFriend
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// What the reward popup shows.
+/// </summary>
+public enum UIRewardType
+{
+    Coins,
+    Lifes,
+    Facebook
+}

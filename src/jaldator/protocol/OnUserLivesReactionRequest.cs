@@ -1,0 +1,29 @@
+using System;
+using ProtoBuf;
+namespace jaldator.protocol  {
+  /// <summary>
+  /// Reports lives sent in answer to a friend's request; the body is the session only.
+  /// </summary>
+  [Serializable, ProtoContract(Name=@"OnUserLivesReactionRequest")]
+  public class OnUserLivesReactionRequest : IExtensible
+  {
+    private long _sessionId;
+    [ProtoMember(1, IsRequired = true, Name=@"sessionId", DataFormat = DataFormat.TwosComplement)]
+    public long sessionId
+    {
+      get { return _sessionId; }
+      set { _sessionId = value; }
+    }
+    private int _userId;
+    [ProtoMember(2, IsRequired = true, Name=@"userId", DataFormat = DataFormat.TwosComplement)]
+    public int userId
+    {
+      get { return _userId; }
+      set { _userId = value; }
+    }
+    private IExtension extensionObject;
+    IExtension IExtensible.GetExtensionObject(bool createIfMissing)
+      { return Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+  }
+  
+}

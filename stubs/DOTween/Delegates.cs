@@ -1,0 +1,11 @@
+// Stand-in for DOTween: the callback, getter and setter delegates.
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+}
+
+namespace DG.Tweening.Core
+{
+    public delegate T DOGetter<out T>();
+    public delegate void DOSetter<in T>(T value);
+}

@@ -1,0 +1,160 @@
+// Stand-in for Google Play Games for Unity (GooglePlayGames, GooglePlayGames.BasicApi): a sign-in
+// stand-in. Nobody is signed in until the game asks (localUser.Authenticate); then, on the next frame,
+// the local account of the setting PlayGamesPlatform.LocalAccount (id, name; the host or a test may
+// replace it; null makes sign-in fail) is signed in. Activate makes this platform Social.Active.
+// Achievement progress and scores reported while signed in are kept (ReportedProgress, ReportedScores:
+// a test can read them); reports while signed out answer false. SignOut signs the user out.
+using System;
+using System.Collections.Generic;
+using StandIns;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using GooglePlayGames.BasicApi;
+
+namespace GooglePlayGames.BasicApi
+{
+    public class PlayGamesClientConfiguration
+    {
+        public bool RequiresGooglePlus { get; private set; }
+
+        public class Builder
+        {
+            bool _requireGooglePlus;
+
+            public Builder RequireGooglePlus()
+            {
+                _requireGooglePlus = true;
+                return this;
+            }
+
+            public PlayGamesClientConfiguration Build()
+            {
+                return new PlayGamesClientConfiguration { RequiresGooglePlus = _requireGooglePlus };
+            }
+        }
+    }
+}
+
+namespace GooglePlayGames
+{
+    public class PlayGamesPlatform : ISocialPlatform
+    {
+        public class Account
+        {
+            public string Id = "g00000000000000000001";
+            public string Name = "Local Player";
+        }
+
+        // The account a sign-in signs in (setting for the host and tests; null: sign-in fails).
+        public static Account LocalAccount = new Account();
+
+        public static bool DebugLogEnabled { get; set; }
+
+        static PlayGamesPlatform s_instance;
+
+        public static PlayGamesPlatform Instance
+        {
+            get { return s_instance ?? (s_instance = new PlayGamesPlatform(new PlayGamesClientConfiguration.Builder().Build())); }
+        }
+
+        public static void InitializeInstance(PlayGamesClientConfiguration configuration)
+        {
+            s_instance = new PlayGamesPlatform(configuration);
+        }
+
+        public static PlayGamesPlatform Activate()
+        {
+            Social.Active = Instance;
+            return Instance;
+        }
+
+        readonly User _user = new User();
+
+        public readonly Dictionary<string, double> ReportedProgress = new Dictionary<string, double>();
+
+        public readonly List<KeyValuePair<string, long>> ReportedScores = new List<KeyValuePair<string, long>>();
+
+        PlayGamesPlatform(PlayGamesClientConfiguration configuration)
+        {
+            Configuration = configuration;
+        }
+
+        public PlayGamesClientConfiguration Configuration { get; private set; }
+
+        public ILocalUser localUser
+        {
+            get { return _user; }
+        }
+
+        public void SignOut()
+        {
+            _user.SignOut();
+        }
+
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            bool signedIn = _user.authenticated;
+            if (signedIn)
+            {
+                ReportedProgress[achievementID] = progress;
+            }
+            Answer(callback, signedIn);
+        }
+
+        public void ReportScore(long score, string board, Action<bool> callback)
+        {
+            bool signedIn = _user.authenticated;
+            if (signedIn)
+            {
+                ReportedScores.Add(new KeyValuePair<string, long>(board, score));
+            }
+            Answer(callback, signedIn);
+        }
+
+        // The achievements screen is the service's own UI; there is no screen here.
+        public void ShowAchievementsUI()
+        {
+            Debug.Log("PlayGamesPlatform: achievements UI requested");
+        }
+
+        static void Answer(Action<bool> callback, bool ok)
+        {
+            if (callback != null)
+            {
+                NextFrame.Post(() => callback(ok));
+            }
+        }
+
+        class User : ILocalUser
+        {
+            Account _account;
+
+            public string id
+            {
+                get { return _account != null ? _account.Id : null; }
+            }
+
+            public bool authenticated
+            {
+                get { return _account != null; }
+            }
+
+            public void Authenticate(Action<bool> callback)
+            {
+                NextFrame.Post(() =>
+                {
+                    _account = LocalAccount;
+                    if (callback != null)
+                    {
+                        callback(_account != null);
+                    }
+                });
+            }
+
+            public void SignOut()
+            {
+                _account = null;
+            }
+        }
+    }
+}

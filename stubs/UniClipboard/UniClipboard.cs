@@ -1,0 +1,16 @@
+// Stand-in for the UniClipboard plugin (system clipboard): keeps the text in memory; GetText lets a
+// test read what the game copied.
+public static class UniClipboard
+{
+    private static string _text = string.Empty;
+
+    public static void SetText(string text)
+    {
+        _text = text;
+    }
+
+    public static string GetText()
+    {
+        return _text;
+    }
+}

@@ -1,0 +1,45 @@
+// Stand-in for the Unity engine: UnityEngine.AnimationCurve and Keyframe (curve of keys, evaluated by linear interpolation).
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+        public float inTangent;
+        public float outTangent;
+
+        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
+
+        public int length => keys == null ? 0 : keys.Length;
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
+            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+
+        public float Evaluate(float time)
+        {
+            if (keys == null || keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                if (time <= keys[i].time)
+                {
+                    Keyframe a = keys[i - 1], b = keys[i];
+                    float span = b.time - a.time;
+                    return span <= 0f ? b.value : a.value + (b.value - a.value) * (time - a.time) / span;
+                }
+            }
+            return keys[keys.Length - 1].value;
+        }
+    }
+}
