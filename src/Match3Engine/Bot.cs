@@ -151,7 +151,7 @@ namespace Match3Engine
                 foreach (var collect in collectLogic.Collecting)
                 {
                     if (collect.collected >= collect.need) continue;
-                    CalcMovesPotencialForChipsCollect(moves, collect.id, ChipCost);
+                    CalcMovesPotencialForChipsCollect(moves, collect.id, collect.need - collect.collected, ChipCost);
                 }
 
                 if (FieldAssistant.main.HasCachedItems(typeof(Photo)))
@@ -313,16 +313,16 @@ namespace Match3Engine
 
         /// <summary>
         /// Negative ids and id 8 are never scored here. Id 6 uses the adjacency rule for nuts; any
-        /// other id is scored by the chips that are matched.
+        /// other id is scored by the chips that are matched, up to need, the count still wanted.
         /// </summary>
-        void CalcMovesPotencialForChipsCollect(List<SessionAssistant.Move> moves, int id, int cost = 2)
+        void CalcMovesPotencialForChipsCollect(List<SessionAssistant.Move> moves, int id, int need, int cost = 2)
         {
             if (id < 0 || id == 8)
                 return;
             if (id == 6)
-                CalcMovesPotencialForNutCollect(moves, cost);
+                CalcMovesPotencialForNutCollect(moves, need, cost);
             else
-                CalcMovesPotencialForBerryCollect(moves, id, cost);
+                CalcMovesPotencialForBerryCollect(moves, id, need, cost);
             return;
         }
 
@@ -483,7 +483,7 @@ namespace Match3Engine
                                 if (i != m.solution.y && s.y > i)
                                 {
                                     val++;
-                                    var locked = FieldAssistant.main.GetSlot(s.x, m.solution.y);
+                                    var locked = FieldAssistant.main.GetSlot(s.x, i);
                                     if (locked && FieldAssistant.main.IsSlotLocked(locked))
                                         val2++;
                                 }
@@ -1074,7 +1074,7 @@ namespace Match3Engine
                             {
                                 // A single map entry of (-1, -1) means the combined blast covers
                                 // the whole field.
-                                if (maps.Length == 1 && maps[0,1] == -1 && maps[0, 0] == -1)
+                                if (maps.GetLength(0) == 1 && maps[0,1] == -1 && maps[0, 0] == -1)
                                     expl = FieldAssistant.main.allSlots;
                                 else
                                 {

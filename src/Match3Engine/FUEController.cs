@@ -81,6 +81,7 @@ namespace Match3Engine {
             { "TimeLevel", go => go.AddComponent<TimeLevelFUEController>() },
             { "DepthBombTutor", go => go.AddComponent<Level200FUEController>() },
             { "MegaBombTutor", go => go.AddComponent<Level300FUEController>() },
+            { "BoosterPanel", go => go.AddComponent<Level21FUEController>() },
         };
 
         public static Dictionary<int, Func<GameObject, FUEController>> levelFUEs = new Dictionary<int, Func<GameObject, FUEController>> {
@@ -139,8 +140,7 @@ namespace Match3Engine {
 
         #region Script_executions
         public static bool TryStartTutor(int levelNum) {
-            // Returns false on every path, even after a tutorial has started, so callers cannot
-            // use the result to tell whether one ran.
+            // True when a tutorial was started.
             if (SessionAssistant.main == null || SessionAssistant.logic == null || levelNum <= 0) {
                 return false;
             }
@@ -217,8 +217,6 @@ namespace Match3Engine {
             }
 
             if (IsFUEScheduled(BOOST_PANEL_FUE)) {
-                // otherFUEs has no "BoosterPanel" key, so the indexer throws KeyNotFoundException
-                // whenever BOOST_PANEL_FUE is scheduled.
                 fueInits.Add(otherFUEs["BoosterPanel"]);
             }
 
@@ -250,7 +248,7 @@ namespace Match3Engine {
                 currFUEInstance.StartTutor(levelNum);
             }
 
-            return false;
+            return fueInits.Count > 0;
         }
 
         /// <summary>

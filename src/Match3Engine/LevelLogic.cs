@@ -1201,7 +1201,7 @@ namespace Match3Engine
                 SessionAssistant.EventCount++;
                 if (rainbows)
                 {
-                    Chip rainbow = powerUp[UnityEngine.Random.Range(0, powerUp.Count - 1)];
+                    Chip rainbow = powerUp[UnityEngine.Random.Range(0, powerUp.Count)];
                     if (rainbow.parentSlot != null)
                     {
                         randSlot = FieldAssistant.main.GetRandomSlotToReplaceChip(true);
@@ -1215,7 +1215,7 @@ namespace Match3Engine
                 }
                 else
                 {
-                    powerUp.Sort((a, b) => UnityEngine.Random.value > 0.5f ? 1 : 0);
+                    powerUp = powerUp.OrderBy(x => UnityEngine.Random.value).ToList();
                     max = powerUp.Count > 7 ? (int)(powerUp.Count * 0.5f) : powerUp.Count;
                     for (int i = 0; i < max; i++)
                     {

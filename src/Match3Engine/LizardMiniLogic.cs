@@ -35,9 +35,8 @@ namespace Match3Engine
             base.Initialize(fd);
             // Lizards are not a completion goal, so this logic never blocks completion.
             _complete = true;
-            // Caps the wait before the first spawn at one move; a setting of 0 or less spawns at
-            // once.
-            _bornMoves = Mathf.Min(1, fd.lizardSettings.bornMovesCount);
+            // The first lizards come after birth_delay moves, at least one.
+            _bornMoves = Mathf.Max(1, fd.lizardSettings.bornMovesCount);
             _rebornMoves = 0;
             _maxOnField = fd.lizardSettings.maxOnField;
             _total = fd.lizardSettings.squidLevelTarget;

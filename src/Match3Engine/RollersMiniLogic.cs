@@ -16,8 +16,9 @@ namespace Match3Engine
         {
             base.Initialize(fd);
             _complete = true;
-            // Replaces any earlier collect handler rather than adding to it.
-            SessionAssistant.logic.OnCollectItem = ChipCollectHandler;
+            // An earlier collect handler is kept and asked when this one does not take the item.
+            var earlier = SessionAssistant.logic.OnCollectItem;
+            SessionAssistant.logic.OnCollectItem = data => ChipCollectHandler(data) || (earlier != null && earlier(data));
             _cachedRollers = FieldAssistant.main.ForceCachedItemsList(typeof(Roller));
         }
 

@@ -21,7 +21,17 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
+
+        // Calls the method by name on every script of this object (an IEnumerator result runs as a coroutine).
+        public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (var mb in m_gameObject.GetComponents<MonoBehaviour>()) received |= Engine.Send(mb, methodName);
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
     }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Behaviour : Component
     {

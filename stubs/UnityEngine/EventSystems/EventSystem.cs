@@ -17,6 +17,9 @@ namespace UnityEngine.EventSystems
     public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; set; }
+
+        // Nothing of the UI sits over the board here.
+        public bool IsPointerOverGameObject() => false;
     }
 
     public class BaseEventData
