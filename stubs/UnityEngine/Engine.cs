@@ -32,6 +32,13 @@ namespace UnityEngine
         /// <summary>One builder per scene name; SceneManager.LoadScene calls it to create the scene's root objects.</summary>
         public static Dictionary<string, Action> SceneBuilders { get; } = new Dictionary<string, Action>();
 
+        /// <summary>
+        /// Prefabs are engine assets with no file here: the host registers a builder per prefab name (the asset's name
+        /// without folder or extension); the builder makes it inactive, and Resources.Load / AssetBundle.LoadAsset of a
+        /// GameObject or component make it once and keep it, active, under an inactive holder.
+        /// </summary>
+        public static Dictionary<string, Func<GameObject>> Prefabs { get; } = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
+
         /// <summary>True once Application.Quit (or Engine.Quit) ran; RunUntil stops then.</summary>
         public static bool HasQuit { get; private set; }
 

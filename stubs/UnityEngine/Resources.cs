@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: Resources and TextAsset. Assets are files under Engine.AssetsRoot/Resources, named by
 // their path without extension. A text file (any extension) loads as a TextAsset; a ScriptableObject type loads from a
-// JSON file of its serialized fields; a prefab (GameObject or component) is never there, so it loads as null; art (a
+// JSON file of its serialized fields; a prefab (GameObject or component) comes from the host's builder in Engine.Prefabs, else it loads as null; art (a
 // sprite, a clip, a material, ...) has no file and loads as a blank placeholder of that type. A JSON file with
 // "m_Script": "ClassName" is a ScriptableObject of that class when it is asked for as that class, a base of it or Object.
 using System;
@@ -80,7 +80,7 @@ namespace UnityEngine
         // is an asset of that ScriptableObject class (needed where the asked type is abstract or Object).
         internal static Object Make(byte[] data, string name, Type type)
         {
-            if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return null;
+            if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return Prefab(Path.GetFileNameWithoutExtension(name), type);
             string text = data == null ? null : new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF');
             var script = ScriptOf(text);
             if (script != null && type.IsAssignableFrom(script)) type = script;
@@ -101,6 +101,25 @@ namespace UnityEngine
             var art = (Object)Activator.CreateInstance(type, true);
             art.m_name = name;
             return art;
+        }
+
+        static GameObject s_prefabsHolder;
+
+        // A prefab from the host's builder, kept under an inactive holder so that it never wakes, as a prefab asset.
+        static Object Prefab(string name, Type type)
+        {
+            if (!Engine.Prefabs.TryGetValue(name, out var build)) return null;
+            if (!s_prefabsHolder)
+            {
+                s_prefabsHolder = new GameObject("Prefabs");
+                s_prefabsHolder.SetActive(false);
+                Object.DontDestroyOnLoad(s_prefabsHolder);
+            }
+            var prefab = build(); // made inactive, so that nothing of it wakes before it is under the holder
+            prefab.name = name;
+            prefab.transform.SetParent(s_prefabsHolder.transform, false);
+            prefab.SetActive(true);
+            return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
         }
 
         static Type ScriptOf(string text)

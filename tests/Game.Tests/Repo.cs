@@ -1,18 +1,12 @@
-using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace Game.Tests
 {
-    /// <summary>Paths under the project's root, found from the test's folder.</summary>
+    /// <summary>Paths under the project's root (found from this source file's place, wherever the tests are built).</summary>
     public static class Repo
     {
-        public static string Path(string relative)
-        {
-            var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
-            while (!File.Exists(System.IO.Path.Combine(dir.FullName, "Game.slnx")))
-            {
-                dir = dir.Parent;
-            }
-            return System.IO.Path.Combine(dir.FullName, relative);
-        }
+        public static string Path(string relative) => System.IO.Path.Combine(Root(), "..", "..", relative);
+
+        static string Root([CallerFilePath] string file = "") => System.IO.Path.GetDirectoryName(file);
     }
 }

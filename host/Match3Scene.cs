@@ -1,0 +1,416 @@
+// The level scene (Match3Scene) as the host makes it for the engine stand-in: the match-3 engine's objects
+// (LevelLoadController, SessionAssistant, FieldAssistant, AnimationAssistant, ControlAssistant, AudioAssistant,
+// BoostManager, FieldCamera with its Camera, PoolManager, ContentAssistant), the HUD and the level windows, each with
+// the game's own component and the serialized values and references the game's code uses.
+// Prefabs (the pools' prototypes, the content items, templates the windows clone) are engine assets: each is a blank
+// GameObject carrying the components its name stands for, with blank sprites where the code indexes a sprite array.
+// They are active themselves but parked under an inactive holder, so they never wake and their clones start active.
+// What these objects do is the game's own code.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Match3Engine;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneParts;
+
+namespace Host
+{
+    // The engine's own classes of these names, not the global ones of the same names.
+    using Constants = Match3Engine.Constants;
+    using PoolManager = Match3Engine.PoolManager;
+
+    public static class Match3Scene
+    {
+        /// <summary>
+        /// Builds the scene; uiRoot makes the scene's UIMainController root, commonWindows adds the windows every
+        /// scene has (the loading screen the scene switch closes, the common popups).
+        /// </summary>
+        public static void Build(Func<SceneParts, GameObject> uiRoot, Action<GameObject> commonWindows)
+        {
+            var scene = new SceneParts();
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+
+            // The board first: chips register with FieldAssistant when they wake.
+            Add<FieldAssistant>(scene.Root("FieldAssistant"));
+            Add<SessionAssistant>(scene.Root("SessionAssistant"));
+            Add<AnimationAssistant>(scene.Root("AnimationAssistant"));
+            Add<ControlAssistant>(scene.Root("ControlAssistant"));
+            var audio = scene.Root("AudioAssistant");
+            Add<AudioAssistant>(audio).music = Add<AudioSource>(audio);
+            Add<BoostManager>(scene.Root("BoostManager"));
+
+            var camera = scene.Root("FieldCamera");
+            camera.tag = "MainCamera";
+            Add<FieldCamera>(camera).camera = Add<Camera>(camera);
+
+            Pools(Add<PoolManager>(scene.Root("PoolManager")), prefabs);
+            Add<ContentAssistant>(scene.Root("ContentAssistant")).cItems = Content(prefabs);
+
+            var ui = uiRoot(scene);
+            commonWindows(ui);
+            Hud(ui, prefabs);
+            LevelWindows(ui, prefabs);
+
+            // The level starts from the GameController's current level when the scene starts.
+            Add<LevelLoadController>(scene.Root("LevelLoadController")).AutoLoad = true;
+
+            scene.Activate();
+        }
+
+        // ------------------------------------------------------------------ prefabs
+
+        static GameObject Prefab(GameObject prefabs, string name, params Type[] components)
+        {
+            var go = Child(prefabs, name);
+            foreach (var type in components) Add(go, type);
+            return go;
+        }
+
+        /// <summary>A board piece held in a slot: Chip, its ChipBehaviour, an Animation and a SpriteRenderer.</summary>
+        static GameObject ChipPrefab(GameObject prefabs, string name, Type behaviour, params Type[] more) =>
+            Prefab(prefabs, name, new[] { typeof(Chip), behaviour, typeof(Animation), typeof(SpriteRenderer) }.Concat(more).ToArray());
+
+        /// <summary>A particle effect: ParticleEffectBase playing its own ParticleSystem.</summary>
+        static GameObject Effect(GameObject prefabs, string name, params Type[] more)
+        {
+            var go = Prefab(prefabs, name, new[] { typeof(ParticleSystem), typeof(ParticleEffectBase) }.Concat(more).ToArray());
+            go.GetComponent<ParticleEffectBase>().mainPs = go.GetComponent<ParticleSystem>();
+            return go;
+        }
+
+        /// <summary>Missing art: n blank sprites.</summary>
+        static Sprite[] Sprites(int n) => Enumerable.Range(0, n).Select(i => new Sprite()).ToArray();
+
+        static SpriteRenderer ChildSprite(GameObject parent, string name) => Add<SpriteRenderer>(Child(parent, name));
+
+        static List<GameObject> Many(int n, Func<int, GameObject> make) => Enumerable.Range(0, n).Select(make).ToList();
+
+        /// <summary>A tile with borders drawn at its four corners, one sprite per corner mask.</summary>
+        static void Bordered(GameObject go)
+        {
+            var tile = go.GetComponent<BorderedTile>() ?? Add<BorderedTile>(go);
+            tile.borders = new[] { "LeftTop", "LeftBottom", "RightTop", "RightBottom" }.Select(n => ChildSprite(go, n)).ToArray();
+            int masks = Utils.GroundBorderMasks[Utils.TileBorder.LeftTop].Length;
+            tile.ltBorderSprites = Sprites(masks);
+            tile.lbBorderSprites = Sprites(masks);
+            tile.rtBorderSprites = Sprites(masks);
+            tile.rbBorderSprites = Sprites(masks);
+        }
+
+        static void Pools(PoolManager pools, GameObject prefabs)
+        {
+            // The chip set: one prototype per colour or bomb radius.
+            pools.Berry_Prototypes = Many(6, i => ChipPrefab(prefabs, "Berry" + i, typeof(Berry)));
+            pools.BerryWS_Prototypes = Many(6, i => ChipPrefab(prefabs, "BerryWS" + i, typeof(BerryWithStar)));
+            pools.Bomb_Prototypes = Many(6, i =>
+            {
+                var bomb = ChipPrefab(prefabs, "BombR" + i, typeof(Bomb));
+                bomb.GetComponent<Bomb>().Radius = i;
+                return bomb;
+            });
+            pools.Lizard_Prototypes = Many(6, i =>
+            {
+                var lizard = ChipPrefab(prefabs, "Lizard" + i, typeof(Lizard));
+                lizard.GetComponent<Lizard>().frames = Sprites(1);
+                return lizard;
+            });
+            pools.Rainbow_Prototype = ChipPrefab(prefabs, "Rainbow", typeof(Rainbow));
+            pools.Juice_Prototype = ChipPrefab(prefabs, "Juice", typeof(Juice));
+            pools.Nut_Prototype = ChipPrefab(prefabs, "Nut", typeof(Nut));
+            var bombcorn = ChipPrefab(prefabs, "Bombcorn", typeof(Bombcorn));
+            bombcorn.GetComponent<Bombcorn>().RocketStart = Child(bombcorn, "RocketStart").transform;
+            pools.Bombcorn_Prototype = bombcorn;
+            pools.Cap_Prototype = ChipPrefab(prefabs, "Cap", typeof(Cap));
+            pools.Cap_Prototype.GetComponent<Cap>().sprites = Sprites(5);
+
+            var honey = Prefab(prefabs, "Honey", typeof(Honey), typeof(SpriteRenderer), typeof(Locker));
+            Lockers(honey);
+            Bordered(honey);
+            pools.Honey_Prototype = honey;
+
+            // The copies of a collected chip that fly to the goal panel: the chip's sprite and its overlay.
+            pools.CollectChip_Prototype = FlyingCopy(prefabs, "CollectChip");
+            pools.CollectRollerChip_Prototype = FlyingCopy(prefabs, "CollectRollerChip");
+
+            pools.BerryCrushEffect_Prototypes = Many(6, i => Effect(prefabs, "BerryCrush" + i));
+            pools.GrassCrushEffect_Prototypes = Many(2, i => Effect(prefabs, "GrassCrush" + i));
+            pools.BombCrushEffect_Prototypes = Many(6, i => Effect(prefabs, "BombCrushR" + i));
+            pools.BombBlotEffect_Prototypes = Many(6, i => Effect(prefabs, "BombBlotR" + i));
+            // One per BoostManager.ExplosionMixType, which indexes them.
+            pools.BombMixCrushEffect_Prototypes = Many(Enum.GetValues(typeof(BoostManager.ExplosionMixType)).Length,
+                i => Effect(prefabs, "BombMixCrush" + i));
+            pools.BombAppearEffect_Prototype = Effect(prefabs, "BombAppear");
+            pools.RainbowCrushEffect_Prototype = Effect(prefabs, "RainbowCrush");
+            pools.RainbowMixCrushEffect_Prototype = Effect(prefabs, "RainbowMixCrush");
+            pools.RainbowChipsDefeatEffect_Prototype = Effect(prefabs, "RainbowChipsDefeat");
+            pools.LockCrushEffect_Prototype = Effect(prefabs, "LockCrush");
+            pools.IceCrushEffect_Prototype = Effect(prefabs, "IceCrush");
+            pools.BlockCrushEffect_Prototype = Effect(prefabs, "BlockCrush");
+            pools.StoneCrushEffect_Prototype = Effect(prefabs, "StoneCrush");
+            pools.HoneyCrushEffect_Prototype = Effect(prefabs, "HoneyCrush");
+            pools.BottleCrushEffect_Prototype = Effect(prefabs, "BottleCrush");
+            pools.SoilCrushEffect_Prototype = Effect(prefabs, "SoilCrush");
+            pools.ColorBoxCrushEffect_Prototype = Effect(prefabs, "ColorBoxCrush");
+            pools.BombcornCrushEffect_Prototype = Effect(prefabs, "BombcornCrush");
+            pools.HammerBoosterCrushEffect_Prototype = Effect(prefabs, "HammerBoosterCrush");
+
+            var lightning = Prefab(prefabs, "RainbowLightning", typeof(LineRenderer), typeof(SmoothLightning));
+            lightning.GetComponent<SmoothLightning>().lineCurve = new AnimationCurve();
+            lightning.GetComponent<SmoothLightning>().factorCurve = new AnimationCurve();
+            pools.RainbowLightning_Prototype = lightning;
+
+            // Things that fly to the HUD: coins, energy, honey, a fruit box's sparks, bombs and coins collected.
+            pools.FlyCoin_Prototype = Effect(prefabs, "FlyCoin", typeof(SpriteRenderer), typeof(CollectItemFlyAnimation));
+            var energy = Effect(prefabs, "FlyEnergy", typeof(SpriteRenderer), typeof(CollectEnergyFlyAnimation));
+            energy.GetComponent<CollectEnergyFlyAnimation>().renderer = energy.GetComponent<SpriteRenderer>();
+            energy.GetComponent<CollectEnergyFlyAnimation>().mainPs = energy.GetComponent<ParticleSystem>();
+            pools.FlyEnergy_Prototype = energy;
+            pools.FlyHoney_Prototype = Effect(prefabs, "FlyHoney", typeof(SpriteRenderer), typeof(CollectItemFlyAnimation));
+            pools.FlyParticle_Prototype = Effect(prefabs, "FlyParticle");
+            pools.BombCollect_Prototype = Effect(prefabs, "BombCollect", typeof(SpriteRenderer), typeof(CollectItemFlyAnimation));
+            pools.GroundCoin_Prototype = Effect(prefabs, "GroundCoin", typeof(SpriteRenderer), typeof(CollectItemFlyAnimation));
+            pools.FlyLadybug_Prototype = Prefab(prefabs, "FlyLadybug", typeof(EffectBase), typeof(SpriteRenderer), typeof(CollectItemFlyAnimation));
+            pools.HammerBoosterEffect_Prototype = Prefab(prefabs, "HammerBoosterEffect", typeof(EffectBase));
+            pools.BombcornDebrisEffect_Prototype = Prefab(prefabs, "BombcornDebris", typeof(EffectBase), typeof(SpriteRenderer),
+                typeof(CornDebrisFlyAnimation), typeof(CornPainter));
+        }
+
+        static GameObject FlyingCopy(GameObject prefabs, string name)
+        {
+            var go = Prefab(prefabs, name, typeof(EffectBase), typeof(SpriteRenderer), typeof(CollectItemFlyAnimation));
+            ChildSprite(go, "Overlay");
+            return go;
+        }
+
+        /// <summary>The two rope sprites of a Locker.</summary>
+        static void Lockers(GameObject go)
+        {
+            var locker = go.GetComponent<Locker>();
+            locker.SrVert = ChildSprite(go, "SrVert");
+            locker.SrHor = ChildSprite(go, "SrHor");
+        }
+
+        /// <summary>ContentAssistant's items, by the names the board asks for (Match3Engine.Constants).</summary>
+        static List<ContentAssistant.ContentAssistantItem> Content(GameObject prefabs)
+        {
+            // Blocks and other pieces with levels: one sprite per level.
+            const int levels = 5;
+            var items = new List<GameObject>();
+            GameObject Item(string name, params Type[] components)
+            {
+                var go = Prefab(prefabs, name, components);
+                items.Add(go);
+                return go;
+            }
+
+            Item(Constants.EMPTY_SLOT, typeof(Slot), typeof(SlotForChip));
+            Bordered(Item(Constants.FIELD_BORDER, typeof(FieldBorder), typeof(BorderedTile)));
+            Item(Constants.EMPTY_CHIP, typeof(Chip), typeof(Empty), typeof(Animation));
+
+            var ground = Item(Constants.GROUND, typeof(Chip), typeof(Ground), typeof(Animation), typeof(SpriteRenderer), typeof(BorderedTile));
+            Bordered(ground);
+            ground.GetComponent<Ground>().locksSprites = Sprites(levels);
+            ground.GetComponent<Ground>().jewelsSprites = Sprites(levels);
+            Item(Constants.CAT, typeof(Chip), typeof(Cat), typeof(Animation), typeof(SpriteRenderer));
+
+            Item(Constants.JELLY, typeof(Jelly), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Jelly>().sprites = Sprites(levels);
+            Item(Constants.BLOCK, typeof(Block), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Block>().sprites = Sprites(levels);
+            Item(Constants.STONE, typeof(Stone), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Stone>().sprites = Sprites(levels);
+            Item(Constants.BOTTLE, typeof(Bottle), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Bottle>().sprites = Sprites(levels);
+            Item(Constants.MULTY_SLOT_BLOCK, typeof(MultiBlock), typeof(Animation), typeof(SpriteRenderer)).GetComponent<MultiBlock>().sprites = Sprites(levels);
+            Item(Constants.COLOR_BLOCK, typeof(ColorBlock), typeof(Animation), typeof(SpriteRenderer));
+
+            var fruitbox = Item(Constants.FRUITBOX, typeof(Fruitbox), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Fruitbox>();
+            // Its fruits, which fly out as chips (up to five) when it breaks; sprites by fruit id.
+            fruitbox.chipSlots = Enumerable.Range(0, 5).Select(i => ChildSprite(fruitbox.gameObject, "Chip" + i).transform).ToArray();
+            fruitbox.levelSr = ChildSprite(fruitbox.gameObject, "Level");
+            fruitbox.levelSprites = Sprites(Constants.FRUITBOX_MAX_LEVEL);
+            fruitbox.sprites = Sprites(6);
+
+            Item(Constants.COLLECTOR, typeof(Collector));
+            Item(Constants.LIZARD_HOLE, typeof(LizardHole));
+            Item(Constants.PORTAL, typeof(Portal));
+            Item(Constants.WALL, typeof(Wall));
+            var transporter = Item(Constants.TRANSPORTER, typeof(Transporter));
+            transporter.GetComponent<Transporter>().Substrate = ChildSprite(transporter, "Substrate");
+            Item(Constants.WATER, typeof(Water), typeof(BorderedTile));
+            Bordered(items.Last());
+
+            Item(Constants.ICE, typeof(Shell), typeof(SpriteRenderer)).GetComponent<Shell>().sprites = Sprites(levels);
+            Lockers(Item(Constants.LOCK, typeof(Lock), typeof(Locker)));
+            Item(Constants.PHOTO, typeof(Photo), typeof(SpriteGridMesh));
+            Item(Constants.ROLLER, typeof(Roller), typeof(Animation), typeof(SpriteRenderer));
+            Item(Constants.COLOR_BOTTLE, typeof(ColorBottle), typeof(LiquidBottle), typeof(Animation), typeof(SpriteRenderer));
+
+            return items.Select(go => new ContentAssistant.ContentAssistantItem { item = go, category = "" }).ToList();
+        }
+
+        // ------------------------------------------------------------------ HUD
+
+        /// <summary>A panel that slides in and out, moving its own element.</summary>
+        static UITweenMoveAnimation Slide(GameObject go)
+        {
+            var slide = go.GetComponent<UITweenMoveAnimation>() ?? Add<UITweenMoveAnimation>(go);
+            slide.TargetElement = (RectTransform)go.transform;
+            slide.duration = 0.3f;
+            return slide;
+        }
+
+        /// <summary>A text of owner's field that sits in its own group (the code shows and hides the group).</summary>
+        static void GroupedText(Component owner, string field)
+        {
+            var group = Child(owner.gameObject, field + "Group");
+            Set(owner, field, Add<TextMeshProUGUI>(Child(group, field)));
+        }
+
+        /// <summary>A goal's icon and counter (the goal panel's slots and the windows' goal rows).</summary>
+        static GameObject TaskInfo(GameObject prefabs, string name)
+        {
+            var info = Add<UICollectTaskInfo>(Child(prefabs, name));
+            Refs(info, "Icon", "SecIcon", "TaskText", "Counter");
+            return info.gameObject;
+        }
+
+        static void Hud(GameObject ui, GameObject prefabs)
+        {
+            var window = Window<UIMatch3Window>(ui, "Match3UI", open: true);
+            var settings = Ref<UIMatch3SettingsPanel>(window, "_settingsPanel");
+            var sound = Ref<Toggle>(settings, "MuteSoundButton");
+            sound.onValueChanged.AddListener(settings.OnButtonMuteEffectAudioClick);
+            Ref<Toggle>(settings, "MuteMusicButton").onValueChanged.AddListener(settings.OnButtonMuteMusicClick);
+
+            var hud = Add<HUDController>(Child(window.gameObject, "HUD"));
+            Refs(hud, "heartsCountTextElement", "heartsTimerTextElement", "coinsCountTextElement", "starsCounterTextElement",
+                "CoinsDestPoint", "KeysDestPoint", "PauseButton", "FinishButton", "BlackCarpet");
+            hud.ShufflePopup = Ref<GameObject>(hud, "ShufflePopup", active: false);
+            hud.BlackCarpet.gameObject.SetActive(false);
+            Ref<UIUpdater>(hud, "timerUpdater").enabled = false;
+            hud.QuitButton = Button(hud, "QuitButton", settings.OnButtonCloseMatch3Click);
+            foreach (var panel in new[] { "ProgressPanelTrans", "EnergyPanelTrans", "SettingsPanelTrans", "UserPanelTrans" })
+                Slide(Ref<UITweenMoveAnimation>(hud, panel).gameObject);
+
+            var chain = Add<UIExplosionChainPopupTween>(Child(prefabs, "ExplosionChainPopup"));
+            chain.TargetElement = (RectTransform)chain.transform;
+            Add<TextMeshProUGUI>(Child(chain.gameObject, "Text"));
+            chain.scales = Enumerable.Repeat(1f, 6).ToArray();
+            chain.colors = new[] { ScriptableObject.CreateInstance<TMP_ColorGradient>() };
+            hud.ExplosionChainPopup = chain.gameObject;
+
+            var progress = Ref<UILevelProgressPanel>(hud, "ProgressPanel");
+            Refs(progress, "LevelNumLabel", "CollectSlotsContainer");
+            GroupedText(progress, "MovesCountLabel");
+            GroupedText(progress, "TimeLeftLabel");
+            progress.CollectSlotTemplate = TaskInfo(prefabs, "CollectSlot");
+
+            var energy = Ref<EnergyBar>(hud, "EnergyBarSlider");
+            Refs(energy, "topBorder", "rainbowBacklight", "liquid", "bubblesPS", "rainbowPS");
+            Add<Animation>(Ref<RectTransform>(energy, "rainbow").gameObject);
+            energy.topBorderWidthCurve = new AnimationCurve();
+
+            // The booster panel slides as a whole; each booster button slides on its own.
+            var boosters = Slide(Child(hud.gameObject, "BoosterPanel"));
+            var panelButton = Child(boosters.gameObject, "BoosterPanelButton");
+            hud.BoosterPanelButton = Button(panelButton, Add<BoostersButton>(panelButton).OnButtonClickAction);
+            hud.HammerBoosterButton = BoosterButton<HammerBoosterButton>(boosters.gameObject, "HammerBoosterButton", b => b.OnButtonClickAction);
+            hud.HammerBoosterButton2 = BoosterButton<HammerBoosterButton>(boosters.gameObject, "HammerBoosterButton2", b => b.OnButtonClickAction);
+            hud.SwapBoosterButton = BoosterButton<SwapBoosterButton>(boosters.gameObject, "SwapBoosterButton", b => b.OnButtonClickAction);
+            hud.SwapBoosterButton2 = BoosterButton<SwapBoosterButton>(boosters.gameObject, "SwapBoosterButton2", b => b.OnButtonClickAction);
+        }
+
+        static T BoosterButton<T>(GameObject parent, string name, Func<T, UnityEngine.Events.UnityAction> onClick) where T : MonoBehaviour
+        {
+            var go = Child(parent, name);
+            Slide(go);
+            var look = Add<UIBoosterButton>(go);
+            look.buttonRef = Add<Button>(go);
+            Refs(look, "highlight", "plusIcon");
+            look.counterIcon = Child(go, "counterIcon");
+            Add<TextMeshProUGUI>(Child(look.counterIcon, "Count"));
+            var button = Add<T>(go);
+            Set(button, "uiButton", look);
+            look.buttonRef.onClick.AddListener(onClick(button));
+            return button;
+        }
+
+        // ------------------------------------------------------------------ level windows
+
+        static void LevelWindows(GameObject ui, GameObject prefabs)
+        {
+            var taskInfo = TaskInfo(prefabs, "TaskInfo");
+
+            // The goals shown as the level starts; it slides in and a tap hides it.
+            var tasks = Window<UITaskPanelWindow>(ui, "TaskPanel");
+            Slide(tasks.gameObject);
+            Refs(tasks, "LevelTasks");
+            tasks.TaskInfoTemplate = taskInfo;
+            Button(tasks.gameObject, tasks.OnTapAction);
+
+            // The parent of the tutorials' popups and masks.
+            Window<UISimpleWindow>(ui, "Match3PopupsRoot", open: true);
+
+            var alice = Window<UIMatch3AliceWindow>(ui, "Match3Alice", open: true);
+            alice.HappyAliceTrans = Slide(Child(alice.gameObject, "HappyAlice"));
+            alice.SadAliceTrans = Slide(Child(alice.gameObject, "SadAlice"));
+
+            var complete = Window<UILevelCompleteWindow>(ui, "LevelComplete");
+            Refs(complete, "LevelNum", "Bonus1Count", "CoinsCount", "CoinPoint", "KeyPoint", "KeyObject");
+            GroupedText(complete, "Bonus2Count");
+            GroupedText(complete, "Bonus3Count");
+            complete.CoinPrefab = Child(prefabs, "Coin");
+            complete.KeyPrefab = Child(prefabs, "Key");
+            Button(complete, "ContinueButton", complete.ButtonContinueAction);
+
+            var unlocked = Window<UIBoosterUnlockedWindow>(ui, "BoosterUnlocked");
+            Refs(unlocked, "BoosterContainer");
+            Button(unlocked, "ContinueButton", unlocked.OnContinueButtonClick);
+
+            var boosterInFail = Add<UIBoosterInFail>(Child(prefabs, "BoosterInFail"));
+            Refs(boosterInFail, "Label", "Image");
+
+            var outOfMoves = Window<UIOutOfMovesWindow>(ui, "OutOfMoves");
+            Refs(outOfMoves, "TaskItemsContainer", "BoostersContainer", "CoinsCount", "MovesInBonusCount", "Plus");
+            outOfMoves.TaskItemTemplate = taskInfo;
+            outOfMoves.BoosterPrefab = boosterInFail.gameObject;
+            outOfMoves.MovesPrefab = Child(prefabs, "MovesInFail");
+            Button(outOfMoves, "PlayButton", outOfMoves.ButtonPlayAction);
+            Button(outOfMoves, "CloseButton", outOfMoves.ButtonCloseAction);
+
+            var timeUp = Window<UITimeUpWindow>(ui, "TimeUp");
+            Refs(timeUp, "TaskItemsContainer", "BoostersContainer", "CoinsCount", "MovesInBonusCount", "Plus");
+            timeUp.TaskItemTemplate = taskInfo;
+            timeUp.BoosterPrefab = boosterInFail.gameObject;
+            timeUp.TimeupPrefab = Child(prefabs, "TimeInFail");
+            Button(timeUp, "PlayButton", timeUp.ButtonPlayAction);
+            Button(timeUp, "CloseButton", timeUp.ButtonCloseAction);
+
+            var tryAgain = Window<UITryLevelAgainWindow>(ui, "TryLevelAgain");
+            Refs(tryAgain, "LevelNum");
+            var boosterPanel = Ref<UIBuyBoostersPanel>(tryAgain, "_buyBoostersPanel");
+            Set(boosterPanel, "_boosterElements", new[] { BoosterType.TwoBombs, BoosterType.Lightning, BoosterType.DynamiteAndLightning, BoosterType.MegaBomb, BoosterType.DepthBomb }
+                .Select(type =>
+                {
+                    var element = Add<UIBoosterElement>(Child(boosterPanel.gameObject, type.ToString()));
+                    element.boosterType = type;
+                    Refs(element, "countTextElement", "goLocked", "goPlus", "goCounter", "goMark");
+                    return element;
+                }).ToList());
+            Button(tryAgain, "RetryButton", tryAgain.ButtonRetryAction);
+            Button(tryAgain, "CloseButton", tryAgain.ButtonCloseAction);
+
+            var quit = Window<UIQuitMatch3Window>(ui, "QuitMatch3PopUp");
+            Refs(quit, "ContentText", "TaskItemsContainer");
+            quit.TaskItemTemplate = taskInfo;
+            Button(quit, "PlayButton", quit.ButtonPlayAction);
+            Button(quit, "CloseButton", quit.ButtonCloseAction);
+
+            var lizards = Window<UILizardRunAwayWindow>(ui, "LizardRunAway");
+            Refs(lizards, "TaskItemsContainer", "BoostersContainer", "CoinsCount");
+            lizards.TaskItemTemplate = taskInfo;
+            Button(lizards, "PlayButton", lizards.ButtonPlayAction);
+            Button(lizards, "CloseButton", lizards.ButtonCloseAction);
+        }
+    }
+}
