@@ -12,7 +12,7 @@ public class SavesDecrypter
         if (File.Exists(Application.persistentDataPath + "/data.json"))
         {
             string str = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(Application.persistentDataPath + "/data.json"));
-            str = StringCipher.Decrypt(str, "PASS_PHRASE_PLACEHOLDER");
+            str = StringCipher.Decrypt(str, "LOCAL_SAVES_KEY_PLACEHOLDER");
             File.WriteAllText(Application.persistentDataPath + "/out.json",str);
         }
     }

@@ -60,10 +60,13 @@ namespace UnityEngine
             if (s_inFrame) throw new InvalidOperationException("Engine.Frame was called from inside a frame.");
             ClaimMainThread();
             WaitForRequests();
-            Time.Advance(dt);
             s_inFrame = true;
             try
             {
+                // Destroys asked for between frames (a scene's Awake) are done before the frame, so those objects never Start.
+                foreach (var d in s_destroys.ToArray())
+                    if (d.at <= Time.timeAsDouble) { s_destroys.Remove(d); DestroyNow(d.obj); }
+                Time.Advance(dt);
                 foreach (var mb in s_behaviours.ToArray())
                     if (!mb.m_destroyed && mb.m_awoken && !mb.m_started && mb.m_enabled && mb.m_gameObject.activeInHierarchy)
                     {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using GameServerStandIn;
 using Host;
 using UnityEngine;
@@ -9,20 +10,25 @@ namespace Game.Tests
 {
     /// <summary>
     /// Starts the game as the host does: a fresh engine, a persistent-data folder, the stand-in game server in-process,
-    /// GameStart loaded and its Start button pressed, frames run until the garden runs. Dispose stops the server.
+    /// then setup (a test's server or game settings), GameStart loaded and its Start button pressed, frames run until
+    /// the garden runs. Dispose stops the server.
     /// </summary>
     public sealed class Garden : IDisposable
     {
         public readonly StandInGameServer Server = new StandInGameServer();
         public readonly bool Running;
 
-        public Garden(string dataFolder = null)
+        public Garden(string dataFolder = null, Action<StandInGameServer> setup = null)
         {
             Engine.Reset();
+            // The game's plain static singletons, which a new process would not have.
+            foreach (var type in new[] { typeof(GameServer), typeof(GlobalStorageController) })
+                type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Engine.AssetsRoot = Repo.Path("Assets");
             Application.persistentDataPath = dataFolder ?? Directory.CreateTempSubdirectory("garden").FullName;
             Server.Start(0, Engine.AssetsRoot, Path.Combine(Application.persistentDataPath, "gameserver"));
             ResourceManager.GetGeneralSettings().serverBaseUrl = Server.BaseUrl;
+            setup?.Invoke(Server);
             Scenes.Register();
             SceneManager.LoadScene(Scenes.GameStart);
             Engine.RunUntil(() => Scenes.StartScreen != null && Scenes.StartScreen.IsWindowCompletelyOpen(), 5);

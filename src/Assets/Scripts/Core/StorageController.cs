@@ -231,8 +231,6 @@ namespace Assets.Scripts.Core
             // the same layout.
             serializer.SaveBoosters(jsonSaves, Progress.Boosters);
 
-            // This is written at the top level, but ReadProgress looks for it under "Progress".
-            // The same split applies to BoostsUseData.
             if (Progress.CompletedAchievements.Count > 0)
             {
                 jsonSaves.AddField("CompletedAchievements", SaveAchievements());
@@ -510,12 +508,12 @@ namespace Assets.Scripts.Core
                 _cachedProgress.InviterSocialId = cls["Progress"]["InviterSocialId"];
 
                 _cachedProgress.CompletedAchievements = new Dictionary<AchievementIds, bool>();
-                if (cls["Progress"]["CompletedAchievements"] != null)
+                if (cls["CompletedAchievements"] != null)
                 {
-                    for (var i = 0; i < cls["Progress"]["CompletedAchievements"].Count; i++)
+                    for (var i = 0; i < cls["CompletedAchievements"].Count; i++)
                     {
-                        var name = cls["Progress"]["CompletedAchievements"][i]["name"];
-                        var isReported = cls["Progress"]["CompletedAchievements"][i]["isReported"].AsBool;
+                        var name = cls["CompletedAchievements"][i]["name"];
+                        var isReported = cls["CompletedAchievements"][i]["isReported"].AsBool;
                         // A name that is not an AchievementIds member makes Enum.Parse throw,
                         // which aborts the whole read.
                         var enumItem = (AchievementIds)Enum.Parse(typeof(AchievementIds), name);
@@ -523,12 +521,12 @@ namespace Assets.Scripts.Core
                     }
                 }
 
-                if (cls["Progress"]["BoostsUseData"] != null)
+                if (cls["BoostsUseData"] != null)
                 {
-                    for (var i = 0; i < cls["Progress"]["BoostsUseData"].Count; i++)
+                    for (var i = 0; i < cls["BoostsUseData"].Count; i++)
                     {
-                        var id = cls["Progress"]["BoostsUseData"][i]["id"];
-                        var useCount = cls["Progress"]["BoostsUseData"][i]["useCount"].AsInt;
+                        var id = cls["BoostsUseData"][i]["id"];
+                        var useCount = cls["BoostsUseData"][i]["useCount"].AsInt;
                         // Dictionary.Add throws when the same boost id appears twice in the save.
                         _cachedProgress.BoostsUsedCounter.Add(id, useCount);
                     }

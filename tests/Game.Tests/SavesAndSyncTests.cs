@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using Assets.Scripts.Core;
+using Assets.Scripts.Quests;
+using GameServerStandIn;
+using Host;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("Engine")]
+    public class SavesAndSyncTests
+    {
+        [Fact]
+        public void EveryBlockSavedInPlayIsReadBackOnTheNextStart()
+        {
+            string data = Directory.CreateTempSubdirectory("saves").FullName;
+            var server = NewProcess(data, null);
+            Engine.Prefabs["Dog"] = Dog;
+            try
+            {
+                Assert.True(Start());
+                var game = GameController.Instance;
+                var storage = StorageController.Instance;
+                var progress = storage.Progress;
+                // Play in every part the save holds, through the game's own calls.
+                game.AddRewardCoins(250);
+                game.TrySubstractHeart();
+                game.AddBooster(BoosterType.Hammer, 2);
+                progress.Match3Level = 4;
+                progress.CompletedAchievements[SocialServices.AchievementIds.CompleteTutorial] = true;
+                progress.BoostsUsedCounter["Hammer"] = 3;
+                game.AddMail("MissingFor3Days");
+                progress.ScheduledFUEs.Add("MagicBox");
+                progress.ProgressFixes.Add("fix1");
+                QuestSystem.Instance.AllQuests["clean_fountain"].Start();
+                QuestSystem.Instance.AllQuests["repair_fountain"].Start();
+                var fountain = game.Locations.GetBuildingByName("fountain");
+                fountain.SetInitialState(Building.State.Built);
+                fountain.SkinOptions["fountain_marble"].Purchased = true;
+                fountain.SetInitialSkin("fountain_marble");
+                game.Journal.UnlockStoryPhoto("story_fountain");
+                game.Journal.UnlockJournalFriend("friend_gardener");
+                game.Journal.UnlockPhotoFragment(game.Journal.GetAllHistoricalPhotos().First().GetRandomPhotoFragment());
+                foreach (var skin in game.MagicBox.GetAllCharacterSkins()) skin.Available = skin.Unlocked = true;
+                var dog = game.MagicBox.GetPetAnimalByName("Dog");
+                dog.UnlockPetAndCreateCharacter(true);
+                dog.CurrentEatingCount = 2;
+                dog.LastEatTime = DateTimeUtils.GetCurrentTime();
+                game.GetCharacterByName("Dog").SetPosition(new Vector3(3, 0, 4));
+                game.GetCharacterByName("Dog").SetRotation(Vector3.zero);
+                game.SetUserInput("PetName", "Rex \"the\" dog");
+                storage.DCHistory.AddDailyChallengehistoryItem("dc1", 2, 1, DateTimeUtils.GetCurrentTime() + 3600, true);
+                storage.IAPHistory.AddOfferView("offer1", 2);
+                storage.IAPHistory.AddNewPurchase("coins_1", 1.99f, 0);
+                storage.AdsHistory.AddView(AdLocation.Default);
+                storage.InvitationHistory.AddInviteFriends(3);
+                // A second of play (the heart's recovery timer starts), a save, and a second more for its upload.
+                Engine.RunUntil(() => false, 1);
+                storage.SaveAll();
+                Engine.RunUntil(() => false, 1);
+                // The save as it is on disk, through the game's decrypter (out.json next to data.json).
+                new SavesDecrypter().Decrypt();
+                var saved = JSONNode.Parse(File.ReadAllText(Path.Combine(data, "out.json"))).AsObject;
+
+                server = NewProcess(data, server);
+                Assert.True(Start());
+                game = GameController.Instance;
+                storage = StorageController.Instance;
+                progress = storage.Progress;
+                Assert.Equal(250, game.GetCoins());
+                Assert.Equal(4, game.GetHearts());
+                Assert.True(progress.NextHeartRecoveryTime > 0);
+                Assert.Equal(4, game.GetMatch3Level());
+                Assert.Equal(2, game.GetBoosterCount(BoosterType.Hammer));
+                Assert.True(progress.CompletedAchievements[SocialServices.AchievementIds.CompleteTutorial]);
+                Assert.Equal(3, progress.BoostsUsedCounter["Hammer"]);
+                Assert.Equal(Quest.State.Complete, QuestSystem.Instance.AllQuests["clean_fountain"].Status);
+                Assert.Equal(Quest.State.Building, QuestSystem.Instance.AllQuests["repair_fountain"].Status);
+                Assert.Equal(2, game.MagicBox.GetPetAnimalByName("Dog").CurrentEatingCount);
+                storage.SaveAll();
+                var again = GlobalStorageController.Instance.LocalStorage.GetLocalSaves();
+                // The next save writes back what was read: every block as it was (SaveTime and PlayDuration are the clock's).
+                foreach (KeyValuePair<string, JSONNode> block in saved)
+                    if (block.Key != "Progress") Assert.Equal(block.Value.ToString(), again[block.Key].ToString());
+                foreach (KeyValuePair<string, JSONNode> field in saved["Progress"].AsObject)
+                    if (field.Key != "SaveTime" && field.Key != "PlayDuration") Assert.Equal(field.Value.Value, again["Progress"][field.Key].Value);
+            }
+            finally
+            {
+                Engine.Prefabs.Remove("Dog");
+                Stop(server);
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AServerSaveThatDiffersIsResolvedByThePlayersChoice(bool keepLocal)
+        {
+            string data = Directory.CreateTempSubdirectory("saves").FullName;
+            var server = NewProcess(data, null);
+            try
+            {
+                // The first start makes the account and its server save.
+                Assert.True(Start());
+                GameController.Instance.AddRewardCoins(100);
+                StorageController.Instance.SaveAll();
+                Engine.RunUntil(() => false, 1);
+                server = NewProcess(data, server);
+                // Meanwhile another device saved further on the same account.
+                lock (server.Sync)
+                {
+                    var account = server.State.Accounts.Single();
+                    var state = JsonNode.Parse(account.State);
+                    state["Progress"]["Coins"] = 900;
+                    state["Progress"]["Match3Level"] = 7;
+                    account.State = state.ToJsonString();
+                }
+                PressStart();
+                var resolver = UIMainController.Instance.GetWindow<UISavesResolver>("SavesResolverWindow");
+                Assert.True(Engine.RunUntil(resolver.IsWindowCompletelyOpen, 30));
+                Assert.Equal("100", resolver.currentCoinsText.text);
+                Assert.Equal("900", resolver.serverCoinsText.text);
+                Assert.Equal("7", resolver.serverLevelText.text);
+                Press(resolver, keepLocal ? "CurrentGameButton" : "ServerSavesButton");
+                var confirm = UIMainController.Instance.GetWindow<UIResolveConfirmationPopup>("ResolveConfirmation");
+                Assert.True(Engine.RunUntil(confirm.IsWindowCompletelyOpen, 5));
+                Press(confirm, "AcceptButton");
+
+                Assert.True(Engine.RunUntil(Scenes.GardenIsRunning, 300));
+                Engine.RunUntil(() => false, 1);
+                int coins = keepLocal ? 100 : 900, level = keepLocal ? 1 : 7;
+                Assert.Equal(coins, GameController.Instance.GetCoins());
+                Assert.Equal(level, GameController.Instance.GetMatch3Level());
+                // The save the player chose is the server's too (numbers may come quoted, as SimpleJSON writes them).
+                lock (server.Sync)
+                    Assert.Equal(coins.ToString(), JsonNode.Parse(server.State.Accounts.Single().State)["Progress"]["Coins"].ToString());
+            }
+            finally
+            {
+                Stop(server);
+            }
+        }
+
+        [Fact]
+        public void AnOfflineEventQueuedInPlayerPrefsIsSentOnTheNextCheckAndCleared()
+        {
+            string data = Directory.CreateTempSubdirectory("saves").FullName;
+            var server = NewProcess(data, null);
+            try
+            {
+                Assert.True(Start());
+                string session = GameServer.Instance.GetCurrentSessionId();
+                // The server goes away; a level end is tracked and the save keeps it in PlayerPrefs.
+                server.Stop();
+                GameServer.Instance.SessionTracker.AddEvent(GameServerOfflineEventType.SetLevel);
+                StorageController.Instance.SaveAll();
+                Assert.Contains("SET_LEVEL", PlayerPrefs.GetString("SESSIONS_HISTORY"));
+
+                server = NewProcess(data, server);
+                Assert.True(Start());
+                // The next state.check (every 20 s of game time) sends the queue under its own session.
+                Func<RecordedRequest> sent = () => { lock (server.Sync) return server.Requests.FirstOrDefault(r => r.Path == "track.offline"); };
+                Assert.True(Engine.RunUntil(() => sent() != null, 25));
+                Assert.Equal("Session " + session, sent().Authorization);
+                Assert.Contains("SET_LEVEL", sent().Body);
+                Assert.Equal(GameServerTimerStatus.Reliable, GameServer.Instance.GetServerTime().status);
+                Engine.RunUntil(() => false, 1);
+                GameServer.Instance.SessionTracker.SaveSession();
+                Assert.DoesNotContain("SET_LEVEL", PlayerPrefs.GetString("SESSIONS_HISTORY"));
+            }
+            finally
+            {
+                Stop(server);
+            }
+        }
+
+        static void Press(Component window, string button) => window.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+        // A new process of the game on the data folder: the engine and the game's process-wide objects (GameServer,
+        // GlobalStorageController) start afresh, as they do when the app is started again; the stand-in server
+        // (kept in a folder under data) is started anew from its folder.
+        static StandInGameServer NewProcess(string data, StandInGameServer running)
+        {
+            running?.Stop();
+            Engine.Reset();
+            Engine.AssetsRoot = Repo.Path("Assets");
+            Application.persistentDataPath = data;
+            foreach (var type in new[] { typeof(GameServer), typeof(GlobalStorageController) })
+                type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            var server = new StandInGameServer();
+            server.Start(0, Engine.AssetsRoot, Path.Combine(data, "gameserver"));
+            var settings = ResourceManager.GetGeneralSettings();
+            s_url = s_url ?? settings.serverBaseUrl;
+            settings.serverBaseUrl = server.BaseUrl;
+            return server;
+        }
+
+        static string s_url;
+
+        static void Stop(StandInGameServer server)
+        {
+            server.Stop();
+            ResourceManager.GetGeneralSettings().serverBaseUrl = s_url;
+            s_url = null;
+            foreach (var type in new[] { typeof(GameServer), typeof(GlobalStorageController) })
+                type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        // The pet's character in the location bundle: a character named Dog.
+        static GameObject Dog()
+        {
+            var go = new GameObject("Dog");
+            go.SetActive(false);
+            SceneParts.Add<CharacterSystem.CharacterAnimatorController>(go);
+            SceneParts.Add<CharacterSystem.BaseCharacter>(go).characterName = "Dog";
+            return go;
+        }
+
+        // The start as the host does it: GameStart, the Start button, frames until the garden runs.
+        static bool Start()
+        {
+            PressStart();
+            return Engine.RunUntil(Scenes.GardenIsRunning, 300);
+        }
+
+        static void PressStart()
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.GameStart);
+            Engine.RunUntil(() => Scenes.StartScreen != null && Scenes.StartScreen.IsWindowCompletelyOpen(), 5);
+            Scenes.PressStart();
+        }
+    }
+}
