@@ -24,12 +24,13 @@ namespace Host
     public static class Match3Scene
     {
         /// <summary>
-        /// Builds the scene; uiRoot makes the scene's UIMainController root, commonWindows adds the windows every
-        /// scene has (the loading screen the scene switch closes, the common popups).
+        /// Builds the scene; common makes the parts every scene has (the AudioManager, the UIMainController root with
+        /// the loading screen the scene switch closes and the common popups) and returns the UI root.
         /// </summary>
-        public static void Build(Func<SceneParts, GameObject> uiRoot, Action<GameObject> commonWindows)
+        public static void Build(Func<SceneParts, GameObject> common)
         {
             var scene = new SceneParts();
+            var ui = common(scene);
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
 
@@ -49,10 +50,17 @@ namespace Host
             Pools(Add<PoolManager>(scene.Root("PoolManager")), prefabs);
             Add<ContentAssistant>(scene.Root("ContentAssistant")).cItems = Content(prefabs);
 
-            var ui = uiRoot(scene);
-            commonWindows(ui);
             Hud(ui, prefabs);
             LevelWindows(ui, prefabs);
+            // The boosters' icons the unlock popup loads from Resources (UI/Match3/Boosters/<booster>).
+            foreach (BoosterType type in Enum.GetValues(typeof(BoosterType)))
+                Engine.Prefabs[type.ToString()] = () =>
+                {
+                    var icon = new GameObject(type.ToString());
+                    icon.SetActive(false);
+                    Add<Image>(icon);
+                    return icon;
+                };
 
             // The level starts from the GameController's current level when the scene starts.
             Add<LevelLoadController>(scene.Root("LevelLoadController")).AutoLoad = true;
@@ -69,9 +77,43 @@ namespace Host
             return go;
         }
 
-        /// <summary>A board piece held in a slot: Chip, its ChipBehaviour, an Animation and a SpriteRenderer.</summary>
-        static GameObject ChipPrefab(GameObject prefabs, string name, Type behaviour, params Type[] more) =>
-            Prefab(prefabs, name, new[] { typeof(Chip), behaviour, typeof(Animation), typeof(SpriteRenderer) }.Concat(more).ToArray());
+        /// <summary>
+        /// A board piece held in a slot: Chip, its ChipBehaviour, an Animation with the chips' clips (ChipAnimationController)
+        /// and a SpriteRenderer.
+        /// </summary>
+        static GameObject ChipPrefab(GameObject prefabs, ChipAnimations clips, string name, Type behaviour)
+        {
+            var go = Prefab(prefabs, name, typeof(Chip), behaviour, typeof(Animation), typeof(ChipAnimationController), typeof(SpriteRenderer));
+            go.GetComponent<ChipAnimationController>().animations = clips;
+            return go;
+        }
+
+        /// <summary>The chips' clips (blank: missing art), the extras keyed by name.</summary>
+        static ChipAnimations ChipClips()
+        {
+            var clips = ScriptableObject.CreateInstance<ChipAnimations>();
+            AnimationClip Clip(string name) => new AnimationClip { name = name };
+            clips.AppearAnimation = Clip(Constants.CHIP_APPEAR_ANIM);
+            clips.DestroyAnimation = Clip(Constants.CHIP_DESTROY_ANIM);
+            clips.IdleAnimation = Clip(Constants.CHIP_IDLE_ANIM);
+            clips.FallAnimation = Clip(Constants.CHIP_FALL_ANIM);
+            clips.FadeInAnimation = Clip(Constants.CHIP_FADEIN_ANIM);
+            clips.FadeOutAnimation = Clip(Constants.CHIP_FADEOUT_ANIM);
+            clips.BumpDownAnimation = Clip(Constants.CHIP_BUMPDOWN_ANIM);
+            clips.HintAnimation = Clip(Constants.CHIP_HINT_ANIM);
+            clips.LockedAnimation = Clip(Constants.CHIP_LOCKED_ANIM);
+            clips.DefeatAnimation = Clip(Constants.CHIP_DEFEAT_ANIM);
+            clips.Animations = new[] { Constants.CHIP_PORTALIN_ANIM, Constants.CHIP_PORTALOUT_ANIM }
+                .Select(n => new ChipAnimations.AnimationInfo { hash = n, clip = Clip(n) }).ToArray();
+            return clips;
+        }
+
+        /// <summary>Blank clips (missing art) on a piece's Animation, for the code that reads their length.</summary>
+        static GameObject Clips(GameObject go, params string[] names)
+        {
+            foreach (var name in names) go.GetComponent<Animation>().AddClip(null, name);
+            return go;
+        }
 
         /// <summary>A particle effect: ParticleEffectBase playing its own ParticleSystem.</summary>
         static GameObject Effect(GameObject prefabs, string name, params Type[] more)
@@ -83,6 +125,14 @@ namespace Host
 
         /// <summary>Missing art: n blank sprites.</summary>
         static Sprite[] Sprites(int n) => Enumerable.Range(0, n).Select(i => new Sprite()).ToArray();
+
+        /// <summary>A sprite collection asset: n blank sprites in each named group.</summary>
+        static SpriteCollection SpriteGroups(string[] names, int n)
+        {
+            var collection = ScriptableObject.CreateInstance<SpriteCollection>();
+            collection.list = names.Select(name => new SpriteCollection.SpriteGroup { name = name, sprites = Sprites(n) }).ToList();
+            return collection;
+        }
 
         static SpriteRenderer ChildSprite(GameObject parent, string name) => Add<SpriteRenderer>(Child(parent, name));
 
@@ -103,27 +153,28 @@ namespace Host
         static void Pools(PoolManager pools, GameObject prefabs)
         {
             // The chip set: one prototype per colour or bomb radius.
-            pools.Berry_Prototypes = Many(6, i => ChipPrefab(prefabs, "Berry" + i, typeof(Berry)));
-            pools.BerryWS_Prototypes = Many(6, i => ChipPrefab(prefabs, "BerryWS" + i, typeof(BerryWithStar)));
+            var clips = ChipClips();
+            pools.Berry_Prototypes = Many(6, i => ChipPrefab(prefabs, clips, "Berry" + i, typeof(Berry)));
+            pools.BerryWS_Prototypes = Many(6, i => ChipPrefab(prefabs, clips, "BerryWS" + i, typeof(BerryWithStar)));
             pools.Bomb_Prototypes = Many(6, i =>
             {
-                var bomb = ChipPrefab(prefabs, "BombR" + i, typeof(Bomb));
+                var bomb = ChipPrefab(prefabs, clips, "BombR" + i, typeof(Bomb));
                 bomb.GetComponent<Bomb>().Radius = i;
                 return bomb;
             });
             pools.Lizard_Prototypes = Many(6, i =>
             {
-                var lizard = ChipPrefab(prefabs, "Lizard" + i, typeof(Lizard));
+                var lizard = ChipPrefab(prefabs, clips, "Lizard" + i, typeof(Lizard));
                 lizard.GetComponent<Lizard>().frames = Sprites(1);
                 return lizard;
             });
-            pools.Rainbow_Prototype = ChipPrefab(prefabs, "Rainbow", typeof(Rainbow));
-            pools.Juice_Prototype = ChipPrefab(prefabs, "Juice", typeof(Juice));
-            pools.Nut_Prototype = ChipPrefab(prefabs, "Nut", typeof(Nut));
-            var bombcorn = ChipPrefab(prefabs, "Bombcorn", typeof(Bombcorn));
+            pools.Rainbow_Prototype = ChipPrefab(prefabs, clips, "Rainbow", typeof(Rainbow));
+            pools.Juice_Prototype = ChipPrefab(prefabs, clips, "Juice", typeof(Juice));
+            pools.Nut_Prototype = ChipPrefab(prefabs, clips, "Nut", typeof(Nut));
+            var bombcorn = ChipPrefab(prefabs, clips, "Bombcorn", typeof(Bombcorn));
             bombcorn.GetComponent<Bombcorn>().RocketStart = Child(bombcorn, "RocketStart").transform;
             pools.Bombcorn_Prototype = bombcorn;
-            pools.Cap_Prototype = ChipPrefab(prefabs, "Cap", typeof(Cap));
+            pools.Cap_Prototype = ChipPrefab(prefabs, clips, "Cap", typeof(Cap));
             pools.Cap_Prototype.GetComponent<Cap>().sprites = Sprites(5);
 
             var honey = Prefab(prefabs, "Honey", typeof(Honey), typeof(SpriteRenderer), typeof(Locker));
@@ -140,7 +191,7 @@ namespace Host
             pools.BombCrushEffect_Prototypes = Many(6, i => Effect(prefabs, "BombCrushR" + i));
             pools.BombBlotEffect_Prototypes = Many(6, i => Effect(prefabs, "BombBlotR" + i));
             // One per BoostManager.ExplosionMixType, which indexes them.
-            pools.BombMixCrushEffect_Prototypes = Many(Enum.GetValues(typeof(BoostManager.ExplosionMixType)).Length,
+            pools.BombMixCrushEffect_Prototypes = Many(Enum.GetValues(typeof(BoostManager.ExplosionMixType)).Cast<int>().Count(v => v >= 0),
                 i => Effect(prefabs, "BombMixCrush" + i));
             pools.BombAppearEffect_Prototype = Effect(prefabs, "BombAppear");
             pools.RainbowCrushEffect_Prototype = Effect(prefabs, "RainbowCrush");
@@ -153,7 +204,7 @@ namespace Host
             pools.HoneyCrushEffect_Prototype = Effect(prefabs, "HoneyCrush");
             pools.BottleCrushEffect_Prototype = Effect(prefabs, "BottleCrush");
             pools.SoilCrushEffect_Prototype = Effect(prefabs, "SoilCrush");
-            pools.ColorBoxCrushEffect_Prototype = Effect(prefabs, "ColorBoxCrush");
+            pools.ColorBoxCrushEffect_Prototype = Effect(prefabs, "ColorBoxCrush", typeof(EffectPainter));
             pools.BombcornCrushEffect_Prototype = Effect(prefabs, "BombcornCrush");
             pools.HammerBoosterCrushEffect_Prototype = Effect(prefabs, "HammerBoosterCrush");
 
@@ -174,8 +225,13 @@ namespace Host
             pools.GroundCoin_Prototype = Effect(prefabs, "GroundCoin", typeof(SpriteRenderer), typeof(CollectItemFlyAnimation));
             pools.FlyLadybug_Prototype = Prefab(prefabs, "FlyLadybug", typeof(EffectBase), typeof(SpriteRenderer), typeof(CollectItemFlyAnimation));
             pools.HammerBoosterEffect_Prototype = Prefab(prefabs, "HammerBoosterEffect", typeof(EffectBase));
-            pools.BombcornDebrisEffect_Prototype = Prefab(prefabs, "BombcornDebris", typeof(EffectBase), typeof(SpriteRenderer),
-                typeof(CornDebrisFlyAnimation), typeof(CornPainter));
+            // A piece of corn painted in its colour (three kinds, six colours) that bursts as it lands.
+            var debris = Prefab(prefabs, "BombcornDebris", typeof(EffectBase), typeof(SpriteRenderer), typeof(CornDebrisFlyAnimation), typeof(CornPainter));
+            var painter = debris.GetComponent<CornPainter>();
+            painter.renderer = debris.GetComponent<SpriteRenderer>();
+            painter.spriteCollection = SpriteGroups(new[] { "0", "1", "2" }, 6);
+            debris.GetComponent<CornDebrisFlyAnimation>().ExplosionParticle = Add<ParticleSystem>(Child(debris, "Explosion", active: false));
+            pools.BombcornDebrisEffect_Prototype = debris;
         }
 
         static GameObject FlyingCopy(GameObject prefabs, string name)
@@ -206,7 +262,8 @@ namespace Host
                 return go;
             }
 
-            Item(Constants.EMPTY_SLOT, typeof(Slot), typeof(SlotForChip));
+            // A slot: its chip holder and the collider the player touches.
+            Item(Constants.EMPTY_SLOT, typeof(Slot), typeof(SlotForChip), typeof(Collider2D));
             Bordered(Item(Constants.FIELD_BORDER, typeof(FieldBorder), typeof(BorderedTile)));
             Item(Constants.EMPTY_CHIP, typeof(Chip), typeof(Empty), typeof(Animation));
 
@@ -214,14 +271,17 @@ namespace Host
             Bordered(ground);
             ground.GetComponent<Ground>().locksSprites = Sprites(levels);
             ground.GetComponent<Ground>().jewelsSprites = Sprites(levels);
-            Item(Constants.CAT, typeof(Chip), typeof(Cat), typeof(Animation), typeof(SpriteRenderer));
+            // The cat's frames by state; the colour boxes' sprites by colour, one per level.
+            Item(Constants.CAT, typeof(Chip), typeof(Cat), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Cat>().AnimSprites =
+                SpriteGroups(new[] { "Idle", "Stan", "StanOff", "Thieve" }, 1);
 
             Item(Constants.JELLY, typeof(Jelly), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Jelly>().sprites = Sprites(levels);
             Item(Constants.BLOCK, typeof(Block), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Block>().sprites = Sprites(levels);
-            Item(Constants.STONE, typeof(Stone), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Stone>().sprites = Sprites(levels);
+            Clips(Item(Constants.STONE, typeof(Stone), typeof(Animation), typeof(SpriteRenderer)), "Destroy").GetComponent<Stone>().sprites = Sprites(levels);
             Item(Constants.BOTTLE, typeof(Bottle), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Bottle>().sprites = Sprites(levels);
             Item(Constants.MULTY_SLOT_BLOCK, typeof(MultiBlock), typeof(Animation), typeof(SpriteRenderer)).GetComponent<MultiBlock>().sprites = Sprites(levels);
-            Item(Constants.COLOR_BLOCK, typeof(ColorBlock), typeof(Animation), typeof(SpriteRenderer));
+            Clips(Item(Constants.COLOR_BLOCK, typeof(ColorBlock), typeof(Animation), typeof(SpriteRenderer)), "Destroy").GetComponent<ColorBlock>().spriteCollection =
+                SpriteGroups(Enumerable.Range(0, 6).Select(i => i.ToString()).ToArray(), levels);
 
             var fruitbox = Item(Constants.FRUITBOX, typeof(Fruitbox), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Fruitbox>();
             // Its fruits, which fly out as chips (up to five) when it breaks; sprites by fruit id.
@@ -236,14 +296,26 @@ namespace Host
             Item(Constants.WALL, typeof(Wall));
             var transporter = Item(Constants.TRANSPORTER, typeof(Transporter));
             transporter.GetComponent<Transporter>().Substrate = ChildSprite(transporter, "Substrate");
-            Item(Constants.WATER, typeof(Water), typeof(BorderedTile));
-            Bordered(items.Last());
+            Bordered(Item(Constants.WATER, typeof(Water), typeof(BorderedTile)));
 
             Item(Constants.ICE, typeof(Shell), typeof(SpriteRenderer)).GetComponent<Shell>().sprites = Sprites(levels);
             Lockers(Item(Constants.LOCK, typeof(Lock), typeof(Locker)));
-            Item(Constants.PHOTO, typeof(Photo), typeof(SpriteGridMesh));
-            Item(Constants.ROLLER, typeof(Roller), typeof(Animation), typeof(SpriteRenderer));
-            Item(Constants.COLOR_BOTTLE, typeof(ColorBottle), typeof(LiquidBottle), typeof(Animation), typeof(SpriteRenderer));
+            // The photo: one image drawn over a grid of cells, one cell per slot.
+            var photo = Item(Constants.PHOTO, typeof(Photo), typeof(CollectPhotoFlyAnimation)).GetComponent<Photo>();
+            photo.SpriteGrid = Add<SpriteGridMesh>(Child(photo.gameObject, "SpriteGrid"));
+            Add<MeshFilter>(photo.SpriteGrid.gameObject);
+            Add<MeshRenderer>(photo.SpriteGrid.gameObject);
+            photo.SpriteGrid.GridSizeX = photo.SpriteGrid.GridSizeY = 9;
+            photo.SpriteGrid.CellSize = Vector2.one;
+            // The roller and the colour bottle show their liquid filling up.
+            var roller = Item(Constants.ROLLER, typeof(Roller), typeof(Animation), typeof(SpriteRenderer)).GetComponent<Roller>();
+            Refs(roller, "luquidRoot", "luquidTop", "luquid");
+            roller.luquidScaleCurve = new AnimationCurve();
+            var bottle = Item(Constants.COLOR_BOTTLE, typeof(ColorBottle), typeof(LiquidBottle), typeof(Animation), typeof(SpriteRenderer)).GetComponent<ColorBottle>();
+            Refs(bottle, "luquidRenderer", "luquidTopRenderer", "targetChipRenderer");
+            bottle.luquidScaleCurve = new AnimationCurve();
+            foreach (var colours in new[] { "targetEnumeration", "liquidEnumeration", "liquidTopEnumeration" })
+                Set(bottle, colours, Sprites(6));
 
             return items.Select(go => new ContentAssistant.ContentAssistantItem { item = go, category = "" }).ToList();
         }
@@ -270,7 +342,7 @@ namespace Host
         static GameObject TaskInfo(GameObject prefabs, string name)
         {
             var info = Add<UICollectTaskInfo>(Child(prefabs, name));
-            Refs(info, "Icon", "SecIcon", "TaskText", "Counter");
+            Parts(info);
             return info.gameObject;
         }
 
@@ -340,12 +412,14 @@ namespace Host
         static void LevelWindows(GameObject ui, GameObject prefabs)
         {
             var taskInfo = TaskInfo(prefabs, "TaskInfo");
+            var boosterInFail = Add<UIBoosterInFail>(Child(prefabs, "BoosterInFail"));
+            Parts(boosterInFail);
 
             // The goals shown as the level starts; it slides in and a tap hides it.
             var tasks = Window<UITaskPanelWindow>(ui, "TaskPanel");
             Slide(tasks.gameObject);
-            Refs(tasks, "LevelTasks");
             tasks.TaskInfoTemplate = taskInfo;
+            Parts(tasks);
             Button(tasks.gameObject, tasks.OnTapAction);
 
             // The parent of the tutorials' popups and masks.
@@ -355,62 +429,108 @@ namespace Host
             alice.HappyAliceTrans = Slide(Child(alice.gameObject, "HappyAlice"));
             alice.SadAliceTrans = Slide(Child(alice.gameObject, "SadAlice"));
 
+            // Won: the reward window (its texts of the move and time bonuses sit in their own groups).
             var complete = Window<UILevelCompleteWindow>(ui, "LevelComplete");
-            Refs(complete, "LevelNum", "Bonus1Count", "CoinsCount", "CoinPoint", "KeyPoint", "KeyObject");
             GroupedText(complete, "Bonus2Count");
             GroupedText(complete, "Bonus3Count");
             complete.CoinPrefab = Child(prefabs, "Coin");
             complete.KeyPrefab = Child(prefabs, "Key");
+            Parts(complete);
             Button(complete, "ContinueButton", complete.ButtonContinueAction);
 
             var unlocked = Window<UIBoosterUnlockedWindow>(ui, "BoosterUnlocked");
-            Refs(unlocked, "BoosterContainer");
+            Parts(unlocked);
             Button(unlocked, "ContinueButton", unlocked.OnContinueButtonClick);
 
-            var boosterInFail = Add<UIBoosterInFail>(Child(prefabs, "BoosterInFail"));
-            Refs(boosterInFail, "Label", "Image");
-
+            // Lost: the deals for more moves or time, the retry.
             var outOfMoves = Window<UIOutOfMovesWindow>(ui, "OutOfMoves");
-            Refs(outOfMoves, "TaskItemsContainer", "BoostersContainer", "CoinsCount", "MovesInBonusCount", "Plus");
             outOfMoves.TaskItemTemplate = taskInfo;
             outOfMoves.BoosterPrefab = boosterInFail.gameObject;
             outOfMoves.MovesPrefab = Child(prefabs, "MovesInFail");
+            Parts(outOfMoves);
             Button(outOfMoves, "PlayButton", outOfMoves.ButtonPlayAction);
             Button(outOfMoves, "CloseButton", outOfMoves.ButtonCloseAction);
 
             var timeUp = Window<UITimeUpWindow>(ui, "TimeUp");
-            Refs(timeUp, "TaskItemsContainer", "BoostersContainer", "CoinsCount", "MovesInBonusCount", "Plus");
             timeUp.TaskItemTemplate = taskInfo;
             timeUp.BoosterPrefab = boosterInFail.gameObject;
             timeUp.TimeupPrefab = Child(prefabs, "TimeInFail");
+            Parts(timeUp);
             Button(timeUp, "PlayButton", timeUp.ButtonPlayAction);
             Button(timeUp, "CloseButton", timeUp.ButtonCloseAction);
 
             var tryAgain = Window<UITryLevelAgainWindow>(ui, "TryLevelAgain");
-            Refs(tryAgain, "LevelNum");
-            var boosterPanel = Ref<UIBuyBoostersPanel>(tryAgain, "_buyBoostersPanel");
-            Set(boosterPanel, "_boosterElements", new[] { BoosterType.TwoBombs, BoosterType.Lightning, BoosterType.DynamiteAndLightning, BoosterType.MegaBomb, BoosterType.DepthBomb }
-                .Select(type =>
-                {
-                    var element = Add<UIBoosterElement>(Child(boosterPanel.gameObject, type.ToString()));
-                    element.boosterType = type;
-                    Refs(element, "countTextElement", "goLocked", "goPlus", "goCounter", "goMark");
-                    return element;
-                }).ToList());
+            BoostersPanel(tryAgain);
+            Parts(tryAgain);
             Button(tryAgain, "RetryButton", tryAgain.ButtonRetryAction);
             Button(tryAgain, "CloseButton", tryAgain.ButtonCloseAction);
 
+            var lizards = Window<UILizardRunAwayWindow>(ui, "LizardRunAway");
+            lizards.TaskItemTemplate = taskInfo;
+            Parts(lizards);
+            Button(lizards, "PlayButton", lizards.ButtonPlayAction);
+            Button(lizards, "CloseButton", lizards.ButtonCloseAction);
+
+            // Paused.
             var quit = Window<UIQuitMatch3Window>(ui, "QuitMatch3PopUp");
-            Refs(quit, "ContentText", "TaskItemsContainer");
             quit.TaskItemTemplate = taskInfo;
+            Parts(quit);
             Button(quit, "PlayButton", quit.ButtonPlayAction);
             Button(quit, "CloseButton", quit.ButtonCloseAction);
 
-            var lizards = Window<UILizardRunAwayWindow>(ui, "LizardRunAway");
-            Refs(lizards, "TaskItemsContainer", "BoostersContainer", "CoinsCount");
-            lizards.TaskItemTemplate = taskInfo;
-            Button(lizards, "PlayButton", lizards.ButtonPlayAction);
-            Button(lizards, "CloseButton", lizards.ButtonCloseAction);
+            // The in-level boosters bought for coins.
+            var buy = Window<UIBuyBoosterWindow>(ui, "BuyBooster");
+            Parts(buy);
+            Button(buy, "PlusButton", buy.AddBooster);
+            Button(buy, "MinusButton", buy.SubstractBooster);
+            Button(buy, "BuyButton", buy.ButtonBuyAction);
+            Button(buy, "CloseButton", buy.ButtonCloseAction);
+
+            // The daily challenges' sequence of levels.
+            var seqComplete = Window<UISeqLevelCompleteWindow>(ui, "SeqLevelComplete");
+            Parts(seqComplete);
+            Button(seqComplete, "ContinueButton", seqComplete.ButtonContinueAction);
+            Button(seqComplete, "CloseButton", seqComplete.ButtonCloseAction);
+
+            var seqOutOfMoves = Window<UISeqLevelOutOfMovesWindow>(ui, "SeqLevelOutOfMoves");
+            seqOutOfMoves.TaskItemTemplate = taskInfo;
+            seqOutOfMoves.BoosterPrefab = boosterInFail.gameObject;
+            seqOutOfMoves.MovesPrefab = outOfMoves.MovesPrefab;
+            Parts(seqOutOfMoves);
+            seqOutOfMoves.PlayButton.onClick.AddListener(seqOutOfMoves.ButtonPlayAction);
+            Button(seqOutOfMoves, "CloseButton", seqOutOfMoves.ButtonCloseAction);
+
+            var seqTimeUp = Window<UISeqLevelTimeUpWindow>(ui, "SeqLevelTimeUp");
+            seqTimeUp.TaskItemTemplate = taskInfo;
+            seqTimeUp.BoosterPrefab = boosterInFail.gameObject;
+            seqTimeUp.TimeupPrefab = timeUp.TimeupPrefab;
+            Parts(seqTimeUp);
+            seqTimeUp.PlayButton.onClick.AddListener(seqTimeUp.ButtonPlayAction);
+            Button(seqTimeUp, "CloseButton", seqTimeUp.ButtonCloseAction);
+
+            var seqDone = Window<UISequenceCompleteWindow>(ui, "SequenceComplete");
+            Parts(seqDone);
+            Button(seqDone, "ContinueButton", seqDone.ButtonContinueAction);
+
+            var seqAgain = Window<UITrySequenceAgainWindow>(ui, "TrySequenceAgain");
+            BoostersPanel(seqAgain);
+            Parts(seqAgain);
+            Button(seqAgain, "RetryButton", seqAgain.ButtonRetryAction);
+            Button(seqAgain, "CloseButton", seqAgain.ButtonCloseAction);
+        }
+
+        /// <summary>A window's pre-level boosters (its _buyBoostersPanel): one element per booster.</summary>
+        static void BoostersPanel(Component window)
+        {
+            var panel = Ref<UIBuyBoostersPanel>(window, "_buyBoostersPanel");
+            Set(panel, "_boosterElements", new[] { BoosterType.TwoBombs, BoosterType.Lightning, BoosterType.DynamiteAndLightning, BoosterType.MegaBomb, BoosterType.DepthBomb }
+                .Select(type =>
+                {
+                    var element = Add<UIBoosterElement>(Child(panel.gameObject, type.ToString()));
+                    element.boosterType = type;
+                    Parts(element);
+                    return element;
+                }).ToList());
         }
     }
 }

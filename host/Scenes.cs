@@ -372,7 +372,7 @@ namespace Host
         // switch closes, so the game reaches Match3Scene and stays there.
         static void BuildMatch3Scene()
         {
-            Host.Match3Scene.Build(UIRoot, ui => { SceneLoadingScreen(ui, open: true); CommonPopups(ui); });
+            Host.Match3Scene.Build(scene => { AudioManagerObject(scene); var ui = UIRoot(scene); SceneLoadingScreen(ui, open: true); CommonPopups(ui); return ui; });
         }
 
         // ------------------------------------------------------------------ windows every scene has

@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using System.Linq;
+using Match3Engine;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Match3Game;
+
+namespace Game.Tests
+{
+    // Level 17: 20 moves to collect 12 of fruit 3, two bombs on the board; no tutorial.
+    [Collection("Engine")]
+    public class Match3Tests
+    {
+        static int Line(SessionAssistant.Move m) =>
+            Mathf.Max(m.solution.h ? m.solution.negH + m.solution.posH + 1 : 0, m.solution.v ? m.solution.negV + m.solution.posV + 1 : 0);
+
+        [Fact]
+        public void ASwapThatMakesALineBreaksItChipsFallTheBoardRefillsAndAMoveIsSpent()
+        {
+            using var game = new Match3Game();
+            game.Play(17, seed: 1);
+            int moves = SessionAssistant.MovesCount;
+            int events = SessionAssistant.EventCount;
+            // A swap that lines up the goal fruit in a row, under a chip that is not part of it.
+            var move = SessionAssistant.main.FindMoves().First(m => m.solution.id == 3 && m.solution.h && !m.solution.v && Slot(m.toX, m.toY + 1));
+            var above = Slot(move.toX, move.toY + 1).GetChip();
+
+            Drag(move);
+
+            Assert.Equal(moves - 1, SessionAssistant.MovesCount);
+            Assert.True(SessionAssistant.EventCount > events);
+            Assert.True(Logic.Collecting[0].collected >= 3);
+            Assert.True(above.parentSlot.slot.y < move.toY + 1, "the chip above the line fell");
+            Assert.All(FieldAssistant.main.allSlots, s => Assert.True(s.GetChip() && !s.GetChip().move));
+        }
+
+        [Fact]
+        public void FourInALineLeavesABombThatBlowsUpTheCellsAroundIt()
+        {
+            using var game = new Match3Game();
+            game.Play(17, seed: 2);
+            SessionAssistant.Move Four() => SessionAssistant.main.FindMoves().FirstOrDefault(m => Line(m) == 4 && !(m.solution.h && m.solution.v));
+            PlayUntil(() => Four() != null, m => 0);
+            var bombs = FieldAssistant.main.allBombs.ToList();
+
+            Drag(Four());
+            var bomb = Assert.Single(FieldAssistant.main.allBombs.Except(bombs));
+            var at = bomb.GetChip().parentSlot.slot;
+            var blast = new List<BoostManager.SlotDistance>();
+            BoostManager.GetExplosionMapForBomb(at.x, at.y, bomb.Radius, blast);
+            var chips = blast.Select(s => s.slot.GetChip()).ToList();
+            int moves = SessionAssistant.MovesCount;
+
+            Tap(at);
+
+            Assert.DoesNotContain(bomb, FieldAssistant.main.allBombs);
+            Assert.Equal(moves - 1, SessionAssistant.MovesCount);
+            Assert.Equal(4, blast.Count);
+            for (int i = 0; i < blast.Count; i++)
+                Assert.NotSame(chips[i], blast[i].slot.GetChip());
+        }
+
+        [Fact]
+        public void MeetingTheGoalFinishesTheLevelAndTheCompleteWindowPaysTheReward()
+        {
+            using var game = new Match3Game();
+            var player = GameController.Instance;
+            int coins = player.GetCoins();
+            int level = player.GetMatch3Level();
+            game.Play(17, seed: 3);
+
+            PlayUntil(() => Logic.IsComplete, m => m.solution.id == 3 ? m.solution.count : 0);
+
+            Assert.True(Logic.IsComplete);
+            var window = (UILevelCompleteWindow)Window("LevelComplete");
+            Assert.True(Engine.RunUntil(window.IsWindowCompletelyOpen, 120), "the complete window opens");
+            // The reward of the level's balance (50), and coins for the bombs the moves left over became.
+            Assert.Equal("50", window.Bonus1Count.text);
+            int forMoves = int.Parse(window.Bonus2Count.text);
+            Assert.True(forMoves > 0);
+            Assert.Equal(coins + 50 + forMoves, player.GetCoins());
+            Assert.Equal(level + 1, player.GetMatch3Level());
+        }
+
+        [Fact]
+        public void RunningOutOfMovesFailsTheLevelAndOffersADeal()
+        {
+            using var game = new Match3Game();
+            game.Play(17, seed: 4);
+            // One move left (the moves budget is set as the bot sets it), spent on a line of another fruit.
+            SessionAssistant.MovesCount = 1;
+
+            Drag(SessionAssistant.main.FindMoves().First(m => m.solution.id != 3));
+
+            Assert.Equal(0, SessionAssistant.MovesCount);
+            var window = (UIOutOfMovesWindow)Window("OutOfMoves");
+            Assert.True(Engine.RunUntil(window.IsWindowCompletelyOpen, 30), "the out-of-moves window opens");
+            Assert.False(Logic.IsComplete);
+            Assert.Equal(1, Logic.FailsCount);
+            Assert.False(SessionAssistant.IsPlaying);
+        }
+
+        /// <summary>The bot (a QA tool nothing in the game adds) started on the loaded level with a budget of moves.</summary>
+        static void StartBot(int level, int budget)
+        {
+            var bot = new GameObject("Bot").AddComponent<Bot>();
+            bot.LevelsLimits = new List<Bot.LevelLimit> { new Bot.LevelLimit { levelNum = level, movesLimit = budget } };
+            bot.Loops = 0;
+            bot.Invoke("Work", 0f);
+        }
+
+        [Fact]
+        public void TheBotPlaysALevelToItsGoalsAndRecordsIt()
+        {
+            using var game = new Match3Game();
+            game.Play(17, seed: 5);
+            var stat = new GameObject("LevelStat").AddComponent<LevelStat>();
+
+            StartBot(17, 30);
+
+            Assert.True(Engine.RunUntil(() => Logic.IsComplete && !SessionAssistant.IsPlaying, 600), "the bot wins");
+            var record = Assert.Single(stat.GetDataForLevel(17));
+            Assert.True(record.moves <= 30);
+            Assert.All(record.collectData, c => Assert.True(c.collected >= c.need));
+        }
+
+        // Level 20: jam to bring down to the collectors, nuts to crack, honey that spreads, ice, ropes and blocks.
+        [Fact]
+        public void ALevelOfSeveralMechanicsIsPlayedToEachOfItsGoals()
+        {
+            using var game = new Match3Game();
+            game.Play(20, seed: 6);
+            var fa = FieldAssistant.main;
+            Assert.All(new[] { typeof(Honey), typeof(Shell), typeof(Lock), typeof(Block) }, t => Assert.Equal(2, fa.GetCachedItemsCount(t)));
+
+            StartBot(20, 30);
+
+            Assert.True(Engine.RunUntil(() => Logic.IsComplete && !SessionAssistant.IsPlaying, 600), "the bot wins");
+            int Collected(int id) => Logic.Collecting.Single(c => c.id == id).collected;
+            Assert.Equal(2, Collected(8));  // jam
+            Assert.Equal(2, Collected(6));  // nuts
+            // Honey: every piece, those it spread to included.
+            Assert.True(Collected(16) >= 2);
+            Assert.Equal(Logic.Collecting.Single(c => c.id == 16).need, Collected(16));
+            Assert.All(new[] { typeof(Honey), typeof(Shell), typeof(Lock), typeof(Block) }, t => Assert.Equal(0, fa.GetCachedItemsCount(t)));
+        }
+    }
+}
