@@ -11,6 +11,8 @@ namespace Host
         {
             Engine.Prefabs["Waypoints"] = Waypoints;
             Engine.Prefabs["MailPopup"] = () => Popup<UIBaseMailPopup>("MailPopup");
+            GardenLife.RegisterPrefabs();
+            ServicesParts.RegisterPrefabs();
         }
 
         // A popup window prefab: the window component with its engine parts (texts, images, buttons) wired.
@@ -24,7 +26,8 @@ namespace Host
             return go;
         }
 
-        // One pathfinder per WaypointsZone (Quests, Passerby1, Car), each over a square of waypoints 2 apart.
+        // One pathfinder per WaypointsZone (Quests, Passerby1, Car), each over a square of waypoints 2 apart on the ground
+        // (x, z), as the characters walk.
         static GameObject Waypoints()
         {
             var go = new GameObject("Waypoints");
@@ -37,7 +40,7 @@ namespace Host
                 finders[z] = Add<WaypointPathfinder>(zone);
                 for (int i = 0; i < 9; i++)
                 {
-                    Child(zone, zones[z] + i).transform.localPosition = new Vector3(i % 3 * 2f, i / 3 * 2f, 0f);
+                    Child(zone, zones[z] + i).transform.localPosition = new Vector3(i % 3 * 2f, 0f, i / 3 * 2f);
                 }
             }
             Add<PathfinderManager>(go).waypointPathfinders = finders;

@@ -81,6 +81,7 @@ namespace Host
             Add<AnalyticsController>(analytics);
             Add<AppsFlyerAnalytics>(analytics);
             Add<DevToDevSystem>(analytics);
+            ServicesParts.GameStart(analytics);
 
             var ui = UIRoot(scene);
             StartScreenWindow(ui);
@@ -102,6 +103,7 @@ namespace Host
             var reset = Add<ResetProgress>(start.gameObject);
             Button(Ref<GameObject>(start, "ResetButton"), reset.ResetPr);
             Button(Ref<GameObject>(start, "CheatButton"), reset.Cheat);
+            Add<CheatTool>(start.gameObject);
 
             var facebook = Ref<GameObject>(start, "FacebookButton");
             Button(facebook, Add<FacebookLoginButton>(facebook).FacebookLogin);
@@ -145,6 +147,9 @@ namespace Host
             var ui = UIRoot(scene);
             var game = GameWindow(ui);
             GardenWindows(game);
+            StoryParts.Wire(game);
+            GardenLife.Build(scene, game);
+            ServicesParts.Garden(game);
             GameFUEWindow(ui);
             SceneLoadingScreen(ui, open: true);
             BundlesLoadingScreen(ui);

@@ -632,8 +632,9 @@ public class AnalyticsController : MonoSingleton<AnalyticsController>
         }
         Debug.Log("Received Registration Token: " + token);
         // The flag is set only when analytics is enabled. A token arriving while analytics is
-        // disabled is neither stored nor sent.
+        // disabled is neither stored nor sent; a stored one is sent again once the account exists.
         _isPNTokenSet = true;
+        _pnToken = token;
         MohicanAnalytics.Instance.SetUserPnToken(token, RequestCallback);
     }
 

@@ -90,15 +90,14 @@ public class InvitationSettings
 
 	private bool CheckDate()
 	{
-		// A positive start or end value passes its check whatever the current time is.
-		return (StartTime > 0 || StartTime >= DateTimeUtils.GetCurrentTime()) && (EndTime > 0 || !(EndTime > DateTimeUtils.GetCurrentTime()));
+		// A zero start or end means no bound on that side.
+		return (StartTime == 0 || StartTime <= DateTimeUtils.GetCurrentTime()) && (EndTime == 0 || EndTime > DateTimeUtils.GetCurrentTime());
 	}
 
 	private bool CheckLevel()
 	{
-		// Any positive level passes; a zero or negative level passes only when the player's level
-		// is at least that value.
-		return Level > 0 || !(StorageController.Instance.Progress.Match3Level < Level);
+		// Passes once the player's level is at least that value.
+		return !(StorageController.Instance.Progress.Match3Level < Level);
 	}
 
 	private bool CheckDailyLimit()

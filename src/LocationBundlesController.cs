@@ -21,10 +21,9 @@ public class LocationBundlesController
     private static readonly Regex _locBundleRepaired = new Regex("loc([\\d]*)rep");
     private static readonly Regex _locIndexBundle = new Regex("location_([\\d]+)");
     /// <summary>
-    /// The index is inserted into a character class, so for multi-digit indices the digits match in
-    /// any order; for example, index 12 also matches "_21".
+    /// The index as a whole number: index 2 matches "location_2" and "location_2_a", not "location_22".
     /// </summary>
-    private static readonly string _locIndexPatternString = "_([{0}]+)([^\\d]|$)";
+    private static readonly string _locIndexPatternString = "_({0})([^\\d]|$)";
     private readonly List<string> _loadedBundlesByLocationIndex = new List<string>();
 
     private Dictionary<string, BaseBundleAssetTask> _tasksDict;

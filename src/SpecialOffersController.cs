@@ -142,11 +142,12 @@ public class SpecialOffersController
     }
 
     /// <summary>
-    /// Combined offers yield only their store-backed mini packs, never themselves; throws if offers
+    /// Combined offers yield only their store-backed mini packs, never themselves; nothing if offers
     /// were not received.
     /// </summary>
     public IEnumerable<ISpecialOfferProduct> GetSpecialOffersProducts()
     {
+        if (_specialOffers == null) yield break;
         foreach (SpecialOffer so in _specialOffers.Values)
         {
             var combinedSpecialOffer = so as CombinedSpecialOffer;

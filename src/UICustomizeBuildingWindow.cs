@@ -75,13 +75,13 @@ public class UICustomizeBuildingWindow : UIBaseWindow
 			CloseCustomizeBuildingWindow();
 			return;
 		}
-		// An unpurchased skin is bought first; if buying fails and it cannot be bought, the
-		// preview is reverted and the bank popup opens.
+		// An unpurchased skin is bought first; if buying a purchasable skin fails, the preview is
+		// reverted and the bank popup opens.
 		if (!_selectedSkin.Purchased)
 		{
 			if (!_targetBuilding.BuyCustomiazation(_selectedSkin))
 			{
-				if (_selectedSkin.NotPurchasable)
+				if (!_selectedSkin.NotPurchasable)
 				{
 					_targetBuilding.UpdateGameObjectCurrentSkin(BuildingTransitionType.None);
 					UIBankPopup window = UIMainController.Instance.GetWindow<UIBankPopup>("BankPopup");

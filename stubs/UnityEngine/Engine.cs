@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the player loop. Not a Unity type — the host and the tests drive the game through it:
-// Frame(dt) runs one frame on a simulated clock (Start, Update, Invokes, coroutines, LateUpdate, end of frame,
+// Frame(dt) runs one frame on a simulated clock (Start, Update, Invokes, coroutines, LateUpdate, OnGUI, end of frame,
 // pending destroys, a pending scene load); RunUntil runs frames until a condition holds; Reset clears everything.
 // Script messages (Awake, OnEnable, Start, Update, ...) are found by reflection, whatever their access, as Unity does.
 using System;
@@ -38,6 +38,18 @@ namespace UnityEngine
         /// GameObject or component make it once and keep it, active, under an inactive holder.
         /// </summary>
         public static Dictionary<string, Func<GameObject>> Prefabs { get; } = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// This machine's hosts file for the web requests (WWW): a request whose URL starts with a key goes to the value
+        /// followed by the rest of the URL, so an address the game's code names is pointed at a stand-in here. Reset clears it.
+        /// </summary>
+        public static Dictionary<string, string> Hosts { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        internal static string Route(string url)
+        {
+            foreach (var h in Hosts) if (url.StartsWith(h.Key, StringComparison.OrdinalIgnoreCase)) return h.Value + url.Substring(h.Key.Length);
+            return url;
+        }
 
         /// <summary>True once Application.Quit (or Engine.Quit) ran; RunUntil stops then.</summary>
         public static bool HasQuit { get; private set; }
@@ -78,6 +90,8 @@ namespace UnityEngine
                 RunInvokes();
                 RunCoroutines(false);
                 foreach (var mb in s_behaviours.ToArray()) if (Runs(mb)) Send(mb, "LateUpdate");
+                foreach (var mb in s_behaviours.ToArray()) if (Runs(mb)) Send(mb, "OnGUI");
+                GUI.EndPass();
                 RunCoroutines(true);
                 foreach (var d in s_destroys.ToArray())
                     if (d.at <= Time.timeAsDouble) { s_destroys.Remove(d); DestroyNow(d.obj); }
@@ -119,7 +133,7 @@ namespace UnityEngine
                 if (!mb.m_destroyed && mb.m_gameObject.activeInHierarchy) Send(mb, "OnApplicationQuit");
         }
 
-        /// <summary>For tests: drops every object (no messages), and clears time, scenes, loaded resources, the PlayerPrefs cache, input and the quit state.</summary>
+        /// <summary>For tests: drops every object (no messages), and clears time, scenes, loaded resources, the PlayerPrefs cache, input, the hosts and the quit state.</summary>
         public static void Reset()
         {
             s_mainThread = Environment.CurrentManagedThreadId;
@@ -135,6 +149,7 @@ namespace UnityEngine
             Resources.Reset();
             Input.Reset();
             Application.Reset();
+            Hosts.Clear();
         }
 
         static bool Runs(MonoBehaviour mb) => !mb.m_destroyed && mb.m_started && mb.m_enabled && mb.m_gameObject.activeInHierarchy;

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: WWW and WWWForm — real HTTP through HttpClient (run in the background; isDone once the
 // answer is in, and Engine.Frame waits for it before the next frame), and local reads: a file:// URL or a plain path
 // (no scheme) reads that file, or that folder as an asset bundle. An HTTP error status gives error "<code> <reason>"
-// with the body still in text/bytes; a failed connection gives an error and no body.
+// with the body still in text/bytes; a failed connection gives an error and no body. Engine.Hosts may point a URL
+// elsewhere on this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -101,11 +102,12 @@ namespace UnityEngine
                 m_done = true;
                 return;
             }
+            var target = Engine.Route(url);
             var task = Task.Run(async () =>
             {
                 try
                 {
-                    var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+                    var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, target);
                     if (postData != null)
                     {
                         request.Content = new ByteArrayContent(postData);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -6,21 +7,29 @@ namespace Game.Tests
     public class MailTests
     {
         [Fact]
-        public void ClosingACoinsMailInTheGardenGivesItsCoins()
+        public void AMailAddedInTheGardenGivesItsCoinsOnceWhenOpenedFromItsIcon()
         {
             using (var garden = new Garden())
             {
                 Assert.True(garden.Running);
                 var game = GameController.Instance;
-                var mail = game.MailSystem.GetMailById("MissingFor3Days");
                 int coins = game.GetCoins();
 
-                var popup = game.MailSystem.AddMailAndOpen(mail, p => game.ClaimMail(mail, true));
+                game.AddMail("MissingFor3Days"); // as the addmail action does
+                var panel = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel;
+                var icon = panel.GetComponentsInChildren<UIMailNotificationElement>(true).Single(e => e != panel.notificationTemplate);
+                icon.button.onClick.Invoke();
+                var popup = UIMainController.Instance.GetWindow<UIBaseMailPopup>("MailPopup");
                 Assert.True(popup.IsWindowCompletelyOpen());
                 Assert.Equal(coins, game.GetCoins());
                 popup.CloseWindow();
-
                 Assert.Equal(coins + 150, game.GetCoins());
+
+                // A second tap before the icon goes opens the mail again, but it is no longer pending.
+                icon.button.onClick.Invoke();
+                popup.CloseWindow();
+                Assert.Equal(coins + 150, game.GetCoins());
+                Assert.Empty(game.GetMailIds());
             }
         }
     }

@@ -8,8 +8,7 @@ using Assets.Scripts.UI.Windows;
 namespace Assets.Scripts.Cutscene
 {
     /// <summary>
-    /// Only the quest name is read from XML; starting and finishing add no behaviour beyond the
-    /// base class.
+    /// Only the quest name is read from XML; the action finishes as soon as it starts.
     /// </summary>
     internal class ActionAddQuest : ActionBase
     {
@@ -19,6 +18,7 @@ namespace Assets.Scripts.Cutscene
         public override void Start()
         {
             base.Start();
+            Finish();
         }
 
         public override void Finish()

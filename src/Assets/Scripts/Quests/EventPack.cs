@@ -86,6 +86,9 @@ namespace Assets.Scripts.Quests
                     case "questunlocked":
                         unlockCondition = new UnlockQuestCondition();
                         break;
+                    case "match3levelcompleted":
+                        unlockCondition = new UnlockConditionMatch3LevelCompleted();
+                        break;
                     // An unknown type is only logged and the condition is dropped, which makes the
                     // pack easier to unlock, not harder.
                     default:
