@@ -30,8 +30,6 @@ namespace Host
 
             var invite = root.transform.Find("InviteFriends").GetComponent<UIInviteFriendsPopUp>();
             Button(invite.ButtonObject.gameObject, invite.InviteFriends);
-            Button(invite.SelectAllFlag, invite.CheckAll);
-            Button(invite.FriendsContainer.elementTemplate.gameObject, invite.FriendsContainer.elementTemplate.OnButtonClick);
         }
 
         /// <summary>The uibundle prefabs a special offer names in its SpecialOfferSO asset, and the bank's tutorial.</summary>

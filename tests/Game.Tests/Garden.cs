@@ -21,9 +21,11 @@ namespace Game.Tests
         public Garden(string dataFolder = null, Action<StandInGameServer> setup = null)
         {
             Engine.Reset();
-            // The game's plain static singletons, which a new process would not have.
+            // The game's plain static singletons and its store connection, which a new process would not have.
             foreach (var type in new[] { typeof(GameServer), typeof(GlobalStorageController) })
                 type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            foreach (var field in new[] { "_mStoreController", "_mStoreExtensionProvider" })
+                typeof(MobileStorePaymentSystem).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Engine.AssetsRoot = Repo.Path("Assets");
             Application.persistentDataPath = dataFolder ?? Directory.CreateTempSubdirectory("garden").FullName;
             Server.Start(0, Engine.AssetsRoot, Path.Combine(Application.persistentDataPath, "gameserver"));

@@ -1,68 +1,74 @@
-using System;
+extern alias analytics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
+using analytics::AnalyticsServerStandIn;
 using jaldator.protocol;
-using ProtoBuf;
 using UnityEngine;
 using Xunit;
+using Ids = analytics::jaldator.protocol.ProtocolMessagesIds.ProtocolMessagesIdsEnum;
 
 namespace Game.Tests
 {
     [Collection("Engine")]
     public class ServerCommTests
     {
-        [Fact]
-        public void RequestsAndAnswersCrossTheFramedProtocolFromMainServerToAccount()
+        // A ServerComm as a scene carries it, its main server set to the stand-in's TCP side, started through Init.
+        static ServerComm Start(int port, ServerComm.OnLoginResponseCallback loggedIn)
         {
-            Engine.Reset();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory("servercomm").FullName;
-            var server = new TcpListener(IPAddress.Loopback, 0);
-            server.Start();
-            int port = ((IPEndPoint)server.LocalEndpoint).Port;
-            // One request and its answer per connection, framed as ClientSocket frames them: int32 length, uint16 id, body.
-            T Serve<T>(ProtocolMessagesIds.ProtocolMessagesIdsEnum answerId, Func<T, IExtensible> answer)
-            {
-                using var client = server.AcceptTcpClient();
-                var stream = client.GetStream();
-                var header = new byte[6];
-                stream.ReadExactly(header);
-                var body = new byte[BitConverter.ToInt32(header, 0) - 2];
-                stream.ReadExactly(body);
-                var request = Serializer.Deserialize<T>(new MemoryStream(body));
-                var reply = new MemoryStream();
-                Serializer.Serialize(reply, answer(request));
-                stream.Write(BitConverter.GetBytes((int)reply.Length + 2));
-                stream.Write(BitConverter.GetBytes((short)answerId));
-                stream.Write(reply.ToArray());
-                return request;
-            }
             var go = new GameObject("ServerComm");
             go.SetActive(false);
             var comm = go.AddComponent<ServerComm>();
             typeof(ServerComm).GetField("mainServerIp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(comm, "127.0.0.1");
             typeof(ServerComm).GetField("mainServerPort", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(comm, port);
             go.SetActive(true);
-            int coins = -1;
+            comm.Init(SNType.SNTypeEnum.MOBILE_ANDROID, "device-1", ClientType.ClientTypeEnum.ANDROID, "en", null, loggedIn);
+            Assert.True(Engine.RunUntil(() => { Thread.Sleep(5); return comm.IsReady(); }, 60));
+            Thread.Sleep(100); // the worker closes its connection once the answer is in
+            return comm;
+        }
 
-            comm.Init(SNType.SNTypeEnum.MOBILE_ANDROID, "device-1", ClientType.ClientTypeEnum.ANDROID, "en", null,
-                (ok, level, score, lives, soft, hard, energy) => coins = soft);
-            var served = Task.Run(() => (
-                Serve<GetGameServerInfoRequest>(ProtocolMessagesIds.ProtocolMessagesIdsEnum.GET_GAME_SERVER_INFO_RESPONSE,
-                    r => new GetGameServerInfoResponse { ip = "127.0.0.1", port = port }),
-                Serve<CreateAccountRequest>(ProtocolMessagesIds.ProtocolMessagesIdsEnum.CREATE_ACCOUNT_RESPONSE,
-                    r => new CreateAccountResponse { loginResponse = new LoginResponse { userId = 42, sessionId = 7, softCurrency = 500 } })));
-            Engine.RunUntil(() => { Thread.Sleep(5); return comm.IsReady(); }, 60);
+        [Fact]
+        public void ServerCommMakesAnAccountReportsKeepsAliveAndLogsInWithTheSavedIdNextTime()
+        {
+            Engine.Reset();
+            string data = Directory.CreateTempSubdirectory("servercomm").FullName;
+            Application.persistentDataPath = data;
+            var server = new StandInAnalyticsServer();
+            server.Start(0, 0);
+            try
+            {
+                bool loggedIn = false;
+                var comm = Start(server.TcpPort, (ok, level, score, lives, soft, hard, energy) => loggedIn = ok);
+                Assert.True(comm.OnLevelEnd(3, true, 5, 60));
+                // Four minutes without traffic: a keep-alive.
+                Assert.True(Engine.RunUntil(() => { Thread.Sleep(1); lock (server.Sync) return server.TcpMessages.Any(m => m.Id == Ids.KEEP_ALIVE_REQUEST); }, 300, 1f));
 
-            Assert.True(served.Wait(1000));
-            server.Stop();
-            Assert.Equal(1, served.Result.Item1.gameId);
-            Assert.Equal("device-1", served.Result.Item2.snUserId);
-            Assert.Equal(500, coins);
-            Assert.Equal(42, PlayerPrefs.GetInt("SC_userId", -1));
+                lock (server.Sync)
+                {
+                    var account = server.Accounts.Single();
+                    Assert.Equal(new[] { Ids.GET_GAME_SERVER_INFO_REQUEST, Ids.CREATE_ACCOUNT_REQUEST, Ids.LEVEL_END_REQUEST, Ids.KEEP_ALIVE_REQUEST },
+                        server.TcpMessages.Select(m => m.Id));
+                    Assert.Equal(3, account.Level);
+                    Assert.Equal(account.UserId, PlayerPrefs.GetInt("SC_userId", -1));
+                }
+                Assert.True(loggedIn);
+
+                // The next launch logs in with the saved id.
+                Engine.Reset();
+                Application.persistentDataPath = data;
+                Start(server.TcpPort, null);
+                lock (server.Sync)
+                {
+                    Assert.Equal(Ids.LOGIN_REQUEST, server.TcpMessages.Last().Id);
+                    Assert.Single(server.Accounts);
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
         }
     }
 }
