@@ -3,7 +3,9 @@
 // JSON file of its serialized fields; a prefab (GameObject or component) comes from the host's builder in Engine.Prefabs, else it loads as null; art (a
 // sprite, a clip, a material, ...) has no file and loads as a blank placeholder of that type. A JSON file with
 // "m_Script": "ClassName" is a ScriptableObject of that class when it is asked for as that class, a base of it or Object.
+// A list field of ScriptableObjects (Unity keeps them as sub-assets of the file) reads nested JSON objects the same way.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -89,6 +91,7 @@ namespace UnityEngine
                 if (data == null) return null;
                 var so = (ScriptableObject)Activator.CreateInstance(type, true);
                 JsonConvert.PopulateObject(text, so, UnityFields.Settings);
+                SubAssets(so, JObject.Parse(text), name);
                 so.m_name = name;
                 Engine.Track(so);
                 Engine.Send(so, "Awake");
@@ -101,6 +104,22 @@ namespace UnityEngine
             var art = (Object)Activator.CreateInstance(type, true);
             art.m_name = name;
             return art;
+        }
+
+        // List fields of ScriptableObjects, which the JSON rules leave out: each nested object becomes a ScriptableObject of
+        // its "m_Script" class, else of the list's element class.
+        static void SubAssets(ScriptableObject so, JObject json, string name)
+        {
+            for (var t = so.GetType(); t != typeof(ScriptableObject); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!UnityFields.SerializedField(f) || !f.FieldType.IsGenericType || f.FieldType.GetGenericTypeDefinition() != typeof(List<>)) continue;
+                    var item = f.FieldType.GetGenericArguments()[0];
+                    if (!typeof(ScriptableObject).IsAssignableFrom(item) || !(json[f.Name] is JArray items)) continue;
+                    var list = (IList)Activator.CreateInstance(f.FieldType);
+                    foreach (var i in items) list.Add(i is JObject o ? Make(Encoding.UTF8.GetBytes(o.ToString()), name, item) : null);
+                    f.SetValue(so, list);
+                }
         }
 
         static GameObject s_prefabsHolder;

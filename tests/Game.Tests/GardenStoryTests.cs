@@ -50,12 +50,14 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void AQuestsCutsceneShowsItsDialogueAndRunsItsActionsToTheEnd()
+        // From its XML file, or (readFromScObj) from its asset, Actions/meet_gardener.asset, with the same stages.
+        [Theory, InlineData(false), InlineData(true)]
+        public void AQuestsCutsceneShowsItsDialogueAndRunsItsActionsToTheEnd(bool fromAsset)
         {
             using (var garden = new Garden())
             {
                 Assert.True(garden.Running);
+                ResourceManager.GetGameSettings().readFromScObj = fromAsset;
                 StartFromJournal("meet_gardener");
                 var dialogue = Window<UICharacterDialogueWindow>("CharacterDialogue");
                 Assert.True(Engine.RunUntil(() => dialogue.IsWindowVisible() && dialogue.goAcceptButton.activeSelf, 5));
@@ -65,6 +67,7 @@ namespace Game.Tests
                 Assert.True(Engine.RunUntil(CutsceneDone, 5)); // addquest included
                 Assert.False(dialogue.IsWindowVisible());
                 Assert.Equal("story_fountain", Game.Journal.GetUnlockedStoryPhotos().Single().Id);
+                ResourceManager.GetGameSettings().readFromScObj = false;
             }
         }
 
