@@ -108,6 +108,8 @@ namespace Host
         static void Settings(GameObject root)
         {
             var settings = Find<UISettingsWindow>(root, "Settings");
+            // The language list's button is a prefab the window copies (its copies show as they are).
+            Set(settings, "_languageButtonElement", Resources.Load<GameObject>("LanguageButton").GetComponent<UILanguageButton>());
             Get<Toggle>(settings, "_musicToggle").onValueChanged.AddListener(settings.OnSwitchMusic);
             Get<Toggle>(settings, "_soundToggle").onValueChanged.AddListener(settings.OnSwitchSound);
             Button(Get<GameObject>(settings, "_buttonFacebook"), settings.ClickFbButtonAction);
@@ -156,8 +158,8 @@ namespace Host
         }
 
         /// <summary>
-        /// The character prefabs of the location_all bundle (Alice, the pet dog, the passing cat, the pigeon), the coins
-        /// reward item, and the tutorial overlays of Resources/FUEPrefabs for the garden and the daily challenges.
+        /// The character prefabs of the location_all bundle (Alice, the pet dog, the passing cat, the pigeon), the settings
+        /// window's language button, the coins reward item, and the tutorial overlays of Resources/FUEPrefabs for the garden and the daily challenges.
         /// </summary>
         public static void RegisterPrefabs()
         {
@@ -193,6 +195,13 @@ namespace Host
                 return go;
             };
 
+            Engine.Prefabs["LanguageButton"] = () =>
+            {
+                var go = new GameObject("LanguageButton");
+                go.SetActive(false);
+                Parts(Add<UILanguageButton>(go));
+                return go;
+            };
             // A reward's item in the reward popups (Resources/PetRewardPrefabs, RewardPrefabs): its text.
             Engine.Prefabs["coins"] = () =>
             {

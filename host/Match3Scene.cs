@@ -8,6 +8,7 @@
 // What these objects do is the game's own code.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Match3Engine;
 using TMPro;
@@ -52,7 +53,21 @@ namespace Host
 
             Hud(ui, prefabs);
             LevelWindows(ui, prefabs);
-            // The boosters' icons the unlock popup loads from Resources (UI/Match3/Boosters/<booster>).
+            Tutorials(prefabs);
+
+            // The level starts from the GameController's current level when the scene starts.
+            Add<LevelLoadController>(scene.Root("LevelLoadController")).AutoLoad = true;
+
+            scene.Activate();
+        }
+
+        /// <summary>
+        /// The prefabs the level loads from Resources: the boosters' icons, which the unlock popup and the buy window show
+        /// (UI/Match3/Boosters/&lt;booster&gt;, the garden's buy window too), and the masks the swap booster lays over the
+        /// chip it picks, one per count of sides it may go to, 5 for two sides at a corner (UI/Match3/SwapMask/SwapMaskN).
+        /// </summary>
+        public static void RegisterPrefabs()
+        {
             foreach (BoosterType type in Enum.GetValues(typeof(BoosterType)))
                 Engine.Prefabs[type.ToString()] = () =>
                 {
@@ -61,12 +76,21 @@ namespace Host
                     Add<Image>(icon);
                     return icon;
                 };
-
-            // The level starts from the GameController's current level when the scene starts.
-            Add<LevelLoadController>(scene.Root("LevelLoadController")).AutoLoad = true;
-
-            scene.Activate();
+            for (int sides = 1; sides <= 5; sides++)
+            {
+                var name = "SwapMask" + sides;
+                Engine.Prefabs[name] = () =>
+                {
+                    var mask = new GameObject(name);
+                    mask.SetActive(false);
+                    Mask(mask);
+                    return mask;
+                };
+            }
         }
+
+        /// <summary>A mask that dims the screen but for a spot, drawn by its Image's material, and takes the taps.</summary>
+        static void Mask(GameObject go) => Add<UIImageMaskController>(go).mask = Add<Image>(go);
 
         // ------------------------------------------------------------------ prefabs
 
@@ -478,13 +502,7 @@ namespace Host
             Button(quit, "PlayButton", quit.ButtonPlayAction);
             Button(quit, "CloseButton", quit.ButtonCloseAction);
 
-            // The in-level boosters bought for coins.
-            var buy = Window<UIBuyBoosterWindow>(ui, "BuyBooster");
-            Parts(buy);
-            Button(buy, "PlusButton", buy.AddBooster);
-            Button(buy, "MinusButton", buy.SubstractBooster);
-            Button(buy, "BuyButton", buy.ButtonBuyAction);
-            Button(buy, "CloseButton", buy.ButtonCloseAction);
+            BuyBoosterWindow(ui);
 
             // The daily challenges' sequence of levels.
             var seqComplete = Window<UISeqLevelCompleteWindow>(ui, "SeqLevelComplete");
@@ -517,18 +535,79 @@ namespace Host
             Parts(seqAgain);
             Button(seqAgain, "RetryButton", seqAgain.ButtonRetryAction);
             Button(seqAgain, "CloseButton", seqAgain.ButtonCloseAction);
+
+            // The testers' level select (nothing in the game opens it): a button per level number from 0, up to the last
+            // level file (st020).
+            var select = Window<UISelectLevelWindow>(ui, "SelectLevel");
+            select.LevelsCount = 21;
+            select.LevelButtonTemplate = Child(prefabs, "LevelButton");
+            Add<Button>(select.LevelButtonTemplate);
+            Add<TextMeshProUGUI>(Child(select.LevelButtonTemplate, "Text"));
+            Ref(select, "ChildsContainer");
+
+            // The garden's pre-level window (a sequence level opens it before each of its levels), lives shop and bank.
+            Scenes.TasksForLevelWindow(ui);
+            Scenes.MoreLivesPopup(ui);
+            Scenes.BankPopup(ui);
         }
 
-        /// <summary>A window's pre-level boosters (its _buyBoostersPanel): one element per booster.</summary>
-        static void BoostersPanel(Component window)
+        /// <summary>The boosters bought for coins, before a level (the garden's pre-level window) and in it.</summary>
+        internal static void BuyBoosterWindow(GameObject root)
+        {
+            var buy = Window<UIBuyBoosterWindow>(root, "BuyBooster");
+            Parts(buy);
+            Button(buy, "PlusButton", buy.AddBooster);
+            Button(buy, "MinusButton", buy.SubstractBooster);
+            Button(buy, "BuyButton", buy.ButtonBuyAction);
+            Button(buy, "CloseButton", buy.ButtonCloseAction);
+        }
+
+        // ------------------------------------------------------------------ tutorials
+
+        /// <summary>
+        /// The tutorials' step assets (Resources/UI/Match3/FUE/*.json, FUEStepFieldState: the slots, the text, the popup's
+        /// places) refer to prefabs, set here as Unity's loader would resolve them: the mask that dims all but the spot
+        /// shown, the popup with its text, and the arrows and the hand, which a step finds by name.
+        /// </summary>
+        static void Tutorials(GameObject prefabs)
+        {
+            var mask = Child(prefabs, "FUEMask");
+            Mask(mask);
+            var popup = Window<UIMatch3FUEWindow>(prefabs, "Match3FUEPopup", open: true);
+            Slide(popup.gameObject);
+            Parts(popup);
+            var pointers = new[] { "Arrows_Swap_New", "Arrow_Show", "Hand_Tap" }.Select(name => Child(prefabs, name)).ToArray();
+            foreach (var file in Directory.GetFiles(Path.Combine(Engine.AssetsRoot, "Resources", "UI", "Match3", "FUE"), "*.json"))
+            {
+                var step = Resources.Load<FUEStepFieldState>("UI/Match3/FUE/" + Path.GetFileNameWithoutExtension(file));
+                step.maskPrefab = mask;
+                step.popupPrefab = popup.gameObject;
+                step.prefabs = pointers;
+            }
+        }
+
+        /// <summary>
+        /// A window's pre-level boosters (its _buyBoostersPanel): one element per booster, which the player presses to
+        /// select it (or buy it, when there is none) and whose plus buys more.
+        /// </summary>
+        internal static void BoostersPanel(Component window)
         {
             var panel = Ref<UIBuyBoostersPanel>(window, "_buyBoostersPanel");
-            Set(panel, "_boosterElements", new[] { BoosterType.TwoBombs, BoosterType.Lightning, BoosterType.DynamiteAndLightning, BoosterType.MegaBomb, BoosterType.DepthBomb }
-                .Select(type =>
+            var buttons = new (BoosterType type, UnityEngine.Events.UnityAction select, UnityEngine.Events.UnityAction buy)[]
+            {
+                (BoosterType.TwoBombs, panel.SelectBoostTwoBombs, panel.BuyBoostTwoBombs),
+                (BoosterType.Lightning, panel.SelectBoostLightning, panel.BuyBoostLightning),
+                (BoosterType.DynamiteAndLightning, panel.SelectBoostDynamite, panel.BuyBoostDynamite),
+                (BoosterType.MegaBomb, panel.SelectBoostMegaBomb, panel.BuyBoostMegaBomb),
+                (BoosterType.DepthBomb, panel.SelectBoostDepthBomb, panel.BuyBoostDepthBomb),
+            };
+            Set(panel, "_boosterElements", buttons.Select(b =>
                 {
-                    var element = Add<UIBoosterElement>(Child(panel.gameObject, type.ToString()));
-                    element.boosterType = type;
+                    var element = Add<UIBoosterElement>(Child(panel.gameObject, b.type.ToString()));
+                    element.boosterType = b.type;
                     Parts(element);
+                    Button(element.gameObject, b.select);
+                    Button(element.goPlus, b.buy);
                     return element;
                 }).ToList());
         }

@@ -13,6 +13,7 @@ namespace Host
             Engine.Prefabs["MailPopup"] = () => Popup<UIBaseMailPopup>("MailPopup");
             GardenLife.RegisterPrefabs();
             ServicesParts.RegisterPrefabs();
+            Match3Scene.RegisterPrefabs();
         }
 
         // A popup window prefab: the window component with its engine parts (texts, images, buttons) wired.

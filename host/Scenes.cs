@@ -298,21 +298,8 @@ namespace Host
             Button(dialogue.goAcceptButton, dialogue.OnAcceptedButtonClick);
             Button(dialogue.goSkipButton, dialogue.OnSkipButtonClick);
 
-            var tasks = Window<UIMatch3TaskAdvancedWindow>(root, "TasksForLevelAdvanced");
-            var taskRow = Ref<GameObject>(tasks, "_levelTaskTemplate", active: false);
-            Parts(Add<UICollectTaskInfo>(taskRow));
-            var boosters = Ref<UIBuyBoostersPanel>(tasks, "_buyBoostersPanel");
-            var boosterButtons = new List<UIBoosterElement>();
-            foreach (var type in new[] { BoosterType.TwoBombs, BoosterType.Lightning, BoosterType.DynamiteAndLightning, BoosterType.MegaBomb, BoosterType.DepthBomb })
-            {
-                var element = Add<UIBoosterElement>(Child(boosters.gameObject, type.ToString()));
-                element.boosterType = type;
-                Parts(element);
-                boosterButtons.Add(element);
-            }
-            Set(boosters, "_boosterElements", boosterButtons);
-            Parts(tasks);
-            Button(tasks, "PlayButton", tasks.StartLevel);
+            TasksForLevelWindow(root);
+            Host.Match3Scene.BuyBoosterWindow(root);
 
             Window<UINotEnoughKeysWindow>(root, "NotEnoughKeys");
             var speedUp = Window<UISpeedUpPopup>(root, "SpeedUpPopup");
@@ -320,10 +307,7 @@ namespace Host
             Parts(speedUp);
             Button(speedUp, "AcceptButton", speedUp.OnAcceptButtonClick);
 
-            var moreLives = Window<UIMoreLivesPopUp>(root, "GetMoreLives");
-            Ref<UIUpdater>(moreLives, "_timerUpdater").enabled = false;
-            Parts(moreLives);
-            Button(Get<GameObject>(moreLives, "_buyButton"), moreLives.BuyMoreButtonAction);
+            MoreLivesPopup(root);
             Parts(Window<UILivesPopup>(root, "LivesPopup"));
             Window<UILivesFullPopup>(root, "LivesFullPopup");
             foreach (var (name, kind) in new[] { ("SendLivesPopup", typeof(UISendLivesPopup)), ("AskLivesPopup", typeof(UIAskLivesPopup)), ("InviteFriends", typeof(UIInviteFriendsPopUp)) })
@@ -338,10 +322,7 @@ namespace Host
             Container<UILivesInboxContainer>(inbox, "RequestsContainer");
             Parts(inbox);
 
-            var bank = Window<UIBankPopup>(root, "BankPopup");
-            var products = Container<UIProductsContainer>(bank, "BankWindow");
-            Parts(Ref<UIProductDiscount>(products.elementTemplate, "_productDiscount", active: false));
-            Parts(bank);
+            BankPopup(root);
             Window<UIBaseWindow>(root, "ThankForPurchase");
 
             var challenges = Window<UIDailyChallengesPopup>(root, "DailyChallengesPopup");
@@ -362,6 +343,36 @@ namespace Host
             var quit = Window<UIQuitGamePopup>(root, UIConstants.WINDOW_QUIT_GAME);
             Button(quit, "YesButton", quit.OnYesButtonClick);
             Button(quit, "NoButton", quit.OnNoButtonClick);
+        }
+
+        // The pre-level window (goals, the pre-level boosters, Play), the lives shop and the bank: the garden's, which the
+        // level also holds (a sequence level opens the first, the level's buy and retry buttons the others).
+        internal static void TasksForLevelWindow(GameObject root)
+        {
+            var tasks = Window<UIMatch3TaskAdvancedWindow>(root, "TasksForLevelAdvanced");
+            // The goal row the window copies is a prefab: active itself, parked under an inactive holder.
+            var taskRow = Child(Child(tasks.gameObject, "Prefabs", false), "TaskRow");
+            Set(tasks, "_levelTaskTemplate", taskRow);
+            Parts(Add<UICollectTaskInfo>(taskRow));
+            Host.Match3Scene.BoostersPanel(tasks);
+            Parts(tasks);
+            Button(tasks, "PlayButton", tasks.StartLevel);
+        }
+
+        internal static void MoreLivesPopup(GameObject root)
+        {
+            var moreLives = Window<UIMoreLivesPopUp>(root, "GetMoreLives");
+            Ref<UIUpdater>(moreLives, "_timerUpdater").enabled = false;
+            Parts(moreLives);
+            Button(Get<GameObject>(moreLives, "_buyButton"), moreLives.BuyMoreButtonAction);
+        }
+
+        internal static void BankPopup(GameObject root)
+        {
+            var bank = Window<UIBankPopup>(root, "BankPopup");
+            var products = Container<UIProductsContainer>(bank, "BankWindow");
+            Parts(Ref<UIProductDiscount>(products.elementTemplate, "_productDiscount", active: false));
+            Parts(bank);
         }
 
         static void GameFUEWindow(GameObject ui) => Parts(Window<UIGameFUEWindow>(ui, "GameFUE"));

@@ -1051,8 +1051,6 @@ public class GameController : MonoSingleton<GameController>
 
             if (StorageController.Instance.Progress.NextHeartRecoveryTime < DateTimeUtils.GetCurrentTime())
             {
-                // AddHearts caps the total at 5, so a refill never pushes Hearts past that cap
-                // even when maxHearts is higher.
                 AddHearts(1);
                 if (!IsHeartsLimitReached())
                 {
@@ -1196,11 +1194,10 @@ public class GameController : MonoSingleton<GameController>
 
     public void AddHearts(int addValue)
     {
-        // The cap here is a fixed 5, separate from settings.maxHearts, which IsHeartsLimitReached
-        // and RefillHearts use. Negative input passes the cap check but is dropped by the check
-        // below.
-        if (StorageController.Instance.Progress.Hearts + addValue > 5)
-            addValue = 5 - StorageController.Instance.Progress.Hearts;
+        // Capped at settings.maxHearts, the limit IsHeartsLimitReached and RefillHearts use.
+        // Negative input passes the cap check but is dropped by the check below.
+        if (StorageController.Instance.Progress.Hearts + addValue > ResourceManager.GetGameSettings().maxHearts)
+            addValue = ResourceManager.GetGameSettings().maxHearts - StorageController.Instance.Progress.Hearts;
 
         // Zero or negative amounts do nothing, so this cannot remove hearts; use RemoveOneHeart
         // for that.

@@ -151,7 +151,7 @@ public class MessagesManager : SimpleMonoSingleton<MessagesManager>
         FacebookActions.FacebookSendLives(to);
 
         if (AnalyticsController.HasInstance)
-            AnalyticsController.Instance.TrackSendHearts(to.Count, byRequest, (_allIncomingRequests.Count == to.Count));
+            AnalyticsController.Instance.TrackSendHearts(to.Count, byRequest, (_allIncomingRequests != null && _allIncomingRequests.Count == to.Count));
     }
 
     /// <summary>

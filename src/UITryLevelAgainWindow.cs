@@ -57,7 +57,7 @@ public class UITryLevelAgainWindow : UIBaseWindow
         // With no hearts, this window closes for the lives popup and comes back silently after.
         if (MonoSingleton<GameController>.Instance.GetHearts() >= 1)
         {
-            int level = MonoSingleton<GameController>.Instance.GetMatch3Level();
+            int level = LevelLoadController.LoadedLevelNum;
             // The level is loaded before the field is shown and the HUD switched back.
             LevelLoadController.LoadLevel(level);
             MonoSingleton<FieldCamera>.Instance.ShowField();

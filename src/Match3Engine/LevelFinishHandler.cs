@@ -44,13 +44,14 @@ namespace Match3Engine
 
         public virtual void OnLevelWasFailed()
         {
-            // A level that is not timed failed on moves; a timed level failed on time.
+            // A level that is not timed failed on moves; a timed level failed on time. FailsCount already counts this
+            // fail, and the deals start at the first fail's.
             if (!Logic.IsTimerSession)
             {
                 var nWin = UIMainController.Instance.GetWindow<UIOutOfMovesWindow>("OutOfMoves");
                 if (Logic is CollectLevelLogic)
                 {
-                    nWin.SetData((Logic as CollectLevelLogic).Collecting, (Logic as CollectLevelLogic).FailsCount);
+                    nWin.SetData((Logic as CollectLevelLogic).Collecting, (Logic as CollectLevelLogic).FailsCount - 1);
                 }
                 nWin.OpenWindow();
             }
@@ -59,7 +60,7 @@ namespace Match3Engine
                 var tWin = UIMainController.Instance.GetWindow<UITimeUpWindow>("TimeUp");
                 if (Logic is CollectLevelLogic)
                 {
-                    tWin.SetData((Logic as CollectLevelLogic).Collecting, (Logic as CollectLevelLogic).FailsCount);
+                    tWin.SetData((Logic as CollectLevelLogic).Collecting, (Logic as CollectLevelLogic).FailsCount - 1);
                 }
                 tWin.OpenWindow();
             }

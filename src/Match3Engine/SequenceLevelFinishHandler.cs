@@ -54,7 +54,7 @@ namespace Match3Engine
         public override void OnLevelWasFailed()
         {
             // Move-limited and timed sessions fail into different windows, but both get the same
-            // collect data.
+            // collect data. FailsCount already counts this fail, and the deals start at the first fail's.
             if (Logic.IsTimerSession == false)
             {
                 var win = UIMainController.Instance.GetWindow<UISeqLevelOutOfMovesWindow>("SeqLevelOutOfMoves");
@@ -63,7 +63,7 @@ namespace Match3Engine
                 if (Logic is CollectLevelLogic)
                 {
                     win.SetData(Logic.CurrLevelId, ((CollectLevelLogic) Logic).Collecting,
-                        ((CollectLevelLogic) Logic).FailsCount);
+                        ((CollectLevelLogic) Logic).FailsCount - 1);
                 }
 
                 win.OpenWindow();
@@ -74,7 +74,7 @@ namespace Match3Engine
                 if (Logic is CollectLevelLogic)
                 {
                     win.SetData(Logic.CurrLevelId, ((CollectLevelLogic) Logic).Collecting,
-                        ((CollectLevelLogic) Logic).FailsCount);
+                        ((CollectLevelLogic) Logic).FailsCount - 1);
                 }
 
                 win.OpenWindow();

@@ -166,6 +166,8 @@ namespace Match3Engine
 
             StopAllCoroutines();
             FUEController.StopTutor();
+            // A tutorial stopped in the middle of a step leaves its swap filter behind.
+            AnimationAssistant.main.SwapChecker = null;
             if (logic)
             {
                 foreach (var handler in GetComponents<LevelFinishHandler>())
