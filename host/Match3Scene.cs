@@ -1,7 +1,8 @@
 // The level scene (Match3Scene) as the host makes it for the engine stand-in: the match-3 engine's objects
 // (LevelLoadController, SessionAssistant, FieldAssistant, AnimationAssistant, ControlAssistant, AudioAssistant,
-// BoostManager, FieldCamera with its Camera, PoolManager, ContentAssistant), the HUD and the level windows, each with
-// the game's own component and the serialized values and references the game's code uses.
+// BoostManager, FieldCamera with its Camera, PoolManager, ContentAssistant), the HUD and the level windows (the garden's
+// pre-level, lives and bank windows among them, and the testers' level select), each with the game's own component and
+// the serialized values and references the game's code uses; and the prefabs the tutorials' step assets refer to.
 // Prefabs (the pools' prototypes, the content items, templates the windows clone) are engine assets: each is a blank
 // GameObject carrying the components its name stands for, with blank sprites where the code indexes a sprite array.
 // They are active themselves but parked under an inactive holder, so they never wake and their clones start active.

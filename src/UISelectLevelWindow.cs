@@ -14,9 +14,10 @@ public class UISelectLevelWindow : UIBaseWindow
 
 	public override void OpenWindow()
 	{
-		// Buttons are made in a coroutine once LevelLoadController exists, checking every frame.
-		StartCoroutine(WaitToLevelLoaderInit());
+		// Buttons are made in a coroutine once LevelLoadController exists, checking every frame; it starts once the
+		// window is open (active).
 		base.OpenWindow();
+		StartCoroutine(WaitToLevelLoaderInit());
 	}
 
 	private IEnumerator WaitToLevelLoaderInit()

@@ -24,6 +24,10 @@ namespace Game.Tests
             // The game's plain static singletons and its store connection, which a new process would not have.
             foreach (var type in new[] { typeof(GameServer), typeof(GlobalStorageController) })
                 type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // The match-3 engine's static events, empty in a new process too (the last test's level is gone without its
+            // OnDestroy, which unhooks them).
+            Match3Engine.SlotGenerator.GenerationHandler = Match3Engine.SlotGenerator.OnChipGenerated = null;
+            Match3Engine.ControlAssistant.OnSelectSlot = Match3Engine.ControlAssistant.OnPressStartSlot = Match3Engine.ControlAssistant.OnPressEndSlot = null;
             foreach (var field in new[] { "_mStoreController", "_mStoreExtensionProvider" })
                 typeof(MobileStorePaymentSystem).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Engine.AssetsRoot = Repo.Path("Assets");

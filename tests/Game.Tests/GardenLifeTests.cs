@@ -26,6 +26,12 @@ namespace Game.Tests
         static void Press(Component owner, string button) => owner.transform.Find(button).GetComponent<Button>().onClick.Invoke();
         static void Press(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
         static bool Opens(UIBaseWindow window) => Engine.RunUntil(window.IsWindowCompletelyOpen, 5);
+        // A press made in a frame, as Unity's input makes it: a scene it loads comes after the frame.
+        static void InFrame(System.Action press)
+        {
+            InvokeHelper.Invoke(press, 0f);
+            Engine.Frame();
+        }
         static T Get<T>(object owner, string field) => Host.SceneParts.Get<T>(owner, field);
         static void ForgetFacebookListeners() =>
             typeof(FacebookActions).GetField("OnFbLogin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
@@ -53,16 +59,19 @@ namespace Game.Tests
                 Assert.True(Opens(progress));
                 progress.PlayButton.onClick.Invoke();
 
-                Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene", 30));
-                Engine.Frame();
+                // Its one level, started from the sequence's pre-level window, won (the tester's finish button).
+                var tasks = Window<UIBaseWindow>("TasksForLevelAdvanced");
+                Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene" && (tasks = Window<UIBaseWindow>("TasksForLevelAdvanced")).IsWindowCompletelyOpen(), 30));
+                InFrame(() => Press(tasks, "PlayButton"));
+                Assert.True(Engine.RunUntil(() => SessionAssistant.IsPlaying, 30));
                 Assert.Equal(LevelSequenceMod.Default, LevelLoadController.SequenceMode);
                 Assert.Equal(15, LevelLoadController.LoadedLevelNum);
                 Assert.Equal(DailyChallengeState.Progress, challenge.CurrentState);
-
-                // The level won: what SequenceLevelFinishHandler records, then the sequence window's continue.
-                Game.DailyChallenges.GetCurrentPlayingChallenge().AddCurrentUnlockCount();
+                InFrame(MonoSingleton<HUDController>.Instance.FinishButton.onClick.Invoke);
+                var done = Window<UIBaseWindow>("SequenceComplete");
+                Assert.True(Opens(done));
                 Assert.Equal(DailyChallengeState.Completed, challenge.CurrentState);
-                Game.QuitMatch3Level();
+                InFrame(() => Press(done, "ContinueButton"));
 
                 Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60));
                 Assert.True(Game.MagicBox.GetPetAnimalByName("Dog").Unlocked);
@@ -144,38 +153,33 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GivingUpALevelCostsAHeartThatComesBackForCoins()
+        public void ALevelLeftByClosingTheGameCostsAHeartThatComesBackForCoins()
         {
+            string data;
             using (var garden = new Garden())
             {
                 Assert.True(garden.Running);
-                var hud = Window<UIGameWindow>("GameUI");
-                Press(hud, "PlayButton");
+                data = Application.persistentDataPath;
+                Press(Window<UIGameWindow>("GameUI"), "PlayButton");
                 var tasks = Window<UIBaseWindow>("TasksForLevelAdvanced");
                 Assert.True(Opens(tasks));
-                Press(tasks, "PlayButton");
+                InFrame(() => Press(tasks, "PlayButton"));
                 Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene" && SessionAssistant.IsPlaying, 30));
                 Match3Game.Drag(SessionAssistant.main.FindMoves().First());
-                Object.FindObjectOfType<HUDController>().QuitButton.onClick.Invoke();
-                var quit = Window<UIBaseWindow>("QuitMatch3PopUp");
-                Assert.True(Engine.RunUntil(quit.IsWindowCompletelyOpen, 10));
-                Press(quit, "CloseButton");
+                Assert.True(Game.IsMatch3LevelWasStarted());
+                Engine.RunUntil(() => false, 1); // the save reaches the server
+            }
+            using (var garden = new Garden(data))
+            {
+                Assert.True(garden.Running);
                 Engine.Frame();
-
                 Assert.Equal(4, Game.GetHearts());
-                Assert.True(Game.GetProgress().WaitingForNextHeart);
                 Assert.InRange(Game.GetHeartRecoveryTimeLeft(), 1795, 1800);
-                var again = Window<UIBaseWindow>("TryLevelAgain");
-                Assert.True(Opens(again));
-                // Pressed in a frame, as Unity's input does: the scene switch it asks for comes after the frame.
-                InvokeHelper.Invoke(() => Press(again, "CloseButton"), 0f);
-                Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60));
-
-                // Back in the garden the HUD counts down to the next heart; the lives popup refills them for coins.
-                hud = Window<UIGameWindow>("GameUI");
-                Engine.Frame();
+                var hud = Window<UIGameWindow>("GameUI");
                 Assert.Equal("4", hud.heartsCountTextElement.text);
                 Assert.Matches("^(29:5[0-9]|30:00)$", hud.heartsTimerTextElement.text);
+
+                // The lives popup refills them for coins.
                 Game.AddRewardCoins(100);
                 Press(hud, "HeartsButton");
                 var lives = Window<UIMoreLivesPopUp>("GetMoreLives");
@@ -232,7 +236,7 @@ namespace Game.Tests
                     gifts.Add(new GameServerStandIn.Gift { From = "201", To = me });
                     gifts.Add(new GameServerStandIn.Gift { From = "201", To = me, Request = true });
                     var badge = hud.notificationsPanel.heartsNotificationElement;
-                    Assert.True(Engine.RunUntil(() => badge.gameObject.activeSelf, 30), "the inbox badge counts them");
+                    Assert.True(Engine.RunUntil(() => badge.gameObject.activeSelf && badge.heartsMessagesTextElement.text == "2", 30), "the badge counts them");
                     Press(badge.gameObject);
                     var inbox = Window<UILivesInboxPopup>("LivesInboxPopup");
                     Assert.True(Engine.RunUntil(() => inbox.RequestsContainer.GetAllItems().Count == 2, 5));
@@ -258,13 +262,19 @@ namespace Game.Tests
             {
                 Assert.True(garden.Running);
                 data = Application.persistentDataPath;
+                // A level-8 player wins a level (the tester's finish button): level 9 schedules the history photos tutorial.
                 Game.GetProgress().Match3Level = 8;
                 SceneLoader.Instance.TryStartMatch3();
-                Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene", 30));
-                // What the level complete window does for a won level 8: level 9 schedules the history photos tutorial.
-                Game.CompleteMatch3Level(3, 50);
+                Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene" && SessionAssistant.IsPlaying, 30));
+                InFrame(MonoSingleton<HUDController>.Instance.FinishButton.onClick.Invoke);
+                var complete = Window<UIBaseWindow>("LevelComplete");
+                Assert.True(Opens(complete));
                 Assert.Contains("historyphotos", Game.GetProgress().ScheduledFUEs);
-                Game.QuitMatch3Level();
+                InFrame(() => Press(complete, "ContinueButton"));
+                // Level 9 also unlocks the mega bomb.
+                var unlocked = Window<UIBaseWindow>("BoosterUnlocked");
+                Assert.True(Opens(unlocked));
+                InFrame(() => Press(unlocked, "ContinueButton"));
 
                 Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60));
                 var fue = Window<UIGameFUEWindow>("GameFUE");
@@ -282,7 +292,7 @@ namespace Game.Tests
             using (var garden = new Garden(data))
             {
                 Assert.True(garden.Running);
-                Engine.RunUntil(() => false, 2);
+                Assert.DoesNotContain("historyphotos", Game.GetProgress().ScheduledFUEs);
                 Assert.False(Window<UIGameFUEWindow>("GameFUE").IsWindowVisible());
             }
         }

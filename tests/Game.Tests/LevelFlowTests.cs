@@ -1,5 +1,10 @@
+extern alias analytics;
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Text.Json.Nodes;
+using analytics::AnalyticsServerStandIn;
 using Assets.Scripts.Core;
 using Match3;
 using Match3Engine;
@@ -20,11 +25,47 @@ namespace Game.Tests
     {
         static GameController Player => GameController.Instance;
         static ProgressData Progress => StorageController.Instance.Progress;
-        static void Press(Component owner, string button) => owner.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-        static void Press(HammerBoosterButton button) => button.uiButton.buttonRef.onClick.Invoke();
-        static void Press(SwapBoosterButton button) => button.uiButton.buttonRef.onClick.Invoke();
+        static void Press(Component owner, string button) => Press(owner.transform.Find(button).GetComponent<Button>());
+        static void Press(HammerBoosterButton button) => Press(button.uiButton.buttonRef);
+        static void Press(SwapBoosterButton button) => Press(button.uiButton.buttonRef);
+
+        /// <summary>
+        /// A press on a button, made in a frame as a player's is: a scene it loads comes at the frame's end, after the
+        /// rest of what the button does.
+        /// </summary>
+        static void Press(Button button) => InFrame(button.onClick.Invoke);
+
+        /// <summary>Something a player's finger does, in a frame.</summary>
+        static void InFrame(Action press)
+        {
+            var finger = new GameObject("Finger").AddComponent<Finger>();
+            finger.Press = press;
+            Engine.Frame();
+            if (finger.Error != null) ExceptionDispatchInfo.Capture(finger.Error).Throw();
+        }
+
+        sealed class Finger : MonoBehaviour
+        {
+            public Action Press;
+            public Exception Error;
+
+            void Update()
+            {
+                try { Press?.Invoke(); }
+                catch (Exception e) { Error = e; }
+                Press = null;
+            }
+        }
+
         static bool Opens(UIBaseWindow window) => Engine.RunUntil(window.IsWindowCompletelyOpen, 10);
-        static bool LevelRuns() => Engine.RunUntil(() => FieldCamera.HasInstance && FieldCamera.Instance.IsFieldShown && SessionAssistant.IsPlaying, 30);
+
+        /// <summary>The level shown and played, its board settled.</summary>
+        static bool LevelRuns()
+        {
+            bool runs = Engine.RunUntil(() => FieldCamera.HasInstance && FieldCamera.Instance.IsFieldShown && SessionAssistant.IsPlaying, 30);
+            if (runs) Settle();
+            return runs;
+        }
 
         /// <summary>The garden's play button: the pre-level window.</summary>
         static UIMatch3TaskAdvancedWindow OpenTasks()
@@ -153,19 +194,19 @@ namespace Game.Tests
             Assert.True(garden.Running);
             int hearts = Player.GetHearts();
             Enter(6);
-            MonoSingleton<HUDController>.Instance.QuitButton.onClick.Invoke();
+            Press(MonoSingleton<HUDController>.Instance.QuitButton);
             Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
             Assert.Equal(hearts, Player.GetHearts());
 
             Enter(6);
             Drag(SessionAssistant.main.FindMoves().First());
-            MonoSingleton<HUDController>.Instance.QuitButton.onClick.Invoke();
+            Press(MonoSingleton<HUDController>.Instance.QuitButton);
             var quit = Window("QuitMatch3PopUp");
             Assert.True(Opens(quit));
             Assert.False(SessionAssistant.IsPlaying);
             Press(quit, "PlayButton");
             Assert.True(SessionAssistant.IsPlaying);
-            MonoSingleton<HUDController>.Instance.QuitButton.onClick.Invoke();
+            Press(MonoSingleton<HUDController>.Instance.QuitButton);
             Assert.True(Opens(quit));
             Press(quit, "CloseButton");
             var again = Window("TryLevelAgain");
@@ -191,7 +232,7 @@ namespace Game.Tests
         /// <summary>The HUD's finish button (a tester's), then the window the level's end opens.</summary>
         static UIBaseWindow Finish(string window)
         {
-            MonoSingleton<HUDController>.Instance.FinishButton.onClick.Invoke();
+            Press(MonoSingleton<HUDController>.Instance.FinishButton);
             Assert.True(Opens(Window(window)), window);
             return Window(window);
         }
@@ -204,13 +245,13 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Player.DailyChallenges.GetDailyChallengeById("dc_pair") != null, 5));
             var challenge = Player.DailyChallenges.GetDailyChallengeById("dc_pair");
             var hud = (UIGameWindow)Window("GameUI");
-            Press(hud.notificationsPanel.challengesNotificationElement, ".");
+            Press(hud.notificationsPanel.challengesNotificationElement.GetComponent<Button>());
             var list = (UIDailyChallengesPopup)Window("DailyChallengesPopup");
             Assert.True(Opens(list));
             Press(list.ChallengesContainer.GetAllItems().Values.Single(), "Button");
             var popup = (UIChallengesProgressPopup)Window("ChallengeProgressPopup");
             Assert.True(Opens(popup));
-            popup.PlayButton.onClick.Invoke();
+            Press(popup.PlayButton);
 
             PlayNext(17);
             Press(Finish("SeqLevelComplete"), "ContinueButton");
@@ -243,7 +284,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Window("Match3FUEPopup") is UIMatch3FUEWindow popup && popup.IsWindowCompletelyOpen() && popup.textElement.text == step, 30), step);
 
         [Fact]
-        public void Level1sTutorialGuidesItsMovesAndIsClearedWhenDone()
+        public void Level1sTutorialGuidesItsMovesAndIsClearedAndSavedWhenDone()
         {
             using var garden = new Garden();
             Assert.True(garden.Running);
@@ -268,6 +309,127 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Tutorial.currFUEInstance == null, 5));
             Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level1"));
             Assert.True(Player.FUE.IsFUEScheduled("match3_fue_level2"));
+            using var again = new Garden(Application.persistentDataPath);
+            Assert.True(again.Running);
+            Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level1"));
+        }
+
+        [Fact]
+        public void TheTestersToolsLoadAndFinishLevelsCaptureThemAndMoveTheProgress()
+        {
+            using var game = new Match3Game();
+            int level = Player.GetMatch3Level();
+            var select = (UISelectLevelWindow)Window("SelectLevel");
+            select.OpenWindow();
+            Assert.True(Opens(select));
+            Press(select.ChildsContainer.GetChild(17).GetComponent<Button>());
+            Assert.True(LevelRuns(), "the level runs");
+            Assert.Equal(17, Logic.CurrLevelId);
+            Finish("LevelComplete");
+            Assert.Equal(level + 1, Player.GetMatch3Level());
+
+            // The screenshot maker: each level of the range loaded in turn, then captured.
+            var captures = new List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (text.StartsWith("CAPTURE")) captures.Add(LevelLoadController.currFieldData.LevelId); };
+            Application.logMessageReceived += log;
+            try
+            {
+                new GameObject("Screenshots").AddComponent<M3ScreenshotMaker>().Run(12, 13, 1f);
+                Assert.True(Engine.RunUntil(() => captures.Count == 2, 10));
+            }
+            finally { Application.logMessageReceived -= log; }
+            Assert.Equal(new[] { "st012", "st013" }, captures);
+
+            // The progress buttons: a level won (a star, 50 coins), then one lost, each back to the garden.
+            int coins = Player.GetCoins(), stars = Player.GetStars(), hearts = Player.GetHearts();
+            var progress = new GameObject("Progress").AddComponent<TestMatch3Progres>();
+            InFrame(progress.CompleteLevelMatch3);
+            Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
+            Assert.Equal((level + 2, coins + 50, stars + 1), (Player.GetMatch3Level(), Player.GetCoins(), Player.GetStars()));
+            InFrame(new GameObject("Progress").AddComponent<TestMatch3Progres>().FailLevelMatch3);
+            Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
+            Assert.Equal(hearts - 1, Player.GetHearts());
+        }
+
+        [Fact]
+        public void TheLevelsAnalyticsReportItsStartBoosterRefillFailAndWinWithTheLevelEndData()
+        {
+            var analytics = new StandInAnalyticsServer();
+            analytics.Start(0, 0);
+            string url = null;
+            try
+            {
+                // The game's analytics client pointed at the stand-in (the settings restored after).
+                using var garden = new Garden(setup: s =>
+                {
+                    url = ResourceManager.GetGeneralSettings().mohicanAnalyticsUrl;
+                    ResourceManager.GetGeneralSettings().mohicanAnalyticsUrl = analytics.Url;
+                });
+                Assert.True(garden.Running);
+                Progress.Coins = 1000;
+                Player.AddBooster(BoosterType.TwoBombs, 1);
+                Player.SelectBooster(BoosterType.TwoBombs);
+                Enter(6);
+                Drag(SessionAssistant.main.FindMoves().First());
+
+                // Out of moves: five more bought, then out of them again and given up.
+                SessionAssistant.MovesCount = 1;
+                Drag(SessionAssistant.main.FindMoves().First());
+                var lost = Window("OutOfMoves");
+                Assert.True(Opens(lost));
+                Press(lost, "PlayButton");
+                Assert.True(Engine.RunUntil(() => SessionAssistant.IsPlaying, 5));
+                SessionAssistant.MovesCount = 1;
+                Drag(SessionAssistant.main.FindMoves().First());
+                Assert.True(Opens(lost));
+                Press(lost, "CloseButton");
+
+                // Tried again and won at its first move.
+                var again = Window("TryLevelAgain");
+                Assert.True(Opens(again));
+                Press(again, "RetryButton");
+                Assert.True(LevelRuns(), "the level runs");
+                Drag(SessionAssistant.main.FindMoves().First());
+                Finish("LevelComplete");
+
+                lock (analytics.Sync)
+                {
+                    var posts = analytics.FormPosts;
+                    Assert.Equal(2, posts.Count(p => p.Action == "LevelStart" && p.Fields["levelId"] == "6"));
+                    Assert.Contains(posts, p => p.Action == "ItemUsed" && p.Fields["itemName"] == "Booster.TwoBombs");
+                    Assert.Contains(posts, p => p.Action == "ItemUsed" && p.Fields["itemName"] == "TurnsRefill.0");
+                    var ends = posts.Where(p => p.Action == "LevelEnd").Select(p => p.Fields).ToList();
+                    string Data(Dictionary<string, string> f) => string.Join(",", new[] { "won", "movesTotal", "movesSpent", "addMovesSpent" }.Select(k => f[k]));
+                    Assert.Equal(new[] { "0,25,25,5", "1,25,1,0" }, ends.Select(Data));
+                }
+            }
+            finally
+            {
+                if (url != null) ResourceManager.GetGeneralSettings().mohicanAnalyticsUrl = url;
+                analytics.Stop();
+            }
+        }
+
+        // A lost level (here from the level select; a sequence's level whose lizards ran away goes the same way) is
+        // retried itself, and its first fail offers the first deal.
+        [Fact]
+        public void ALostLevelIsRetriedItselfNotThePlayersNextLevel()
+        {
+            using var game = new Match3Game();
+            game.Play(17, seed: 1);
+            SessionAssistant.MovesCount = 1;
+            Drag(SessionAssistant.main.FindMoves().First(m => m.solution.id != 3));
+            var lost = (UIOutOfMovesWindow)Window("OutOfMoves");
+            Assert.True(Opens(lost));
+            Assert.Equal(ResourceManager.GetGameSettings().failDeals[0].price.ToString(), lost.CoinsCount.text);
+            Press(lost, "CloseButton");
+            var again = Window("TryLevelAgain");
+            Assert.True(Opens(again));
+
+            Press(again, "RetryButton");
+            Assert.True(LevelRuns(), "the level runs");
+            Assert.Equal(17, Logic.CurrLevelId);
+            Assert.NotEqual(17, Player.GetMatch3Level());
         }
     }
 }

@@ -17,10 +17,6 @@ namespace Game.Tests
 
         public Match3Game()
         {
-            // The engine's static events, which a new process would have empty (the last test's level is gone
-            // without its OnDestroy, which unhooks them).
-            SlotGenerator.GenerationHandler = SlotGenerator.OnChipGenerated = null;
-            ControlAssistant.OnSelectSlot = ControlAssistant.OnPressStartSlot = ControlAssistant.OnPressEndSlot = null;
             Assert.True(_garden.Running, "the garden runs");
             SceneLoader.Instance.TryStartMatch3();
             Assert.True(Engine.RunUntil(() => FieldCamera.HasInstance && FieldCamera.Instance.IsFieldShown && SessionAssistant.IsPlaying, 30),
