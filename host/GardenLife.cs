@@ -72,7 +72,6 @@ namespace Host
         {
             var list = Find<UIDailyChallengesPopup>(root, "DailyChallengesPopup");
             var item = list.ChallengesContainer.elementTemplate;
-            Parts(item);
             Button(item, "Button", item.OnButtonClick);
 
             var progress = Find<UIChallengesProgressPopup>(root, "ChallengeProgressPopup");
@@ -159,7 +158,8 @@ namespace Host
 
         /// <summary>
         /// The character prefabs of the location_all bundle (Alice, the pet dog, the passing cat, the pigeon), the settings
-        /// window's language button, the coins reward item, and the tutorial overlays of Resources/FUEPrefabs for the garden and the daily challenges.
+        /// window's language button, the coins reward item, and the tutorial overlays of Resources/FUEPrefabs for the
+        /// garden and the daily challenges.
         /// </summary>
         public static void RegisterPrefabs()
         {

@@ -1,11 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
-using Match3;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.UI;
 using Facebook.Unity;
+using GooglePlayGames;
+using Match3;
 using Match3Engine;
 using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -19,7 +26,7 @@ namespace Game.Tests
     {
         // The server's events answer (the host's): a challenge of one level that gives the dog, one of two levels that
         // gives a dress once the first quest is done.
-        static JsonArray Events => JsonNode.Parse(System.IO.File.ReadAllText(Repo.Path("host/events.json"))).AsArray();
+        static JsonArray Events => JsonNode.Parse(File.ReadAllText(Repo.Path("host/events.json"))).AsArray();
 
         static GameController Game => GameController.Instance;
         static T Window<T>(string name) where T : UIBaseWindow => UIMainController.Instance.GetWindow<T>(name);
@@ -27,14 +34,14 @@ namespace Game.Tests
         static void Press(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
         static bool Opens(UIBaseWindow window) => Engine.RunUntil(window.IsWindowCompletelyOpen, 5);
         // A press made in a frame, as Unity's input makes it: a scene it loads comes after the frame.
-        static void InFrame(System.Action press)
+        static void InFrame(Action press)
         {
             InvokeHelper.Invoke(press, 0f);
             Engine.Frame();
         }
         static T Get<T>(object owner, string field) => Host.SceneParts.Get<T>(owner, field);
         static void ForgetFacebookListeners() =>
-            typeof(FacebookActions).GetField("OnFbLogin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            typeof(FacebookActions).GetField("OnFbLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         static bool Near(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < 0.2f;
 
         [Fact]
@@ -247,8 +254,8 @@ namespace Game.Tests
                 finally
                 {
                     FacebookActions.FacebookLogout();
-                    typeof(FacebookActions).GetField("_friends", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                        .SetValue(null, new System.Collections.Generic.List<FacebookActions.FriendInfo>());
+                    typeof(FacebookActions).GetField("_friends", BindingFlags.NonPublic | BindingFlags.Static)
+                        .SetValue(null, new List<FacebookActions.FriendInfo>());
                     FB.LocalUser = new FB.LocalAccount();
                 }
             }
@@ -327,7 +334,7 @@ namespace Game.Tests
         [Fact]
         public void TheSettingsWindowSwitchesMusicSoundAndLanguageAndRenamesThePlayer()
         {
-            Language.languageFilter = new System.Collections.Generic.List<string> { "EN", "DE" };
+            Language.languageFilter = new List<string> { "EN", "DE" };
             try
             {
                 using (var garden = new Garden())
@@ -349,7 +356,7 @@ namespace Game.Tests
 
                     Press(settings, "LanguageButton");
                     Engine.Frame();
-                    Get<System.Collections.Generic.List<UILanguageButton>>(settings, "_languagesList").Single(b => b.name == "DE").ToggleBtn.onClick.Invoke();
+                    Get<List<UILanguageButton>>(settings, "_languagesList").Single(b => b.name == "DE").ToggleBtn.onClick.Invoke();
                     Assert.Equal(LanguageCode.DE, Language.CurrentLanguage());
                     Assert.Equal("DE", Get<TMPro.TMP_Text>(settings, "_languageCodeTextElement").text);
 
@@ -367,7 +374,7 @@ namespace Game.Tests
             }
             finally
             {
-                Language.languageFilter = new System.Collections.Generic.List<string> { "EN" };
+                Language.languageFilter = new List<string> { "EN" };
                 Language.SwitchLanguage(LanguageCode.EN);
             }
         }
@@ -385,7 +392,7 @@ namespace Game.Tests
                     var hud = Window<UIGameWindow>("GameUI");
                     Press(Get<GameObject>(hud, "_gpButton"));
                     Assert.True(Engine.RunUntil(SocialServices.SocialServicesPlatform.IsAuthenticated, 5));
-                    var reported = GooglePlayGames.PlayGamesPlatform.Instance.ReportedProgress;
+                    var reported = PlayGamesPlatform.Instance.ReportedProgress;
 
                     // Three levels won in a row, as the level's finish handler tells the achievements.
                     for (int level = 1; level <= 3; level++) Achievements.Instance.LevelComleted(level);
@@ -416,7 +423,7 @@ namespace Game.Tests
             }
             finally
             {
-                GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+                PlayGamesPlatform.Instance.SignOut();
             }
         }
 
@@ -460,11 +467,11 @@ namespace Game.Tests
                 Assert.True(garden.Running);
                 var pet = Game.MagicBox.GetPetAnimalByName("Dog");
                 // magicbox.xml: 50 coins at weight 3, 5 to 10 coins at weight 1.
-                UnityEngine.Random.InitState(7);
+                Random.InitState(7);
                 int fixedCoins = Enumerable.Range(0, 400).Count(_ => pet.TakePetReward() is CoinsReward);
                 Assert.InRange(fixedCoins, 270, 330);
 
-                pet.PetAnimalRewards = new System.Collections.Generic.List<RewardWithWeight> { new RewardWithWeight { reward = new CoinsReward(1), weight = 0 } };
+                pet.PetAnimalRewards = new List<RewardWithWeight> { new RewardWithWeight { reward = new CoinsReward(1), weight = 0 } };
                 Assert.Null(pet.TakePetReward());
             }
         }
