@@ -5,7 +5,5 @@ public interface IGameUnit
 {
     void OnGameReset();
 
-    void OnGameStart();
-
     void OnLevelChanged(string levelName);
 }

@@ -18,8 +18,6 @@ public interface ILiquidBottle
 
     bool FullReserve { get; }
 
-    bool EmptyReserve { get; }
-
     void ReserveCapacity(float amount);
 
     void FillIn(float amount);

@@ -10,10 +10,6 @@ public class Pool<T>
 
     public Pool(Func<T> objectGenerator)
     {
-        if (objectGenerator == null)
-        {
-            throw new ArgumentNullException("objectGenerator");
-        }
         ObjectGenerator = objectGenerator;
     }
 

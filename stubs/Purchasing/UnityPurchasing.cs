@@ -8,8 +8,7 @@
 //    \\\"productId\\\":…,\\\"purchaseTime\\\":…,\\\"purchaseState\\\":0,\\\"purchaseToken\\\":…}\",
 //    \"signature\":\"<base64 SHA-256 of json: a checksum, there is no Google key here>\"}"}
 // Initialize hands the listener a controller holding the products the game configured (store id from
-// the GooglePlay entry of IDs, price from UnityPurchasing.Prices by store id, else DefaultPrice, in
-// Currency), or OnInitializeFailed(NoProductsAvailable) when none were added. Answers come on the next
+// the GooglePlay entry of IDs, each at 0.99 USD), or OnInitializeFailed(NoProductsAvailable) when none were added. Answers come on the next
 // frame, as the real store answers. Every purchase is kept in UnityPurchasing.Purchases (a test can
 // read it): declined, pending (ProcessPurchase said Pending), completed, or confirmed by
 // ConfirmPendingPurchase. RestoreTransactions has nothing to restore and answers true.
@@ -37,19 +36,12 @@ namespace UnityEngine.Purchasing
         public class PurchaseRecord
         {
             public string ProductId;
-            public string StoreSpecificId;
             public bool Paid;
             public PurchaseState State;
             public string TransactionID;
-            public string Receipt;
         }
 
         internal const string StoreName = GooglePlay.Name;
-
-        // Store prices by store-specific product id (setting for the host and tests).
-        public static readonly Dictionary<string, decimal> Prices = new Dictionary<string, decimal>();
-        public static decimal DefaultPrice = 0.99m;
-        public static string Currency = "USD";
 
         public static readonly List<PurchaseRecord> Purchases = new List<PurchaseRecord>();
 
@@ -64,15 +56,7 @@ namespace UnityEngine.Purchasing
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var products = builder.Products.Select(d =>
-            {
-                decimal price;
-                if (!Prices.TryGetValue(d.storeSpecificId, out price))
-                {
-                    price = DefaultPrice;
-                }
-                return new Product(d, new ProductMetadata(price, Currency));
-            }).ToArray();
+            var products = builder.Products.Select(d => new Product(d, new ProductMetadata(0.99m, "USD"))).ToArray();
 
             NextFrame.Post(() =>
             {
@@ -103,7 +87,6 @@ namespace UnityEngine.Purchasing
                 var record = new PurchaseRecord
                 {
                     ProductId = product.definition.id,
-                    StoreSpecificId = product.definition.storeSpecificId,
                     Paid = s_nextPurchasePaid,
                     State = PurchaseState.Started
                 };
@@ -120,9 +103,8 @@ namespace UnityEngine.Purchasing
                     }
 
                     record.TransactionID = Guid.NewGuid().ToString("N");
-                    record.Receipt = MakeReceipt(product, record.TransactionID);
                     product.transactionID = record.TransactionID;
-                    product.receipt = record.Receipt;
+                    product.receipt = MakeReceipt(product, record.TransactionID);
                     var result = _listener.ProcessPurchase(new PurchaseEventArgs(product));
                     record.State = result == PurchaseProcessingResult.Pending ? PurchaseState.Pending : PurchaseState.Completed;
                 });

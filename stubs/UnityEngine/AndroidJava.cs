@@ -6,9 +6,8 @@ namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        public string className { get; }
 
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public AndroidJavaObject(string className, params object[] args) { }
 
         public T Call<T>(string methodName, params object[] args) => Answer<T>();
         public T Get<T>(string fieldName) => Answer<T>();

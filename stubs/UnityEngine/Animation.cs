@@ -7,7 +7,6 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
     }
 
     public class AnimationState

@@ -9,7 +9,6 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; } = true;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
         // The first enabled camera tagged MainCamera, else the first enabled camera.

@@ -27,14 +27,11 @@ namespace UnityEngine
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         public void SetFloat(string name, float value) => m_props[name] = value;
-        public float GetFloat(string name) => m_props.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetColor(string name, Color value) => m_props[name] = value;
         public Color GetColor(string name) => m_props.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
         public void SetTexture(string name, Texture value) => m_props[name] = value;
         public Texture GetTexture(string name) => m_props.TryGetValue(name, out var v) ? v as Texture : null;
         public void SetTextureOffset(string name, Vector2 value) => m_props[name + "_ST.offset"] = value;
-        public Vector2 GetTextureOffset(string name) => m_props.TryGetValue(name + "_ST.offset", out var v) && v is Vector2 o ? o : Vector2.zero;
         public void SetTextureScale(string name, Vector2 value) => m_props[name + "_ST.scale"] = value;
-        public Vector2 GetTextureScale(string name) => m_props.TryGetValue(name + "_ST.scale", out var v) && v is Vector2 s ? s : Vector2.one;
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
 
         public Vector3 normal { get => m_normal; set => m_normal = value; }
         public float distance { get => m_distance; set => m_distance = value; }
-        public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(m_normal, p) + m_distance;
 
         public bool Raycast(Ray ray, out float enter)
         {

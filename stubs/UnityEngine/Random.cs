@@ -38,14 +38,5 @@ namespace UnityEngine
             if (max > min) return min + (int)(Next() % (uint)(max - min));
             return min - (int)(Next() % (uint)(min - max));
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float ang = value * 2f * Mathf.PI, r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(ang) * r, Mathf.Sin(ang) * r);
-            }
-        }
     }
 }

@@ -24,18 +24,13 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; }
-        public byte[] imageBytes { get; private set; }
 
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) => m_pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public Color[] GetPixels() => (Color[])m_pixels.Clone();
-        public void SetPixels(Color[] colors) => Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length));
         public void Apply() { }
 
         public bool LoadImage(byte[] data)
         {
             if (data == null || !ReadSize(data, out int w, out int h)) return false;
-            imageBytes = data;
             width = w; height = h;
             format = TextureFormat.RGBA32;
             m_pixels = new Color[w * h];

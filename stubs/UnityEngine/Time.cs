@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime => Volatile.Read(ref s_unscaledDelta);
         public static float timeScale { get => Volatile.Read(ref s_timeScale); set => Volatile.Write(ref s_timeScale, value); }
         public static int frameCount => Volatile.Read(ref s_frame);
-        public static float realtimeSinceStartup => (float)Volatile.Read(ref s_unscaled);
         public static double realtimeSinceStartupAsDouble => Volatile.Read(ref s_unscaled);
 
         internal static void Advance(float dt)

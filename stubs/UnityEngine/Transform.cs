@@ -22,7 +22,6 @@ namespace UnityEngine
         }
 
         public Vector3 localPosition { get => m_localPosition; set => m_localPosition = value; }
-        public Quaternion localRotation { get => m_localRotation; set => m_localRotation = value; }
         public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
         public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => m_localRotation = Quaternion.Euler(value); }
 

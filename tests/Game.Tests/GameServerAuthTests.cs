@@ -12,8 +12,7 @@ namespace Game.Tests
         [Fact]
         public void RequestsCarryTheAuthorizationOfTheLoggedInAccountForEachAuthType()
         {
-            Engine.Reset();
-            Engine.AssetsRoot = Repo.Path("Assets");
+            Garden.NewProcess();
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             var url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";

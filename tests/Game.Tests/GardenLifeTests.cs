@@ -1,9 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Text.Json.Nodes;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.UI;
 using Facebook.Unity;
@@ -16,76 +12,18 @@ using Random = UnityEngine.Random;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Garden;
 
 namespace Game.Tests
 {
-    // The garden's living jobs as a player reaches them: lives, daily challenges, the magic box, tutorials and popups,
-    // settings, achievements, characters.
+    // The garden's living jobs as a player reaches them: lives, daily challenges (their rules; one is played in
+    // LevelFlowTests), the magic box, tutorials and popups, settings, achievements, characters.
     [Collection("Engine")]
     public class GardenLifeTests
     {
-        // The server's events answer (the host's): a challenge of one level that gives the dog, one of two levels that
-        // gives a dress once the first quest is done.
-        static JsonArray Events => JsonNode.Parse(File.ReadAllText(Repo.Path("host/events.json"))).AsArray();
-
         static GameController Game => GameController.Instance;
-        static T Window<T>(string name) where T : UIBaseWindow => UIMainController.Instance.GetWindow<T>(name);
-        static void Press(Component owner, string button) => owner.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-        static void Press(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
-        static bool Opens(UIBaseWindow window) => Engine.RunUntil(window.IsWindowCompletelyOpen, 5);
-        // A press made in a frame, as Unity's input makes it: a scene it loads comes after the frame.
-        static void InFrame(Action press)
-        {
-            InvokeHelper.Invoke(press, 0f);
-            Engine.Frame();
-        }
         static T Get<T>(object owner, string field) => Host.SceneParts.Get<T>(owner, field);
-        static void ForgetFacebookListeners() =>
-            typeof(FacebookActions).GetField("OnFbLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         static bool Near(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < 0.2f;
-
-        [Fact]
-        public void AChallengeFromTheServerIsPlayedFromItsPopupAndItsDogJoinsTheGarden()
-        {
-            using (var garden = new Garden(setup: s => s.Events = Events))
-            {
-                Assert.True(garden.Running);
-                Assert.True(Engine.RunUntil(() => Game.DailyChallenges.GetDailyChallengeById("dc_dog") != null, 5));
-                var challenge = Game.DailyChallenges.GetDailyChallengeById("dc_dog");
-                var hud = Window<UIGameWindow>("GameUI");
-                Assert.True(hud.notificationsPanel.challengesNotificationElement.gameObject.activeSelf);
-
-                Press(hud.notificationsPanel.challengesNotificationElement.gameObject);
-                var list = Window<UIDailyChallengesPopup>("DailyChallengesPopup");
-                Assert.True(Opens(list));
-                // The dress challenge waits for its quest.
-                var item = Assert.Single(list.ChallengesContainer.GetAllItems().Values);
-                Assert.Same(challenge, item.Origin);
-                Press(item, "Button");
-                var progress = Window<UIChallengesProgressPopup>("ChallengeProgressPopup");
-                Assert.True(Opens(progress));
-                progress.PlayButton.onClick.Invoke();
-
-                // Its one level, started from the sequence's pre-level window, won (the tester's finish button).
-                var tasks = Window<UIBaseWindow>("TasksForLevelAdvanced");
-                Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Match3Scene" && (tasks = Window<UIBaseWindow>("TasksForLevelAdvanced")).IsWindowCompletelyOpen(), 30));
-                InFrame(() => Press(tasks, "PlayButton"));
-                Assert.True(Engine.RunUntil(() => SessionAssistant.IsPlaying, 30));
-                Assert.Equal(LevelSequenceMod.Default, LevelLoadController.SequenceMode);
-                Assert.Equal(15, LevelLoadController.LoadedLevelNum);
-                Assert.Equal(DailyChallengeState.Progress, challenge.CurrentState);
-                InFrame(MonoSingleton<HUDController>.Instance.FinishButton.onClick.Invoke);
-                var done = Window<UIBaseWindow>("SequenceComplete");
-                Assert.True(Opens(done));
-                Assert.Equal(DailyChallengeState.Completed, challenge.CurrentState);
-                InFrame(() => Press(done, "ContinueButton"));
-
-                Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60));
-                Assert.True(Game.MagicBox.GetPetAnimalByName("Dog").Unlocked);
-                Assert.NotNull(Game.GetCharacterByName("Dog"));
-                Assert.True(Window<UIMagicBoxWindow>("MagicBox").IsPetsTabOpened);
-            }
-        }
 
         [Fact]
         public void TheWonDogIsFedOnServerTimeAndRewardedAndAliceWearsTheWonDress()
@@ -202,7 +140,6 @@ namespace Game.Tests
         [Fact]
         public void LivesAreAskedAndSentToFacebookFriendsAndTakenFromTheInbox()
         {
-            ForgetFacebookListeners();
             FB.LocalUser.Friends.Add(new FB.Friend { Id = "201", Name = "Ann" });
             FB.AppRequests.Clear();
             string me = FB.LocalUser.Id;
@@ -253,10 +190,7 @@ namespace Game.Tests
                 }
                 finally
                 {
-                    FacebookActions.FacebookLogout();
-                    typeof(FacebookActions).GetField("_friends", BindingFlags.NonPublic | BindingFlags.Static)
-                        .SetValue(null, new List<FacebookActions.FriendInfo>());
-                    FB.LocalUser = new FB.LocalAccount();
+                    ServicesTests.LogOutOfFacebook();
                 }
             }
         }
@@ -524,8 +458,6 @@ namespace Game.Tests
                 Press(forced, "DownloadButton");
                 Assert.Equal("GameStart", SceneManager.GetActiveScene().name);
             }
-            // The stopped start screen still listens to Facebook log-ins; a new run of the game would not.
-            ForgetFacebookListeners();
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Xml;
 using Assets.Scripts.Cutscene;
@@ -8,9 +7,9 @@ using Assets.Scripts.Quests;
 using Host;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Garden;
 
 namespace Game.Tests
 {
@@ -22,7 +21,7 @@ namespace Game.Tests
     public class GardenStoryTests
     {
         [Fact]
-        public void StarsStartQuestsAndFinishingThemOpensTheNextDayTheNextChapterAndTheEventPack()
+        public void StarsStartQuestsThatBuildAndCustomiseTheFountainAndOpenTheNextDayTheNextChapterAndTheEventPack()
         {
             // The server also lists location 2's bundle, and location_22, which is not one of location 2's.
             using (var garden = new Garden(setup: server => server.BundleNames.AddRange(new[] { "location_2", "location_22" })))
@@ -35,16 +34,33 @@ namespace Game.Tests
                 Assert.Equal(1, Game.GetStars());
                 Assert.Equal(100 - 10 + 50, Game.GetCoins()); // the skip, then the day's reward mail
 
+                Assert.Equal(Building.State.Built, Fountain.CurrentState);
+                Assert.Equal("fountain_repairing", Fountain.CurrentSkin);
+
+                // Painting the fountain (free, through the customise window) opens the next chapter.
                 StartFromJournal("paint_fountain");
-                Assert.True(Engine.RunUntil(() => Window<UICustomizeBuildingWindow>("CustomizeBuilding").IsWindowVisible(), 5));
-                Press(Window<UICustomizeBuildingWindow>("CustomizeBuilding"), "AcceptButton");
+                var customize = Window<UICustomizeBuildingWindow>("CustomizeBuilding");
+                Assert.True(Engine.RunUntil(customize.IsWindowVisible, 5));
+                Press(customize, "AcceptButton");
                 Assert.True(Engine.RunUntil(CutsceneDone, 5));
+                Assert.Equal(Building.State.Customizeable, Fountain.CurrentState);
+                Assert.Equal("fountain_stone", Fountain.CurrentSkin);
                 Assert.Equal("garden", Quests.CurrentChaperId);
                 Assert.Equal(new[] { "location_2" }, Game.Locations.GetLoadedBundlesByLocationIndex());
-
-                // The spring pack also waits for match-3 level 3; then its quest gets a journal row.
+                // The spring pack also waits for match-3 level 3.
                 Assert.False(Quests.EventPacks["spring"].IsEventPackUnlocked());
-                Game.CompleteMatch3Level(0, 0);
+
+                // The marble skin costs 200: with 140 coins the purchase fails and the preview goes back; a won level
+                // (level 3, 100 coins) pays for it.
+                BuyMarble();
+                Assert.Equal("fountain_stone", Fountain.Object.buildingSkins.Single(s => s.activeSelf).name);
+                Game.CompleteMatch3Level(0, 100);
+                BuyMarble();
+                Assert.Equal(40, Game.GetCoins());
+                Assert.Equal("fountain_marble", Fountain.CurrentSkin);
+                Assert.Equal("fountain_marble", Fountain.Object.buildingSkins.Single(s => s.activeSelf).name);
+
+                // At level 3 the spring pack's quest gets a journal row.
                 Press(GameObject.Find("JournalButton"));
                 Assert.Contains("spring_bench", QuestRows());
             }
@@ -68,36 +84,6 @@ namespace Game.Tests
                 Assert.False(dialogue.IsWindowVisible());
                 Assert.Equal("story_fountain", Game.Journal.GetUnlockedStoryPhotos().Single().Id);
                 ResourceManager.GetGameSettings().readFromScObj = false;
-            }
-        }
-
-        [Fact]
-        public void TheFountainIsBuiltThroughTheActionsThenCustomisedForFreeAndWithCoins()
-        {
-            using (var garden = new Garden())
-            {
-                Assert.True(garden.Running);
-                Game.CompleteMatch3Level(1, 100);
-                PlayDayOne();
-                Assert.Equal(Building.State.Built, Fountain.CurrentState);
-                Assert.Equal("fountain_repairing", Fountain.CurrentSkin);
-
-                StartFromJournal("paint_fountain");
-                var customize = Window<UICustomizeBuildingWindow>("CustomizeBuilding");
-                Assert.True(Engine.RunUntil(customize.IsWindowVisible, 5));
-                Press(customize, "AcceptButton");
-                Assert.True(Engine.RunUntil(CutsceneDone, 5));
-                Assert.Equal(Building.State.Customizeable, Fountain.CurrentState);
-                Assert.Equal("fountain_stone", Fountain.CurrentSkin);
-
-                // The marble skin costs 200: with 140 coins the purchase fails and the preview goes back.
-                BuyMarble();
-                Assert.Equal("fountain_stone", Fountain.Object.buildingSkins.Single(s => s.activeSelf).name);
-                Game.CompleteMatch3Level(0, 100);
-                BuyMarble();
-                Assert.Equal(40, Game.GetCoins());
-                Assert.Equal("fountain_marble", Fountain.CurrentSkin);
-                Assert.Equal("fountain_marble", Fountain.Object.buildingSkins.Single(s => s.activeSelf).name);
             }
         }
 
@@ -227,10 +213,7 @@ namespace Game.Tests
         static GameController Game => GameController.Instance;
         static QuestSystem Quests => QuestSystem.Instance;
         static Building Fountain => Game.Locations.GetBuildingByName("fountain");
-        static T Window<T>(string name) where T : UIBaseWindow => UIMainController.Instance.GetWindow<T>(name);
         static bool CutsceneDone() => !ActionManager.Instance.IsRunning;
-        static void Press(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
-        static void Press(Component window, string button) => Press(window.transform.Find(button).gameObject);
         static string[] QuestRows() => Window<UIQuestJournalWindow>("Journal").questsContainer.elementsRoot.Cast<Transform>().Select(t => t.name).ToArray();
 
         // The journal button, then the star button of the quest's row.
@@ -306,14 +289,8 @@ namespace Game.Tests
         // The start screen of a new launch on the saves of a data folder, before Start is pressed.
         static void OpenStartScreen(string folder)
         {
-            Engine.Reset();
-            foreach (var type in new[] { typeof(GameServer), typeof(GlobalStorageController) })
-                type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Engine.AssetsRoot = Repo.Path("Assets");
-            Application.persistentDataPath = folder;
-            Scenes.Register();
-            SceneManager.LoadScene(Scenes.GameStart);
-            Engine.RunUntil(() => Scenes.StartScreen != null && Scenes.StartScreen.IsWindowCompletelyOpen(), 5);
+            NewProcess(folder);
+            Garden.OpenStartScreen();
         }
 
         // Types into the cheat tool's field and presses its Change button; answers what it says then.

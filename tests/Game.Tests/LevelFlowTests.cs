@@ -2,7 +2,6 @@ extern alias analytics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Text.Json.Nodes;
 using analytics::AnalyticsServerStandIn;
 using Assets.Scripts.Core;
@@ -13,6 +12,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Garden;
 using static Game.Tests.Match3Game;
 using Tutorial = Match3Engine.FUEController;
 
@@ -34,30 +34,6 @@ namespace Game.Tests
         /// rest of what the button does.
         /// </summary>
         static void Press(Button button) => InFrame(button.onClick.Invoke);
-
-        /// <summary>Something a player's finger does, in a frame.</summary>
-        static void InFrame(Action press)
-        {
-            var finger = new GameObject("Finger").AddComponent<Finger>();
-            finger.Press = press;
-            Engine.Frame();
-            if (finger.Error != null) ExceptionDispatchInfo.Capture(finger.Error).Throw();
-        }
-
-        sealed class Finger : MonoBehaviour
-        {
-            public Action Press;
-            public Exception Error;
-
-            void Update()
-            {
-                try { Press?.Invoke(); }
-                catch (Exception e) { Error = e; }
-                Press = null;
-            }
-        }
-
-        static bool Opens(UIBaseWindow window) => Engine.RunUntil(window.IsWindowCompletelyOpen, 10);
 
         /// <summary>The level shown and played, its board settled.</summary>
         static bool LevelRuns()
@@ -277,6 +253,10 @@ namespace Game.Tests
             Press(Finish("SequenceComplete"), "ContinueButton");
             Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
             Assert.Equal(DailyChallengeState.Completed, challenge.CurrentState);
+            // Its dog joins the garden, shown in the magic box's pets tab.
+            Assert.True(Player.MagicBox.GetPetAnimalByName("Dog").Unlocked);
+            Assert.NotNull(Player.GetCharacterByName("Dog"));
+            Assert.True(((UIMagicBoxWindow)Window("MagicBox")).IsPetsTabOpened);
         }
 
         /// <summary>Waits for the tutorial's popup to show a step's text (its key: no language sheets).</summary>
@@ -354,17 +334,11 @@ namespace Game.Tests
         [Fact]
         public void TheLevelsAnalyticsReportItsStartBoosterRefillFailAndWinWithTheLevelEndData()
         {
-            var analytics = new StandInAnalyticsServer();
-            analytics.Start(0, 0);
+            StandInAnalyticsServer analytics = null;
             string url = null;
             try
             {
-                // The game's analytics client pointed at the stand-in (the settings restored after).
-                using var garden = new Garden(setup: s =>
-                {
-                    url = ResourceManager.GetGeneralSettings().mohicanAnalyticsUrl;
-                    ResourceManager.GetGeneralSettings().mohicanAnalyticsUrl = analytics.Url;
-                });
+                using var garden = new Garden(setup: s => analytics = ServicesTests.Analytics(out url));
                 Assert.True(garden.Running);
                 Progress.Coins = 1000;
                 Player.AddBooster(BoosterType.TwoBombs, 1);
@@ -405,13 +379,13 @@ namespace Game.Tests
             }
             finally
             {
-                if (url != null) ResourceManager.GetGeneralSettings().mohicanAnalyticsUrl = url;
-                analytics.Stop();
+                ResourceManager.GetGeneralSettings().mohicanAnalyticsUrl = url;
+                analytics?.Stop();
             }
         }
 
-        // A lost level (here from the level select; a sequence's level whose lizards ran away goes the same way) is
-        // retried itself, and its first fail offers the first deal.
+        // Out of moves, a level is lost and its first fail offers the first deal; a lost level (here from the level
+        // select; a sequence's level whose lizards ran away goes the same way) is retried itself.
         [Fact]
         public void ALostLevelIsRetriedItselfNotThePlayersNextLevel()
         {
@@ -421,6 +395,10 @@ namespace Game.Tests
             Drag(SessionAssistant.main.FindMoves().First(m => m.solution.id != 3));
             var lost = (UIOutOfMovesWindow)Window("OutOfMoves");
             Assert.True(Opens(lost));
+            Assert.Equal(0, SessionAssistant.MovesCount);
+            Assert.False(SessionAssistant.IsPlaying);
+            Assert.False(Logic.IsComplete);
+            Assert.Equal(1, Logic.FailsCount);
             Assert.Equal(ResourceManager.GetGameSettings().failDeals[0].price.ToString(), lost.CoinsCount.text);
             Press(lost, "CloseButton");
             var again = Window("TryLevelAgain");

@@ -79,8 +79,6 @@ namespace Game.Tests
             }
         }
 
-        public static UIBaseWindow Window(string name) => UIMainController.Instance.GetWindow(name);
-
         public void Dispose() => _garden.Dispose();
     }
 }

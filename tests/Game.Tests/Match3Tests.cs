@@ -3,11 +3,12 @@ using System.Linq;
 using Match3Engine;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Garden;
 using static Game.Tests.Match3Game;
 
 namespace Game.Tests
 {
-    // Level 17: 20 moves to collect 12 of fruit 3, two bombs on the board; no tutorial.
+    // Level 17: 20 moves to collect 12 of fruit 3, two bombs on the board; no tutorial. (Running out of moves: LevelFlowTests.)
     [Collection("Engine")]
     public class Match3Tests
     {
@@ -80,24 +81,6 @@ namespace Game.Tests
             Assert.True(forMoves > 0);
             Assert.Equal(coins + 50 + forMoves, player.GetCoins());
             Assert.Equal(level + 1, player.GetMatch3Level());
-        }
-
-        [Fact]
-        public void RunningOutOfMovesFailsTheLevelAndOffersADeal()
-        {
-            using var game = new Match3Game();
-            game.Play(17, seed: 4);
-            // One move left (the moves budget is set as the bot sets it), spent on a line of another fruit.
-            SessionAssistant.MovesCount = 1;
-
-            Drag(SessionAssistant.main.FindMoves().First(m => m.solution.id != 3));
-
-            Assert.Equal(0, SessionAssistant.MovesCount);
-            var window = (UIOutOfMovesWindow)Window("OutOfMoves");
-            Assert.True(Engine.RunUntil(window.IsWindowCompletelyOpen, 30), "the out-of-moves window opens");
-            Assert.False(Logic.IsComplete);
-            Assert.Equal(1, Logic.FailsCount);
-            Assert.False(SessionAssistant.IsPlaying);
         }
 
         /// <summary>The bot (a QA tool nothing in the game adds) started on the loaded level with a budget of moves.</summary>

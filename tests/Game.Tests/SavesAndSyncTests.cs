@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using Assets.Scripts.Core;
 using Assets.Scripts.Quests;
@@ -10,8 +9,8 @@ using GameServerStandIn;
 using Host;
 using SimpleJSON;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static Game.Tests.Garden;
 
 namespace Game.Tests
 {
@@ -21,12 +20,12 @@ namespace Game.Tests
         [Fact]
         public void EveryBlockSavedInPlayIsReadBackOnTheNextStart()
         {
-            string data = Directory.CreateTempSubdirectory("saves").FullName;
-            var server = NewProcess(data, null);
-            Engine.Prefabs["Dog"] = Dog;
-            try
+            string data;
+            JSONClass saved;
+            using (var garden = new Garden())
             {
-                Assert.True(Start());
+                Assert.True(garden.Running);
+                data = Application.persistentDataPath;
                 var game = GameController.Instance;
                 var storage = StorageController.Instance;
                 var progress = storage.Progress;
@@ -66,15 +65,17 @@ namespace Game.Tests
                 Engine.RunUntil(() => false, 1);
                 storage.SaveAll();
                 Engine.RunUntil(() => false, 1);
-                // The save as it is on disk, through the game's decrypter (out.json next to data.json).
+                // The save as it is on disk (encrypted), through the game's decrypter (out.json next to data.json).
+                Assert.DoesNotContain("Coins", File.ReadAllText(Path.Combine(data, "data.json")));
                 new SavesDecrypter().Decrypt();
-                var saved = JSONNode.Parse(File.ReadAllText(Path.Combine(data, "out.json"))).AsObject;
-
-                server = NewProcess(data, server);
-                Assert.True(Start());
-                game = GameController.Instance;
-                storage = StorageController.Instance;
-                progress = storage.Progress;
+                saved = JSONNode.Parse(File.ReadAllText(Path.Combine(data, "out.json"))).AsObject;
+            }
+            using (var garden = new Garden(data))
+            {
+                Assert.True(garden.Running);
+                var game = GameController.Instance;
+                var storage = StorageController.Instance;
+                var progress = storage.Progress;
                 Assert.Equal(250, game.GetCoins());
                 Assert.Equal(4, game.GetHearts());
                 Assert.True(progress.NextHeartRecoveryTime > 0);
@@ -93,11 +94,6 @@ namespace Game.Tests
                 foreach (KeyValuePair<string, JSONNode> field in saved["Progress"].AsObject)
                     if (field.Key != "SaveTime" && field.Key != "PlayDuration") Assert.Equal(field.Value.Value, again["Progress"][field.Key].Value);
             }
-            finally
-            {
-                Engine.Prefabs.Remove("Dog");
-                Stop(server);
-            }
         }
 
         [Theory]
@@ -105,34 +101,35 @@ namespace Game.Tests
         [InlineData(false)]
         public void AServerSaveThatDiffersIsResolvedByThePlayersChoice(bool keepLocal)
         {
-            string data = Directory.CreateTempSubdirectory("saves").FullName;
-            var server = NewProcess(data, null);
-            try
+            string data;
+            // The first start makes the account and its server save.
+            using (var garden = new Garden())
             {
-                // The first start makes the account and its server save.
-                Assert.True(Start());
+                Assert.True(garden.Running);
+                data = Application.persistentDataPath;
                 GameController.Instance.AddRewardCoins(100);
                 StorageController.Instance.SaveAll();
                 Engine.RunUntil(() => false, 1);
-                server = NewProcess(data, server);
-                // Meanwhile another device saved further on the same account.
-                lock (server.Sync)
-                {
-                    var account = server.State.Accounts.Single();
-                    var state = JsonNode.Parse(account.State);
-                    state["Progress"]["Coins"] = 900;
-                    state["Progress"]["Match3Level"] = 7;
-                    account.State = state.ToJsonString();
-                }
-                PressStart();
-                var resolver = UIMainController.Instance.GetWindow<UISavesResolver>("SavesResolverWindow");
-                Assert.True(Engine.RunUntil(resolver.IsWindowCompletelyOpen, 30));
+            }
+            // Meanwhile another device saved further on the same account: the next start stops at the resolver.
+            using (var garden = new Garden(data, s =>
+                   {
+                       var account = s.State.Accounts.Single();
+                       var state = JsonNode.Parse(account.State);
+                       state["Progress"]["Coins"] = 900;
+                       state["Progress"]["Match3Level"] = 7;
+                       account.State = state.ToJsonString();
+                   }))
+            {
+                Assert.False(garden.Running);
+                var resolver = Window<UISavesResolver>("SavesResolverWindow");
+                Assert.True(resolver.IsWindowCompletelyOpen());
                 Assert.Equal("100", resolver.currentCoinsText.text);
                 Assert.Equal("900", resolver.serverCoinsText.text);
                 Assert.Equal("7", resolver.serverLevelText.text);
                 Press(resolver, keepLocal ? "CurrentGameButton" : "ServerSavesButton");
-                var confirm = UIMainController.Instance.GetWindow<UIResolveConfirmationPopup>("ResolveConfirmation");
-                Assert.True(Engine.RunUntil(confirm.IsWindowCompletelyOpen, 5));
+                var confirm = Window<UIResolveConfirmationPopup>("ResolveConfirmation");
+                Assert.True(Opens(confirm));
                 Press(confirm, "AcceptButton");
 
                 Assert.True(Engine.RunUntil(Scenes.GardenIsRunning, 300));
@@ -141,32 +138,30 @@ namespace Game.Tests
                 Assert.Equal(coins, GameController.Instance.GetCoins());
                 Assert.Equal(level, GameController.Instance.GetMatch3Level());
                 // The save the player chose is the server's too (numbers may come quoted, as SimpleJSON writes them).
-                lock (server.Sync)
-                    Assert.Equal(coins.ToString(), JsonNode.Parse(server.State.Accounts.Single().State)["Progress"]["Coins"].ToString());
-            }
-            finally
-            {
-                Stop(server);
+                lock (garden.Server.Sync)
+                    Assert.Equal(coins.ToString(), JsonNode.Parse(garden.Server.State.Accounts.Single().State)["Progress"]["Coins"].ToString());
             }
         }
 
         [Fact]
         public void AnOfflineEventQueuedInPlayerPrefsIsSentOnTheNextCheckAndCleared()
         {
-            string data = Directory.CreateTempSubdirectory("saves").FullName;
-            var server = NewProcess(data, null);
-            try
+            string data, session;
+            using (var garden = new Garden())
             {
-                Assert.True(Start());
-                string session = GameServer.Instance.GetCurrentSessionId();
+                Assert.True(garden.Running);
+                data = Application.persistentDataPath;
+                session = GameServer.Instance.GetCurrentSessionId();
                 // The server goes away; a level end is tracked and the save keeps it in PlayerPrefs.
-                server.Stop();
+                garden.Server.Stop();
                 GameServer.Instance.SessionTracker.AddEvent(GameServerOfflineEventType.SetLevel);
                 StorageController.Instance.SaveAll();
                 Assert.Contains("SET_LEVEL", PlayerPrefs.GetString("SESSIONS_HISTORY"));
-
-                server = NewProcess(data, server);
-                Assert.True(Start());
+            }
+            using (var garden = new Garden(data))
+            {
+                Assert.True(garden.Running);
+                var server = garden.Server;
                 // The next state.check (every 20 s of game time) sends the queue under its own session.
                 Func<RecordedRequest> sent = () => { lock (server.Sync) return server.Requests.FirstOrDefault(r => r.Path == "track.offline"); };
                 Assert.True(Engine.RunUntil(() => sent() != null, 25));
@@ -177,67 +172,6 @@ namespace Game.Tests
                 GameServer.Instance.SessionTracker.SaveSession();
                 Assert.DoesNotContain("SET_LEVEL", PlayerPrefs.GetString("SESSIONS_HISTORY"));
             }
-            finally
-            {
-                Stop(server);
-            }
-        }
-
-        static void Press(Component window, string button) => window.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-
-        // A new process of the game on the data folder: the engine and the game's process-wide objects (GameServer,
-        // GlobalStorageController) start afresh, as they do when the app is started again; the stand-in server
-        // (kept in a folder under data) is started anew from its folder.
-        static StandInGameServer NewProcess(string data, StandInGameServer running)
-        {
-            running?.Stop();
-            Engine.Reset();
-            Engine.AssetsRoot = Repo.Path("Assets");
-            Application.persistentDataPath = data;
-            foreach (var type in new[] { typeof(GameServer), typeof(GlobalStorageController) })
-                type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            var server = new StandInGameServer();
-            server.Start(0, Engine.AssetsRoot, Path.Combine(data, "gameserver"));
-            var settings = ResourceManager.GetGeneralSettings();
-            s_url = s_url ?? settings.serverBaseUrl;
-            settings.serverBaseUrl = server.BaseUrl;
-            return server;
-        }
-
-        static string s_url;
-
-        static void Stop(StandInGameServer server)
-        {
-            server.Stop();
-            ResourceManager.GetGeneralSettings().serverBaseUrl = s_url;
-            s_url = null;
-            foreach (var type in new[] { typeof(GameServer), typeof(GlobalStorageController) })
-                type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        }
-
-        // The pet's character in the location bundle: a character named Dog.
-        static GameObject Dog()
-        {
-            var go = new GameObject("Dog");
-            go.SetActive(false);
-            SceneParts.Add<CharacterSystem.CharacterAnimatorController>(go);
-            SceneParts.Add<CharacterSystem.BaseCharacter>(go).characterName = "Dog";
-            return go;
-        }
-
-        // The start as the host does it: GameStart, the Start button, frames until the garden runs.
-        static bool Start()
-        {
-            PressStart();
-            return Engine.RunUntil(Scenes.GardenIsRunning, 300);
-        }
-
-        static void PressStart()
-        {
-            Scenes.Register();
-            SceneManager.LoadScene(Scenes.GameStart);
-            Engine.RunUntil(() => Scenes.StartScreen != null && Scenes.StartScreen.IsWindowCompletelyOpen(), 5);
-            Scenes.PressStart();
         }
     }
 }

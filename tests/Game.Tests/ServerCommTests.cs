@@ -1,5 +1,4 @@
 extern alias analytics;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -32,9 +31,8 @@ namespace Game.Tests
         [Fact]
         public void ServerCommMakesAnAccountReportsKeepsAliveAndLogsInWithTheSavedIdNextTime()
         {
-            Engine.Reset();
-            string data = Directory.CreateTempSubdirectory("servercomm").FullName;
-            Application.persistentDataPath = data;
+            Garden.NewProcess();
+            string data = Application.persistentDataPath;
             var server = new StandInAnalyticsServer();
             server.Start(0, 0);
             try
@@ -56,8 +54,7 @@ namespace Game.Tests
                 Assert.True(loggedIn);
 
                 // The next launch logs in with the saved id.
-                Engine.Reset();
-                Application.persistentDataPath = data;
+                Garden.NewProcess(data);
                 Start(server.TcpPort, null);
                 lock (server.Sync)
                 {

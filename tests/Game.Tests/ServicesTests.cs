@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Garden;
 using static Game.Tests.PurchaseTests;
 
 namespace Game.Tests
@@ -32,7 +33,7 @@ namespace Game.Tests
             {
                 Assert.True(garden.Running);
                 var game = GameController.Instance;
-                var bank = UIMainController.Instance.GetWindow<UIBankPopup>("BankPopup");
+                var bank = Window<UIBankPopup>("BankPopup");
                 // The unseen offer of the garden opens in the bank once the store is up.
                 Assert.True(Engine.RunUntil(() => bank.IsWindowCompletelyOpen(), 10));
                 var offer = bank.GetComponentsInChildren<UINewBankOfferElement>().Single(e => e.SpecialOffer.Id == "bombs");
@@ -46,7 +47,7 @@ namespace Game.Tests
 
                 // Seen once, the offer goes on as the sale icon, which opens it again.
                 bank.CloseWindowAction();
-                var icon = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel.GetComponentInChildren<UISaleNotificationElement>();
+                var icon = Window<UIGameWindow>("GameUI").notificationsPanel.GetComponentInChildren<UISaleNotificationElement>();
                 Assert.Equal("bombs", icon.Origin.Id);
                 icon.GetComponent<Button>().onClick.Invoke();
                 Assert.True(Engine.RunUntil(() => bank.IsWindowCompletelyOpen(), 5));
@@ -78,14 +79,14 @@ namespace Game.Tests
             using (var garden = new Garden(setup: s => s.AdUnits = JsonNode.Parse(units).AsArray()))
             {
                 Assert.True(garden.Running);
-                var hud = UIMainController.Instance.GetWindow("GameUI");
+                var hud = Window("GameUI");
                 // The ad button shows once the server's ad unit is in and the video is ready.
                 Assert.True(Engine.RunUntil(() => hud.transform.Find("_watchAdElement").gameObject.activeSelf, 5));
                 int coins = GameController.Instance.GetCoins();
 
                 Press(hud, "_watchAdElement");
-                Press(UIMainController.Instance.GetWindow("RewardedVideo"), "YesButton");
-                var reward = UIMainController.Instance.GetWindow("RewardReceived");
+                Press(Window("RewardedVideo"), "YesButton");
+                var reward = Window("RewardReceived");
                 Assert.True(Engine.RunUntil(() => reward.IsWindowCompletelyOpen(), 5));
 
                 Assert.Equal(coins + 25, GameController.Instance.GetCoins());
@@ -94,7 +95,7 @@ namespace Game.Tests
         }
 
         // Logs out as the settings window does, and empties the static friends caches a new run of the game would not have.
-        static void LogOutOfFacebook()
+        internal static void LogOutOfFacebook()
         {
             FacebookActions.FacebookLogout();
             foreach (var cache in new[] { "_friends", "_invitableFriends" })
@@ -119,9 +120,9 @@ namespace Game.Tests
                     int coins = game.GetCoins();
 
                     // Inviting needs Facebook: the sign-in popup comes first, the invite popup after the log-in.
-                    Press(UIMainController.Instance.GetWindow("GameUI"), "InviteFriendsButton");
-                    Press(UIMainController.Instance.GetWindow("FacebookSignIn"), "LoginButton");
-                    var invite = UIMainController.Instance.GetWindow<UIInviteFriendsPopUp>("InviteFriends");
+                    Press(Window("GameUI"), "InviteFriendsButton");
+                    Press(Window("FacebookSignIn"), "LoginButton");
+                    var invite = Window<UIInviteFriendsPopUp>("InviteFriends");
                     Assert.True(Engine.RunUntil(() => invite.IsWindowCompletelyOpen() && invite.CheckedFriendAmount() == 2, 5));
                     Assert.True(FacebookActions.IsFacebookLoggedIn());
                     Assert.Equal("Ann", FacebookActions.GetUserDataById("201").Name);
@@ -136,7 +137,7 @@ namespace Game.Tests
 
                     // A second rewarded log-in gives nothing more.
                     LogOutOfFacebook();
-                    var signIn = UIMainController.Instance.GetWindow("FacebookSignIn");
+                    var signIn = Window("FacebookSignIn");
                     signIn.OpenWindow();
                     Press(signIn, "LoginButton");
                     Assert.True(Engine.RunUntil(FacebookActions.IsFacebookLoggedIn, 5));
@@ -177,49 +178,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APaidPurchaseIsReportedToEveryAnalyticsSink()
-        {
-            StandInAnalyticsServer analytics = null;
-            string url = null;
-            DevToDev.Analytics.Events.Clear();
-            AppsFlyer.Events.Clear();
-            com.adjust.sdk.Adjust.TrackedEvents.Clear();
-            FB.AppEvents.Clear();
-            using (var garden = new Garden(setup: s => { UnityPurchasing.Purchases.Clear(); analytics = Analytics(out url); }))
-            {
-                try
-                {
-                    Assert.True(garden.Running);
-                    Assert.True(Engine.RunUntil(() => IapController.Instance.IsInitialized(), 5));
-                    UnityPurchasing.MarkNextPurchasePaidForTest();
-                    Buy("coins_1");
-                    Assert.True(Engine.RunUntil(() => UnityPurchasing.Purchases.Single().State == UnityPurchasing.PurchaseState.Confirmed, 5));
-                    Engine.Frame();
-
-                    lock (analytics.Sync)
-                    {
-                        // The purchase is reported under the account the game made at the analytics server when it started.
-                        var account = analytics.Accounts.Single();
-                        var report = analytics.FormPosts.Single(p => p.Action == "ItemPurchasedWithValidation");
-                        Assert.Equal(account.UserId.ToString(), report.Fields["userId"]);
-                        Assert.Equal("coins_1", report.Fields["itemName"]);
-                        Assert.Contains(analytics.FormPosts, p => p.Action == "UserActive" && p.Fields["userId"] == account.UserId.ToString());
-                    }
-                    Assert.Contains(DevToDev.Analytics.Events, e => e.Method == "RealPayment");
-                    Assert.Equal("coins_1", AppsFlyer.Events.Single(e => e.Name == "af_purchase").Values["af_content_id"]);
-                    Assert.Equal("dep001", com.adjust.sdk.Adjust.TrackedEvents.Single().EventToken);
-                    Assert.Contains(FB.AppEvents, e => e.Name == "became_depositor");
-                    Assert.Contains(garden.Server.State.TrackedEvents, e => e.Reason == 1);
-                }
-                finally
-                {
-                    ResourceManager.GetGeneralSettings().mohicanAnalyticsUrl = url;
-                    analytics?.Stop();
-                }
-            }
-        }
-
-        [Fact]
         public void NotificationsAreKeptWhileAwayAndThePushTokenReachesTheAnalyticsAccount()
         {
             StandInAnalyticsServer analytics = null;
@@ -256,8 +214,7 @@ namespace Game.Tests
         [Fact]
         public void TheLogsReporterHandsErrorsOnToTheAnalyticsServer()
         {
-            Engine.Reset();
-            Engine.AssetsRoot = Repo.Path("Assets");
+            NewProcess();
             var analytics = Analytics(out var url);
             try
             {

@@ -32,7 +32,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
         public Vector2 delta { get; set; }
         public bool dragging { get; set; }
     }
@@ -41,6 +40,5 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject { get; set; }
         public float distance;
-        public Vector2 screenPosition;
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) { if (d != null) m_listeners.Add(d); }
         protected void Remove(Delegate d) { int i = m_listeners.LastIndexOf(d); if (i >= 0) m_listeners.RemoveAt(i); }
         public void RemoveAllListeners() => m_listeners.Clear();
-        public int GetPersistentEventCount() => 0;
         protected Delegate[] Snapshot() => m_listeners.ToArray();
     }
 

@@ -8,9 +8,7 @@ namespace UnityEngine.UI
     public class LayoutElement : MonoBehaviour
     {
         public float minWidth { get; set; } = -1f;
-        public float minHeight { get; set; } = -1f;
         public float preferredWidth { get; set; } = -1f;
-        public float preferredHeight { get; set; } = -1f;
     }
 
     public abstract class LayoutGroup : MonoBehaviour
@@ -20,7 +18,6 @@ namespace UnityEngine.UI
 
     public class HorizontalLayoutGroup : LayoutGroup
     {
-        public float spacing { get; set; }
         public bool childForceExpandWidth { get; set; } = true;
         public bool childForceExpandHeight { get; set; } = true;
     }
@@ -29,7 +26,6 @@ namespace UnityEngine.UI
     {
         public RectTransform content { get; set; }
         public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; }
     }
 
     public class GraphicRaycaster : MonoBehaviour

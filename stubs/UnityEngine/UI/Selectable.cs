@@ -10,7 +10,6 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
         public Sprite disabledSprite { get; set; }
     }
 
@@ -18,7 +17,6 @@ namespace UnityEngine.UI
     {
         public bool interactable { get; set; } = true;
         public SpriteState spriteState { get; set; }
-        public bool IsInteractable() => interactable;
     }
 
     public class Button : Selectable

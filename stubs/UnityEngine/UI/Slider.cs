@@ -16,11 +16,6 @@ namespace UnityEngine.UI
         public float minValue { get => m_min; set { m_min = value; Set(m_value); } }
         public float maxValue { get => m_max; set { m_max = value; Set(m_value); } }
         public float value { get => m_value; set => Set(value); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_min, m_max) ? 0f : Mathf.InverseLerp(m_min, m_max, m_value);
-            set => this.value = Mathf.Lerp(m_min, m_max, value);
-        }
 
         void Set(float input)
         {

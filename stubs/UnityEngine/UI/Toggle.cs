@@ -62,7 +62,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() => m_toggles.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => m_toggles.Where(t => t.isOn);
 
         public void SetAllTogglesOff()
         {
