@@ -75,6 +75,7 @@ namespace Host
             Add<GameServerUpdater>(server, enabled: false);
 
             Add<AssetBundlesLoader>(scene.Root("AssetBundlesLoader"));
+            Add<LogsReporter>(scene.Root("LogsReporter"));
 
             // AnalyticsController wants AppsFlyerAnalytics on its own object; the object is kept across scenes.
             var analytics = scene.Root("Analytics");
