@@ -96,7 +96,7 @@ public class ClientSocket
             {
                 if (!fromWorkerFlag)
                 {
-                    m_workerThread.Abort();
+                    m_stopFlag = true;
                 }
                 m_workerThread = null;
             }
