@@ -140,7 +140,7 @@ namespace UnityEngine.Purchasing
 
         public bool availableToPurchase
         {
-            get { return true; }
+            get { return metadata != null; }
         }
 
         // Set by a paid purchase; null until then.

@@ -8,7 +8,8 @@
 //    \\\"productId\\\":…,\\\"purchaseTime\\\":…,\\\"purchaseState\\\":0,\\\"purchaseToken\\\":…}\",
 //    \"signature\":\"<base64 SHA-256 of json: a checksum, there is no Google key here>\"}"}
 // Initialize hands the listener a controller holding the products the game configured (store id from
-// the GooglePlay entry of IDs, each at 0.99 USD), or OnInitializeFailed(NoProductsAvailable) when none were added. Answers come on the next
+// the GooglePlay entry of IDs, each at its price in UnityPurchasing.Prices, else not available to purchase), or
+// OnInitializeFailed(NoProductsAvailable) when none were added. Answers come on the next
 // frame, as the real store answers. Every purchase is kept in UnityPurchasing.Purchases (a test can
 // read it): declined, pending (ProcessPurchase said Pending), completed, or confirmed by
 // ConfirmPendingPurchase. RestoreTransactions has nothing to restore and answers true.
@@ -18,6 +19,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using StandIns;
 
 namespace UnityEngine.Purchasing
@@ -45,6 +47,10 @@ namespace UnityEngine.Purchasing
 
         public static readonly List<PurchaseRecord> Purchases = new List<PurchaseRecord>();
 
+        // The store's price list, store id → USD: Initialize lists the project's product data (Resources/StoreProductsData);
+        // a test lists the products of the offers it serves.
+        public static readonly Dictionary<string, decimal> Prices = new Dictionary<string, decimal>();
+
         static bool s_nextPurchasePaid;
         static int s_lastOrder;
 
@@ -56,7 +62,12 @@ namespace UnityEngine.Purchasing
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var products = builder.Products.Select(d => new Product(d, new ProductMetadata(0.99m, "USD"))).ToArray();
+            foreach (var data in JObject.Parse(Resources.Load<TextAsset>("StoreProductsData").text)["ProductsData"])
+            {
+                Prices[(string)data["gpProductId"]] = (decimal)data["price"];
+            }
+            decimal price;
+            var products = builder.Products.Select(d => new Product(d, Prices.TryGetValue(d.storeSpecificId, out price) ? new ProductMetadata(price, "USD") : null)).ToArray();
 
             NextFrame.Post(() =>
             {

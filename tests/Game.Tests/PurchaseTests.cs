@@ -62,39 +62,40 @@ namespace Game.Tests
                     int coins = GameController.Instance.GetCoins();
 
                     UnityPurchasing.MarkNextPurchasePaidForTest();
-                    Buy("coins_1");
+                    Buy("coins_2");
                     var purchase = UnityPurchasing.Purchases.Single();
                     Assert.True(Engine.RunUntil(() => purchase.State == UnityPurchasing.PurchaseState.Confirmed, 5));
                     Engine.Frame();
 
-                    Assert.Equal(coins + 100, GameController.Instance.GetCoins());
-                    Assert.Equal(1, StorageController.Instance.IAPHistory.GetItems().Single(i => i.ProductKey == "coins_1").PurchaseCount);
+                    Assert.Equal(coins + 600, GameController.Instance.GetCoins());
+                    Assert.Equal(1, StorageController.Instance.IAPHistory.GetItems().Single(i => i.ProductKey == "coins_2").PurchaseCount);
                     Assert.True(garden.Server.State.Deposits.Single().Accepted);
+                    Assert.Equal(4.99, garden.Server.State.Deposits[0].Amount, 2);
                     lock (analytics.Sync)
                     {
                         // Reported under the account the game made at the analytics server when it started.
                         var account = analytics.Accounts.Single();
                         var report = analytics.FormPosts.Single(p => p.Action == "ItemPurchasedWithValidation");
                         Assert.Equal(account.UserId.ToString(), report.Fields["userId"]);
-                        Assert.Equal("coins_1", report.Fields["itemName"]);
+                        Assert.Equal("coins_2", report.Fields["itemName"]);
                         Assert.Contains(analytics.FormPosts, p => p.Action == "UserActive" && p.Fields["userId"] == account.UserId.ToString());
                     }
                     Assert.Contains(DevToDev.Analytics.Events, e => e.Method == "RealPayment");
-                    Assert.Equal("coins_1", AppsFlyer.Events.Single(e => e.Name == "af_purchase").Values["af_content_id"]);
+                    Assert.Equal("coins_2", AppsFlyer.Events.Single(e => e.Name == "af_purchase").Values["af_content_id"]);
                     Assert.Equal("dep001", Adjust.TrackedEvents.Single().EventToken);
                     Assert.Contains(FB.AppEvents, e => e.Name == "became_depositor");
                     Assert.Contains(garden.Server.State.TrackedEvents, e => e.Reason == 1);
 
                     // The store hands the same transaction over again: the server refuses its used receipt, nothing is given.
-                    var product = ((IAPMobileProduct)IapController.Instance.ProductsStorage.GetItemByProductKey("coins_1")).MobileProductData;
+                    var product = ((IAPMobileProduct)IapController.Instance.ProductsStorage.GetItemByProductKey("coins_2")).MobileProductData;
                     var again = (PurchaseEventArgs)Activator.CreateInstance(typeof(PurchaseEventArgs), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { product }, null);
                     Assert.Equal(PurchaseProcessingResult.Pending, ((IStoreListener)IapController.Instance.PaymentSystem).ProcessPurchase(again));
                     Assert.True(Engine.RunUntil(() => garden.Server.State.Deposits.Count == 2, 5));
                     Engine.RunUntil(() => false, 1);
 
                     Assert.Equal("receipt already used", garden.Server.State.Deposits[1].Refusal);
-                    Assert.Equal(coins + 100, GameController.Instance.GetCoins());
-                    Assert.Equal(1, StorageController.Instance.IAPHistory.GetItems().Single(i => i.ProductKey == "coins_1").PurchaseCount);
+                    Assert.Equal(coins + 600, GameController.Instance.GetCoins());
+                    Assert.Equal(1, StorageController.Instance.IAPHistory.GetItems().Single(i => i.ProductKey == "coins_2").PurchaseCount);
                 }
                 finally
                 {

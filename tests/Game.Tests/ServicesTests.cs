@@ -29,7 +29,7 @@ namespace Game.Tests
         [Fact]
         public void OffersAreShownAndBoughtWithCoinsOrThroughTheStore()
         {
-            using (var garden = new Garden(setup: s => { UnityPurchasing.Purchases.Clear(); s.Offers = JsonNode.Parse(Offers).AsObject(); }))
+            using (var garden = new Garden(setup: s => { UnityPurchasing.Purchases.Clear(); UnityPurchasing.Prices["com.example.yardgame.coins_1_deal"] = 0.99m; s.Offers = JsonNode.Parse(Offers).AsObject(); }))
             {
                 Assert.True(garden.Running);
                 var game = GameController.Instance;
