@@ -136,7 +136,7 @@ public class AnalyticsWeb : MonoBehaviour
         foreach (var item in eventParams)
         {
             var value = item.Value;
-            postData.AddField(item.Key, new JSONObject(LitJson.JsonMapper.ToJson(value)));
+            postData.AddField(item.Key, value);
         }
 
         StartCoroutine(Request(eventName, postData));
@@ -188,7 +188,7 @@ public class AnalyticsWeb : MonoBehaviour
         {
             JSONObject field = new JSONObject();
             field.AddField("name", item.Key);
-            field.AddField("value", new JSONObject(LitJson.JsonMapper.ToJson(item.Value)));
+            field.AddField("value", item.Value);
             data.Add(field);
         }
 
@@ -219,7 +219,7 @@ public class AnalyticsWeb : MonoBehaviour
             {
                 var paramName = (string)jsonObject["data"][j]["name"];
                 object paramVal = jsonObject["data"][j]["value"];
-                postData.AddField(paramName, new JSONObject(paramVal.ToString()));
+                postData.AddField(paramName, paramVal);
             }
             // The request is started and the cached entry deleted right away, without waiting for
             // the send to succeed.

@@ -129,6 +129,13 @@ public class JSONObject
         AddField(name, BoolValue(val));
     }
 
+    // Not in the library, yet the game calls it (AnalyticsWeb): a SimpleJSON node goes in as the JSON it prints, any
+    // other value as the JSON Json.NET writes for it.
+    public void AddField(string name, object val)
+    {
+        AddField(name, new JSONObject(val is SimpleJSON.JSONNode ? val.ToString() : Newtonsoft.Json.JsonConvert.SerializeObject(val)));
+    }
+
     public void AddField(string name, JSONObject obj)
     {
         if (type == Type.NULL)
