@@ -40,7 +40,7 @@ public class GameServerOfflineEventsPack : IGameServerCredentials
 
     public void ResetSentEvents()
     {
-        // Events added while a request was in flight stay Waiting, so only the ones in that
+        // Events added while a request was in flight stay NotSeen, so only the ones in that
         // request are reset.
         _list.ForEach(x => { if (x.Status == GameServerOfflineEventStatus.OnSend) x.Status = GameServerOfflineEventStatus.NotSeen; });
     }
@@ -54,12 +54,12 @@ public class GameServerOfflineEventsPack : IGameServerCredentials
         if (_list.Count == 0)
             return;
 
-        // Any Sent event means a request is still in flight, so the whole batch waits for its
+        // Any OnSend event means a request is still in flight, so the whole batch waits for its
         // callback.
         if (_list.Any(x => x.Status == GameServerOfflineEventStatus.OnSend))
             return;
 
-        // Marking every event Sent before the request makes a second SendAll a no-op until the
+        // Marking every event OnSend before the request makes a second SendAll a no-op until the
         // callback settles the batch.
         _list.ForEach(x => x.Status = GameServerOfflineEventStatus.OnSend);
 
@@ -73,7 +73,7 @@ public class GameServerOfflineEventsPack : IGameServerCredentials
                 case GameServerResponseStatus.Ok:
                     RemoveSentEvents();
                     break;
-                // On a transport error the events go back to Waiting and are sent again on the
+                // On a transport error the events go back to NotSeen and are sent again on the
                 // next SendAll.
                 case GameServerResponseStatus.WWWError:
                     ResetSentEvents();
