@@ -12,8 +12,6 @@ namespace Area730.Notifications
         public string Title { get; internal set; }
         public string Body { get; internal set; }
         public long DelayMilliseconds { get; internal set; }
-        public string SmallIcon { get; internal set; }
-        public string LargeIcon { get; internal set; }
     }
 
     public class NotificationBuilder
@@ -33,13 +31,11 @@ namespace Area730.Notifications
 
         public NotificationBuilder setSmallIcon(string iconName)
         {
-            _notification.SmallIcon = iconName;
             return this;
         }
 
         public NotificationBuilder setLargeIcon(string iconName)
         {
-            _notification.LargeIcon = iconName;
             return this;
         }
 
@@ -50,9 +46,7 @@ namespace Area730.Notifications
                 Id = _notification.Id,
                 Title = _notification.Title,
                 Body = _notification.Body,
-                DelayMilliseconds = _notification.DelayMilliseconds,
-                SmallIcon = _notification.SmallIcon,
-                LargeIcon = _notification.LargeIcon
+                DelayMilliseconds = _notification.DelayMilliseconds
             };
         }
     }

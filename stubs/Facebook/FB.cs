@@ -11,7 +11,7 @@
 // - AppRequest keeps each request in FB.AppRequests (a test can read it) and answers {request,to};
 //   with no recipients there is no one to pick in the dialog, so it answers "cancelled".
 // - FB.Canvas.Pay takes no payment: every payment answers with an error (declined).
-// - ActivateApp, LogAppEvent and LogPurchase are recorded in FB.AppEvents (a test can read it).
+// - ActivateApp, LogAppEvent and LogPurchase are recorded by name in FB.AppEvents (a test can read it).
 using System.Collections.Generic;
 using System.Linq;
 using StandIns;
@@ -39,9 +39,6 @@ namespace Facebook.Unity
         public class AppEvent
         {
             public string Name;
-            public float? ValueToSum;
-            public string Currency;
-            public Dictionary<string, object> Parameters;
         }
 
         public class SentRequest
@@ -84,7 +81,7 @@ namespace Facebook.Unity
 
         public static void ActivateApp()
         {
-            Record("fb_mobile_activate_app", null, null, null);
+            Record("fb_mobile_activate_app");
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
@@ -256,29 +253,23 @@ namespace Facebook.Unity
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {
-            Record(logEvent, valueToSum, null, parameters);
+            Record(logEvent);
         }
 
         // The game's web-payment code names the parameter dictionary "eventParameters".
         public static void LogAppEvent(string logEvent, Dictionary<string, object> eventParameters)
         {
-            Record(logEvent, null, null, eventParameters);
+            Record(logEvent);
         }
 
         public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
         {
-            Record("fb_mobile_purchase", logPurchase, currency, parameters);
+            Record("fb_mobile_purchase");
         }
 
-        static void Record(string name, float? valueToSum, string currency, Dictionary<string, object> parameters)
+        static void Record(string name)
         {
-            AppEvents.Add(new AppEvent
-            {
-                Name = name,
-                ValueToSum = valueToSum,
-                Currency = currency,
-                Parameters = parameters == null ? new Dictionary<string, object>() : new Dictionary<string, object>(parameters)
-            });
+            AppEvents.Add(new AppEvent { Name = name });
         }
 
         public static class Canvas

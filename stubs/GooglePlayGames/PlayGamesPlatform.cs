@@ -2,8 +2,8 @@
 // stand-in. Nobody is signed in until the game asks (localUser.Authenticate); then, on the next frame,
 // the local account of the setting PlayGamesPlatform.LocalAccount (id, name; the host or a test may
 // replace it; null makes sign-in fail) is signed in. Activate makes this platform Social.Active.
-// Achievement progress and scores reported while signed in are kept (ReportedProgress, ReportedScores:
-// a test can read them); reports while signed out answer false. SignOut signs the user out.
+// Achievement progress reported while signed in is kept (ReportedProgress: a test can read it); reports
+// while signed out answer false. SignOut signs the user out.
 using System;
 using System.Collections.Generic;
 using StandIns;
@@ -15,21 +15,16 @@ namespace GooglePlayGames.BasicApi
 {
     public class PlayGamesClientConfiguration
     {
-        public bool RequiresGooglePlus { get; private set; }
-
         public class Builder
         {
-            bool _requireGooglePlus;
-
             public Builder RequireGooglePlus()
             {
-                _requireGooglePlus = true;
                 return this;
             }
 
             public PlayGamesClientConfiguration Build()
             {
-                return new PlayGamesClientConfiguration { RequiresGooglePlus = _requireGooglePlus };
+                return new PlayGamesClientConfiguration();
             }
         }
     }
@@ -54,12 +49,12 @@ namespace GooglePlayGames
 
         public static PlayGamesPlatform Instance
         {
-            get { return s_instance ?? (s_instance = new PlayGamesPlatform(new PlayGamesClientConfiguration.Builder().Build())); }
+            get { return s_instance ?? (s_instance = new PlayGamesPlatform()); }
         }
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
-            s_instance = new PlayGamesPlatform(configuration);
+            s_instance = new PlayGamesPlatform();
         }
 
         public static PlayGamesPlatform Activate()
@@ -72,14 +67,9 @@ namespace GooglePlayGames
 
         public readonly Dictionary<string, double> ReportedProgress = new Dictionary<string, double>();
 
-        public readonly List<KeyValuePair<string, long>> ReportedScores = new List<KeyValuePair<string, long>>();
-
-        PlayGamesPlatform(PlayGamesClientConfiguration configuration)
+        PlayGamesPlatform()
         {
-            Configuration = configuration;
         }
-
-        public PlayGamesClientConfiguration Configuration { get; private set; }
 
         public ILocalUser localUser
         {
@@ -103,12 +93,7 @@ namespace GooglePlayGames
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
-            bool signedIn = _user.authenticated;
-            if (signedIn)
-            {
-                ReportedScores.Add(new KeyValuePair<string, long>(board, score));
-            }
-            Answer(callback, signedIn);
+            Answer(callback, _user.authenticated);
         }
 
         // The achievements screen is the service's own UI; there is no screen here.

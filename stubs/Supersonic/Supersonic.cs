@@ -20,15 +20,8 @@ namespace Supersonic
 
         static bool s_rewardedVideoReady;
 
-        public static bool Started { get; private set; }
-
-        public static bool Paused { get; private set; }
-
-        public static bool TracksNetworkState { get; private set; }
-
         public static void start()
         {
-            Started = true;
         }
 
         // The app-start report goes to the ad network's servers; nothing here receives it.
@@ -52,7 +45,6 @@ namespace Supersonic
 
         public static void shouldTrackNetworkState(bool track)
         {
-            TracksNetworkState = track;
         }
 
         public static bool isRewardedVideoAvailable()
@@ -72,12 +64,10 @@ namespace Supersonic
 
         public static void onPause()
         {
-            Paused = true;
         }
 
         public static void onResume()
         {
-            Paused = false;
         }
 
         public static string getAdvertiserId()
@@ -123,11 +113,8 @@ namespace Supersonic
     {
         public static readonly SupersonicConfig Instance = new SupersonicConfig();
 
-        public bool ClientSideCallbacks { get; private set; }
-
         public void setClientSideCallbacks(bool status)
         {
-            ClientSideCallbacks = status;
         }
     }
 

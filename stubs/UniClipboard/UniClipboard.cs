@@ -1,5 +1,4 @@
-// Stand-in for the UniClipboard plugin (system clipboard): keeps the text in memory; GetText lets a
-// test read what the game copied.
+// Stand-in for the UniClipboard plugin (system clipboard): keeps the text in memory.
 public static class UniClipboard
 {
     private static string _text = string.Empty;
@@ -7,10 +6,5 @@ public static class UniClipboard
     public static void SetText(string text)
     {
         _text = text;
-    }
-
-    public static string GetText()
-    {
-        return _text;
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: AudioSource and AudioClip. No sound is made: a played clip counts as playing for its
-// length in simulated time (Time.time), or until Stop when it loops; one-shots are remembered.
-using System.Collections.Generic;
+// length in simulated time (Time.time), or until Stop when it loops.
 
 namespace UnityEngine
 {
@@ -18,13 +17,11 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public bool mute { get; set; }
         public bool loop { get; set; }
-        public List<AudioClip> playedOneShots { get; } = new List<AudioClip>();
 
         public bool isPlaying => m_playing && clip != null && (loop || Time.time < m_start + clip.length);
 
         public void Play() { m_playing = true; m_start = Time.time; }
         public void Stop() => m_playing = false;
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-        public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) playedOneShots.Add(clip); }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: UnityEngine.Social and UnityEngine.SocialPlatforms (the social platform interfaces and the
 // local platform that Social.Active answers with until another platform is activated).
 using System;
-using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -38,22 +37,12 @@ namespace UnityEngine.SocialPlatforms
     public class Local : ISocialPlatform
     {
         readonly LocalUser m_user = new LocalUser();
-        public readonly List<KeyValuePair<string, double>> reportedProgress = new List<KeyValuePair<string, double>>();
-        public readonly List<KeyValuePair<string, long>> reportedScores = new List<KeyValuePair<string, long>>();
 
         public ILocalUser localUser => m_user;
 
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            reportedProgress.Add(new KeyValuePair<string, double>(achievementID, progress));
-            callback?.Invoke(true);
-        }
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(true);
 
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            reportedScores.Add(new KeyValuePair<string, long>(board, score));
-            callback?.Invoke(true);
-        }
+        public void ReportScore(long score, string board, Action<bool> callback) => callback?.Invoke(true);
 
         public void ShowAchievementsUI() { }
     }
