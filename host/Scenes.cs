@@ -380,13 +380,6 @@ namespace Host
 
         // ------------------------------------------------------------------ Match3Scene
 
-        // TODO(lead): the level's objects are not built yet: LevelLoadController (AutoLoad), SessionAssistant,
-        // FieldAssistant, ControlAssistant, AnimationAssistant, AudioAssistant, BoostManager, FieldCamera (camera),
-        // ContentAssistant (cItems: the chip and slot prefabs by name, notes/match3.md §3.2), PoolManager (its
-        // prototype pools), HUDController (its ~25 HUD parts) and the level windows (TaskPanel, LevelComplete,
-        // OutOfMoves, TimeUp, TryLevelAgain, QuitMatch3PopUp, LizardRunAway, BuyBooster, BoosterUnlocked, Match3Alice,
-        // the Seq* windows, GameFUE). Until then the scene holds its UI root with the loading screen that the scene
-        // switch closes, so the game reaches Match3Scene and stays there.
         static void BuildMatch3Scene()
         {
             Host.Match3Scene.Build(scene => { AudioManagerObject(scene); var ui = UIRoot(scene); SceneLoadingScreen(ui, open: true); CommonPopups(ui); return ui; });
