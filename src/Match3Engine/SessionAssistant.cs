@@ -214,7 +214,8 @@ namespace Match3Engine
 
         /// <summary>
         /// Resumes play after a pause or after moves or time were bought: the logic's move or timer
-        /// watch starts again, since it ends when the limit runs out.
+        /// watch starts again, since it ends when the limit runs out, and the board and the HUD the
+        /// pause or the window hid are shown again.
         /// </summary>
         public void ContinueSession()
         {
@@ -223,6 +224,8 @@ namespace Match3Engine
             isPlaying = true;
             ControlAssistant.UnlockInput();
             logic.SoftRestart();
+            HUDController.ShowHUD();
+            FieldCamera.Instance.ShowField();
         }
 
         /// <summary>

@@ -182,6 +182,8 @@ namespace Game.Tests
             Assert.False(SessionAssistant.IsPlaying);
             Press(quit, "PlayButton");
             Assert.True(SessionAssistant.IsPlaying);
+            Engine.RunUntil(() => false, 5);
+            Assert.True(FieldCamera.Instance.IsFieldShown && MonoSingleton<HUDController>.Instance.ProgressPanelTrans.isElementShown);
             Press(MonoSingleton<HUDController>.Instance.QuitButton);
             Assert.True(Opens(quit));
             Press(quit, "CloseButton");
