@@ -447,10 +447,12 @@ namespace Host
             Parts(tasks);
             Button(tasks.gameObject, tasks.OnTapAction);
 
-            // The parent of the tutorials' popups and masks.
-            Window<UISimpleWindow>(ui, "Match3PopupsRoot", open: true);
+            // The parent of the tutorials' popups and masks, and the character: overlays that stay open and pass Back on
+            // to the level's window.
+            Window<UISimpleWindow>(ui, "Match3PopupsRoot", open: true).PreventWindowEscape(true);
 
             var alice = Window<UIMatch3AliceWindow>(ui, "Match3Alice", open: true);
+            alice.PreventWindowEscape(true);
             alice.HappyAliceTrans = Slide(Child(alice.gameObject, "HappyAlice"));
             alice.SadAliceTrans = Slide(Child(alice.gameObject, "SadAlice"));
 

@@ -31,7 +31,7 @@ public class UIBaseWindow : MonoBehaviour
     [SerializeField]
     private Transform _containerForPopups;
 
-    protected bool _blockWindowEscape;
+    protected internal bool _blockWindowEscape;
 
     private static int _foregroundCounter;
 

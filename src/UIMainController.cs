@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Root of a scene's windows: finds every UIBaseWindow under windowsRoot (active ones start open,
 /// inactive ones closed), looks windows up by nameId, drives their animations every frame and
-/// sends Back/Escape to the top open window. One per scene; Instance is the live one.
+/// sends Back/Escape to the top open window that does not prevent it (an overlay such as the
+/// level's tutorial root passes it on). One per scene; Instance is the live one.
 /// </summary>
 public class UIMainController : MonoBehaviour
 {
@@ -179,7 +180,7 @@ public class UIMainController : MonoBehaviour
         for (int i = 0; i < _windows.Count; i++)
         {
             UIBaseWindow window = _windows[i];
-            if (window != null && window.IsWindowVisible() && (top == null || window.ForegroundOrder > top.ForegroundOrder))
+            if (window != null && window.IsWindowVisible() && !window._blockWindowEscape && (top == null || window.ForegroundOrder > top.ForegroundOrder))
             {
                 top = window;
             }

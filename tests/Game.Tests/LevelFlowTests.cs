@@ -170,7 +170,11 @@ namespace Game.Tests
             Assert.True(garden.Running);
             int hearts = Player.GetHearts();
             Enter(6);
-            Press(MonoSingleton<HUDController>.Instance.QuitButton);
+            // Once the goals panel has gone, the Back key pauses the level as its quit button does.
+            Assert.True(Engine.RunUntil(Window("TaskPanel").IsWindowCompletelyClosed, 10));
+            Input.SetKey(KeyCode.Escape, true);
+            Engine.Frame();
+            Input.SetKey(KeyCode.Escape, false);
             Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
             Assert.Equal(hearts, Player.GetHearts());
 
