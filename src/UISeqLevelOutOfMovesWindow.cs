@@ -200,15 +200,14 @@ public class UISeqLevelOutOfMovesWindow : UIBaseWindow
 
     public void ButtonCloseAction()
     {
-        // The unlock count is lowered before the loss is recorded; then, as after a time-up, the retry prompt for the
-        // sequence opens.
+        // The unlock count is lowered before the loss is recorded and the level quit.
         MonoSingleton<GameController>.Instance.DailyChallenges.GetCurrentPlayingChallenge().SubstractCurrentUnlockCount();
 
-        SessionAssistant.main.EndSession();
         MonoSingleton<GameController>.Instance.LoseMatch3Level("window seq lizard run away");
+        MonoSingleton<GameController>.Instance.ClearSelectedBoosters();
+
+        MonoSingleton<GameController>.Instance.QuitMatch3Level();
 
         CloseWindow();
-
-        UIMainController.Instance.GetWindow<UITrySequenceAgainWindow>("TrySequenceAgain").OpenWindow();
     }
 }

@@ -226,20 +226,23 @@ namespace Game.Tests
             Assert.True(garden.Running);
             Assert.True(Engine.RunUntil(() => Player.DailyChallenges.GetDailyChallengeById("dc_pair") != null, 5));
             var challenge = Player.DailyChallenges.GetDailyChallengeById("dc_pair");
-            var hud = (UIGameWindow)Window("GameUI");
-            Press(hud.notificationsPanel.challengesNotificationElement.GetComponent<Button>());
-            var list = (UIDailyChallengesPopup)Window("DailyChallengesPopup");
-            Assert.True(Opens(list));
-            Press(list.ChallengesContainer.GetAllItems().Values.Single(), "Button");
-            var popup = (UIChallengesProgressPopup)Window("ChallengeProgressPopup");
-            Assert.True(Opens(popup));
-            Press(popup.PlayButton);
-
+            void OpenChallenge()
+            {
+                var hud = (UIGameWindow)Window("GameUI");
+                Press(hud.notificationsPanel.challengesNotificationElement.GetComponent<Button>());
+                var list = (UIDailyChallengesPopup)Window("DailyChallengesPopup");
+                Assert.True(Opens(list));
+                Press(list.ChallengesContainer.GetAllItems().Values.Single(), "Button");
+                var popup = (UIChallengesProgressPopup)Window("ChallengeProgressPopup");
+                Assert.True(Opens(popup));
+                Press(popup.PlayButton);
+            }
+            OpenChallenge();
             PlayNext(17);
             Press(Finish("SeqLevelComplete"), "ContinueButton");
             Assert.Equal(1, challenge.GetCurrentMatch3UnlockCount());
             PlayNext(6);
-            // Lost on moves: the first deal, and closing it takes a heart and offers the sequence again.
+            // Lost on moves: the first deal, and closing it takes a heart and leaves for the garden.
             int hearts = Player.GetHearts();
             SessionAssistant.MovesCount = 1;
             Drag(SessionAssistant.main.FindMoves().First());
@@ -247,12 +250,11 @@ namespace Game.Tests
             Assert.True(Opens(lost));
             Assert.Equal(ResourceManager.GetGameSettings().failDeals[0].price.ToString(), lost.CoinsCount.text);
             Press(lost, "CloseButton");
-            var again = Window("TrySequenceAgain");
-            Assert.True(Opens(again));
+            Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
             Assert.Equal(hearts - 1, Player.GetHearts());
             Assert.Equal(0, challenge.GetCurrentMatch3UnlockCount());
 
-            Press(again, "RetryButton");
+            OpenChallenge();
             PlayNext(17);
             Press(Finish("SeqLevelComplete"), "ContinueButton");
             PlayNext(6);
