@@ -76,8 +76,7 @@ namespace UnityEngine
             try
             {
                 // Destroys asked for between frames (a scene's Awake) are done before the frame, so those objects never Start.
-                foreach (var d in s_destroys.ToArray())
-                    if (d.at <= Time.timeAsDouble) { s_destroys.Remove(d); DestroyNow(d.obj); }
+                DestroyDue();
                 Time.Advance(dt);
                 foreach (var mb in s_behaviours.ToArray())
                     if (!mb.m_destroyed && mb.m_awoken && !mb.m_started && mb.m_enabled && mb.m_gameObject.activeInHierarchy)
@@ -93,8 +92,7 @@ namespace UnityEngine
                 foreach (var mb in s_behaviours.ToArray()) if (Runs(mb)) Send(mb, "OnGUI");
                 GUI.EndPass();
                 RunCoroutines(true);
-                foreach (var d in s_destroys.ToArray())
-                    if (d.at <= Time.timeAsDouble) { s_destroys.Remove(d); DestroyNow(d.obj); }
+                DestroyDue();
             }
             finally { s_inFrame = false; }
             if (s_pendingScene != null)
@@ -102,7 +100,15 @@ namespace UnityEngine
                 var scene = s_pendingScene;
                 s_pendingScene = null;
                 SceneManager.Load(scene);
+                // What the new scene's Awake destroyed (a second singleton) goes in the frame that loaded it, as in Unity.
+                DestroyDue();
             }
+        }
+
+        static void DestroyDue()
+        {
+            foreach (var d in s_destroys.ToArray())
+                if (d.at <= Time.timeAsDouble) { s_destroys.Remove(d); DestroyNow(d.obj); }
         }
 
         /// <summary>Runs frames until condition() holds (true) or maxSeconds of simulated time passed or the game quit (false).</summary>

@@ -251,6 +251,7 @@ namespace Game.Tests
             Assert.Equal(ResourceManager.GetGameSettings().failDeals[0].price.ToString(), lost.CoinsCount.text);
             Press(lost, "CloseButton");
             Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<GameController>());
             Assert.Equal(hearts - 1, Player.GetHearts());
             Assert.Equal(0, challenge.GetCurrentMatch3UnlockCount());
 
