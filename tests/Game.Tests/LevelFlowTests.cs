@@ -170,7 +170,11 @@ namespace Game.Tests
             Assert.True(garden.Running);
             int hearts = Player.GetHearts();
             Enter(6);
-            Press(MonoSingleton<HUDController>.Instance.QuitButton);
+            // Once the goals panel has gone, the Back key pauses the level as its quit button does.
+            Assert.True(Engine.RunUntil(Window("TaskPanel").IsWindowCompletelyClosed, 10));
+            Input.SetKey(KeyCode.Escape, true);
+            Engine.Frame();
+            Input.SetKey(KeyCode.Escape, false);
             Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
             Assert.Equal(hearts, Player.GetHearts());
 
@@ -182,6 +186,8 @@ namespace Game.Tests
             Assert.False(SessionAssistant.IsPlaying);
             Press(quit, "PlayButton");
             Assert.True(SessionAssistant.IsPlaying);
+            Engine.RunUntil(() => false, 5);
+            Assert.True(FieldCamera.Instance.IsFieldShown && MonoSingleton<HUDController>.Instance.ProgressPanelTrans.isElementShown);
             Press(MonoSingleton<HUDController>.Instance.QuitButton);
             Assert.True(Opens(quit));
             Press(quit, "CloseButton");
@@ -220,20 +226,23 @@ namespace Game.Tests
             Assert.True(garden.Running);
             Assert.True(Engine.RunUntil(() => Player.DailyChallenges.GetDailyChallengeById("dc_pair") != null, 5));
             var challenge = Player.DailyChallenges.GetDailyChallengeById("dc_pair");
-            var hud = (UIGameWindow)Window("GameUI");
-            Press(hud.notificationsPanel.challengesNotificationElement.GetComponent<Button>());
-            var list = (UIDailyChallengesPopup)Window("DailyChallengesPopup");
-            Assert.True(Opens(list));
-            Press(list.ChallengesContainer.GetAllItems().Values.Single(), "Button");
-            var popup = (UIChallengesProgressPopup)Window("ChallengeProgressPopup");
-            Assert.True(Opens(popup));
-            Press(popup.PlayButton);
-
+            void OpenChallenge()
+            {
+                var hud = (UIGameWindow)Window("GameUI");
+                Press(hud.notificationsPanel.challengesNotificationElement.GetComponent<Button>());
+                var list = (UIDailyChallengesPopup)Window("DailyChallengesPopup");
+                Assert.True(Opens(list));
+                Press(list.ChallengesContainer.GetAllItems().Values.Single(), "Button");
+                var popup = (UIChallengesProgressPopup)Window("ChallengeProgressPopup");
+                Assert.True(Opens(popup));
+                Press(popup.PlayButton);
+            }
+            OpenChallenge();
             PlayNext(17);
             Press(Finish("SeqLevelComplete"), "ContinueButton");
             Assert.Equal(1, challenge.GetCurrentMatch3UnlockCount());
             PlayNext(6);
-            // Lost on moves: the first deal, and closing it takes a heart and offers the sequence again.
+            // Lost on moves: the first deal, and closing it takes a heart and leaves for the garden.
             int hearts = Player.GetHearts();
             SessionAssistant.MovesCount = 1;
             Drag(SessionAssistant.main.FindMoves().First());
@@ -241,12 +250,12 @@ namespace Game.Tests
             Assert.True(Opens(lost));
             Assert.Equal(ResourceManager.GetGameSettings().failDeals[0].price.ToString(), lost.CoinsCount.text);
             Press(lost, "CloseButton");
-            var again = Window("TrySequenceAgain");
-            Assert.True(Opens(again));
+            Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<GameController>());
             Assert.Equal(hearts - 1, Player.GetHearts());
             Assert.Equal(0, challenge.GetCurrentMatch3UnlockCount());
 
-            Press(again, "RetryButton");
+            OpenChallenge();
             PlayNext(17);
             Press(Finish("SeqLevelComplete"), "ContinueButton");
             PlayNext(6);
