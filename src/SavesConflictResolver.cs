@@ -1,4 +1,5 @@
 using System;
+using Assets.Scripts.Server;
 using SimpleJSON;
 
 /// <summary>
@@ -81,7 +82,8 @@ public class SavesConflictResolver
 			}
 			else if (cc.localState == null)
 			{
-				OnConflictResolved(cc, ResolveResult.GetServerSaves);
+				// After a reset (IgnoreServerSave) the game starts fresh and its save replaces the server's.
+				OnConflictResolved(cc, MonoSingleton<Server>.Instance.IgnoreServerSave ? ResolveResult.KeepLocalSaves : ResolveResult.GetServerSaves);
 			}
 			else if (cc.behaviour.GetAutoMergeBehaviour() == AutoMergeBehaviour.KeepLocalSaves && IsSavesMainDataMatch(cc.localState, serverSave.state))
 			{

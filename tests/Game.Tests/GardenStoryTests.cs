@@ -4,6 +4,7 @@ using System.Threading;
 using System.Xml;
 using Assets.Scripts.Cutscene;
 using Assets.Scripts.Quests;
+using GameServerStandIn;
 using Host;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -115,6 +116,7 @@ namespace Game.Tests
             using (var garden = new Garden())
             {
                 Assert.True(garden.Running);
+                Game.CompleteMatch3Level(0, 100);
                 Engine.Pause(true); // the player leaves the game: it saves
                 folder = Application.persistentDataPath;
             }
@@ -127,6 +129,18 @@ namespace Game.Tests
             Assert.False(File.Exists(Path.Combine(folder, "data.json")));
             OpenStartScreen(folder); // the next launch
             Assert.Equal("LOCAL SAVE HAS NOT BEEN FOUND !", CheatTool("7"));
+
+            // Reset, then Start: the game starts fresh, and its save replaces the server's (level 2).
+            var server = new StandInGameServer();
+            server.Start(0, Engine.AssetsRoot, Path.Combine(folder, "gameserver"));
+            ResourceManager.GetGeneralSettings().serverBaseUrl = server.BaseUrl;
+            Press(Scenes.StartScreen, "ResetButton");
+            Scenes.PressStart();
+            Assert.True(Engine.RunUntil(Scenes.GardenIsRunning, 300));
+            Assert.Equal(1, Game.GetMatch3Level());
+            Engine.Pause(true);
+            Assert.True(Engine.RunUntil(() => { lock (server.Sync) return server.State.Accounts.Single().State.Contains("\"Match3Level\":1,"); }, 10));
+            server.Stop();
 
             // Nothing in the game fills the debug panel: a row shows what is put there, while its category is on.
             var panel = new GameObject("DebugPanel").AddComponent<DebugPanel>();
