@@ -4,8 +4,8 @@ using UnityEngine;
 /// Base of every window and popup. UIMainController registers each window once (CreateWindow),
 /// then drives its open and close animations every frame; a window without an animation opens
 /// and closes at once. A closed window's GameObject is inactive.
-/// Child windows are the windows below this one in the hierarchy; SwitchChildWindow keeps at most
-/// the named one of them open.
+/// Child windows are the windows below this one in the hierarchy, popups (UIPopupWindow) left out;
+/// SwitchChildWindow keeps at most the named one of them open.
 /// </summary>
 public class UIBaseWindow : MonoBehaviour
 {
@@ -254,14 +254,14 @@ public class UIBaseWindow : MonoBehaviour
 
     /// <summary>
     /// Closes every open child window except the named one, then opens the named one;
-    /// string.Empty only closes.
+    /// string.Empty only closes. Open popups stay open.
     /// </summary>
     public void SwitchChildWindow(string windowNameId)
     {
         UIBaseWindow target = null;
         foreach (UIBaseWindow child in GetComponentsInChildren<UIBaseWindow>(true))
         {
-            if (child == this || child.GetParentWindow() != this)
+            if (child == this || child is UIPopupWindow || child.GetParentWindow() != this)
             {
                 continue;
             }

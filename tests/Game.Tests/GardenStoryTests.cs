@@ -55,6 +55,9 @@ namespace Game.Tests
                 // (level 3, 100 coins) pays for it.
                 BuyMarble();
                 Assert.Equal("fountain_stone", Fountain.Object.buildingSkins.Single(s => s.activeSelf).name);
+                var bank = Window("BankPopup"); // to buy coins, open after the customise window closed
+                Assert.True(Engine.RunUntil(() => bank.IsWindowCompletelyOpen() && Window("CustomizeBuilding").IsWindowCompletelyClosed(), 5));
+                bank.CloseWindow();
                 Game.CompleteMatch3Level(0, 100);
                 BuyMarble();
                 Assert.Equal(40, Game.GetCoins());
