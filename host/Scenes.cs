@@ -279,7 +279,7 @@ namespace Host
             var magicBox = Window<UIMagicBoxWindow>(root, "MagicBox");
             Container<UIWardrobeContainer>(magicBox, "wardrobeContainer", typeof(UICharacterSkin));
             var pets = Container<UIPetsContainer>(magicBox, "petsContainer", typeof(UIPetAnimal));
-            Parts(Ref<UIPetProgressElement>(pets, "PogressElement"));
+            Template(pets, "PogressElement");
             Parts(pets);
             Container<UIShopContainer>(magicBox, "shopContainer", typeof(UILockedObject));
             Parts(magicBox);
@@ -372,6 +372,7 @@ namespace Host
         {
             var bank = Window<UIBankPopup>(root, "BankPopup");
             var products = Container<UIProductsContainer>(bank, "BankWindow");
+            products.transform.SetParent(Child(bank.gameObject, "Prefabs", false).transform, false); // a prefab the popup copies
             Parts(Ref<UIProductDiscount>(products.elementTemplate, "_productDiscount", active: false));
             Parts(bank);
         }

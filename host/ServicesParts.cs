@@ -19,9 +19,8 @@ namespace Host
             Button(Get<GameObject>(game, "_watchAdElement"), game.OnAdsButtonClick);
             Button(game, "InviteFriendsButton", game.OnInviteFriendsButtonClick);
 
-            // The bank's product is a prefab the list copies as it is (active), with its buy button.
+            // The bank's product, with its buy button.
             var product = root.transform.Find("BankPopup").GetComponent<UIBankPopup>().BankWindow.elementTemplate;
-            product.gameObject.SetActive(true);
             Button(product, "BuyButton", product.OnButtonClick);
 
             var video = Window<UIRewardedVideoPopup>(root, "RewardedVideo");

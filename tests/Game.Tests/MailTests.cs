@@ -17,7 +17,7 @@ namespace Game.Tests
 
                 game.AddMail("MissingFor3Days"); // as the addmail action does
                 var panel = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel;
-                var icon = panel.GetComponentsInChildren<UIMailNotificationElement>(true).Single(e => e != panel.notificationTemplate);
+                var icon = panel.GetComponentsInChildren<UIMailNotificationElement>().Single();
                 icon.button.onClick.Invoke();
                 var popup = UIMainController.Instance.GetWindow<UIBaseMailPopup>("MailPopup");
                 Assert.True(popup.IsWindowCompletelyOpen());

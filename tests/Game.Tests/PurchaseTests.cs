@@ -21,7 +21,7 @@ namespace Game.Tests
         {
             Press(Window("GameUI"), "CoinsButton");
             var bank = Window<UIBankPopup>("BankPopup");
-            Press(bank.GetComponentsInChildren<UIProduct>().First(p => p.Origin?.Key == productKey), "BuyButton");
+            Press(bank.GetComponentsInChildren<UIProduct>().First(p => p.Origin.Key == productKey), "BuyButton"); // no blank product
         }
 
         [Fact]
