@@ -62,11 +62,13 @@ public class UIPopupWindow : UIBaseWindow
     }
 
     /// <summary>
-    /// The callback runs before the close, while _callback is still set.
+    /// The callback runs before the close, while _callback is still set; then it is cleared, so a
+    /// popup's own CloseWindow does not run it again.
     /// </summary>
     protected void CloseWindow(PopupCallbackParameters popupCallbackParameters)
     {
         _callback?.Invoke(popupCallbackParameters);
+        _callback = null;
         CloseWindow();
     }
 }

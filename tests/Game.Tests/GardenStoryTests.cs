@@ -260,7 +260,9 @@ namespace Game.Tests
             Press(speedUp, "AcceptButton");
             TapFountain();
             Engine.RunUntil(() => UIMainController.Instance.HasWindow("MailPopup") && Window<UIBaseMailPopup>("MailPopup").IsWindowVisible(), 5);
-            Window<UIBaseMailPopup>("MailPopup").CloseWindow();
+            Input.SetKey(KeyCode.Escape, true); // the Back key closes the reward mail: its coins, once
+            Engine.Frame();
+            Input.SetKey(KeyCode.Escape, false);
             Engine.RunUntil(CutsceneDone, 5);
         }
 
