@@ -10,7 +10,13 @@ namespace Host
         public static void Register()
         {
             Engine.Prefabs["Waypoints"] = Waypoints;
-            Engine.Prefabs["MailPopup"] = () => Popup<UIBaseMailPopup>("MailPopup");
+            Engine.Prefabs["MailPopup"] = () =>
+            {
+                var go = Popup<UIBaseMailPopup>("MailPopup");
+                var mail = go.GetComponent<UIBaseMailPopup>();
+                Button(mail, "ClaimButton", mail.CloseWindow);
+                return go;
+            };
             GardenLife.RegisterPrefabs();
             ServicesParts.RegisterPrefabs();
             Match3Scene.RegisterPrefabs();

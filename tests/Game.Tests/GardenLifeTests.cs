@@ -256,7 +256,7 @@ namespace Game.Tests
                 var rateUs = Window<UIRateUsPopUp>("RateUs");
                 Assert.True(Opens(mail));
                 Assert.False(rateUs.IsWindowVisible());
-                mail.CloseWindow();
+                Press(mail, "ClaimButton");
                 Assert.Equal(coins + 150, Game.GetCoins());
                 Assert.True(Opens(rateUs));
                 Press(rateUs, "OkButton");

@@ -1,5 +1,6 @@
 using System.Linq;
 using Xunit;
+using static Game.Tests.Garden;
 
 namespace Game.Tests
 {
@@ -22,12 +23,12 @@ namespace Game.Tests
                 var popup = UIMainController.Instance.GetWindow<UIBaseMailPopup>("MailPopup");
                 Assert.True(popup.IsWindowCompletelyOpen());
                 Assert.Equal(coins, game.GetCoins());
-                popup.CloseWindow();
+                Press(popup, "ClaimButton");
                 Assert.Equal(coins + 150, game.GetCoins());
 
                 // A second tap before the icon goes opens the mail again, but it is no longer pending.
                 icon.button.onClick.Invoke();
-                popup.CloseWindow();
+                Press(popup, "ClaimButton");
                 Assert.Equal(coins + 150, game.GetCoins());
                 Assert.Empty(game.GetMailIds());
             }
