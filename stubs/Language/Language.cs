@@ -1,28 +1,32 @@
 // Stand-in for the localisation package's Language class (M2H-style): text by key and sheet in the
 // current language. A sheet is the text asset Resources/Languages/<CODE>/<sheet> (a JSON object of
 // key -> text, e.g. Assets/Resources/Languages/EN/Common.json), read once per language. A key
-// without text answers the key itself. The current language starts as EN; languageFilter lists the
-// languages the settings window offers (EN unless the host or a test sets more).
+// without text answers the key itself. The current language is the one last switched to, kept in
+// PlayerPrefs across starts (EN until then); languageFilter lists the languages whose texts ship
+// (the folders under Resources/Languages), which the settings window offers.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using SimpleJSON;
 using UnityEngine;
 
 public static class Language
 {
-    public static List<string> languageFilter = new List<string> { "EN" };
-
-    private static LanguageCode _current = LanguageCode.EN;
+    private const string PrefsKey = "Language";
     private static readonly Dictionary<string, Dictionary<string, string>> _sheets = new Dictionary<string, Dictionary<string, string>>();
+
+    public static List<string> languageFilter =>
+        Directory.GetDirectories(Path.Combine(Engine.AssetsRoot, "Resources", "Languages")).Select(Path.GetFileName).OrderBy(code => code).ToList();
 
     public static LanguageCode CurrentLanguage()
     {
-        return _current;
+        return (LanguageCode)Enum.Parse(typeof(LanguageCode), PlayerPrefs.GetString(PrefsKey, "EN"));
     }
 
     public static void SwitchLanguage(LanguageCode code)
     {
-        _current = code;
+        PlayerPrefs.SetString(PrefsKey, code.ToString());
         _sheets.Clear();
     }
 
@@ -45,12 +49,13 @@ public static class Language
     private static Dictionary<string, string> GetSheet(string sheet)
     {
         Dictionary<string, string> texts;
-        if (_sheets.TryGetValue(sheet, out texts))
+        string path = "Languages/" + CurrentLanguage() + "/" + sheet;
+        if (_sheets.TryGetValue(path, out texts))
         {
             return texts;
         }
         texts = new Dictionary<string, string>();
-        TextAsset asset = Resources.Load<TextAsset>("Languages/" + _current + "/" + sheet);
+        TextAsset asset = Resources.Load<TextAsset>(path);
         if (asset != null)
         {
             JSONClass entries = JSON.Parse(asset.text).AsObject;
@@ -62,7 +67,7 @@ public static class Language
                 }
             }
         }
-        _sheets[sheet] = texts;
+        _sheets[path] = texts;
         return texts;
     }
 }

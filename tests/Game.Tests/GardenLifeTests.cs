@@ -268,49 +268,58 @@ namespace Game.Tests
         [Fact]
         public void TheSettingsWindowSwitchesMusicSoundAndLanguageAndRenamesThePlayer()
         {
-            Language.languageFilter = new List<string> { "EN", "DE" };
-            try
+            string data;
+            using (var garden = new Garden())
             {
-                using (var garden = new Garden())
-                {
-                    Assert.True(garden.Running);
-                    Press(Window<UIGameWindow>("GameUI"), "SettingsButton");
-                    var settings = Window<UISettingsWindow>("Settings");
-                    Assert.True(Opens(settings));
-                    var music = Get<Toggle>(settings, "_musicToggle");
-                    Assert.True(music.isOn);
-                    music.isOn = false;
-                    Get<Toggle>(settings, "_soundToggle").isOn = false;
-                    var audio = MonoSingleton<AudioManager>.Instance;
-                    Assert.False(audio.IsMusicOn());
-                    Assert.False(audio.IsSoundOn());
-                    Assert.Equal(1, PlayerPrefs.GetInt("PlayerPrefs.MuteMusic"));
-                    Assert.False(audio.gameMusic.isPlaying);
-                    Assert.False(audio.uiAudioSource.enabled);
+                Assert.True(garden.Running);
+                data = Application.persistentDataPath;
+                var settings = OpenSettings();
+                var music = Get<Toggle>(settings, "_musicToggle");
+                Assert.True(music.isOn);
+                music.isOn = false;
+                Get<Toggle>(settings, "_soundToggle").isOn = false;
+                var audio = MonoSingleton<AudioManager>.Instance;
+                Assert.False(audio.IsMusicOn());
+                Assert.False(audio.IsSoundOn());
+                Assert.Equal(1, PlayerPrefs.GetInt("PlayerPrefs.MuteMusic"));
+                Assert.False(audio.gameMusic.isPlaying);
+                Assert.False(audio.uiAudioSource.enabled);
 
-                    Press(settings, "LanguageButton");
-                    Engine.Frame();
-                    Get<List<UILanguageButton>>(settings, "_languagesList").Single(b => b.name == "DE").ToggleBtn.onClick.Invoke();
-                    Assert.Equal(LanguageCode.DE, Language.CurrentLanguage());
-                    Assert.Equal("DE", Get<TMPro.TMP_Text>(settings, "_languageCodeTextElement").text);
+                // The languages whose texts ship; choosing one changes what the window shows.
+                Assert.Equal("Log in", Get<TMPro.TMP_Text>(settings, "_fbButtonText").text);
+                Press(settings, "LanguageButton");
+                Engine.Frame();
+                var languages = Get<List<UILanguageButton>>(settings, "_languagesList");
+                Assert.Equal(new[] { "DE", "EN" }, languages.Select(b => b.name));
+                languages.Single(b => b.name == "DE").ToggleBtn.onClick.Invoke();
+                Assert.Equal("DE", Get<TMPro.TMP_Text>(settings, "_languageCodeTextElement").text);
+                Assert.Equal("Anmelden", Get<TMPro.TMP_Text>(settings, "_fbButtonText").text);
 
-                    Press(Get<GameObject>(settings, "_buttonFacebook"));
-                    Assert.True(Window<UIBaseWindow>("FacebookSignIn").IsWindowVisible());
-                    Window<UIBaseWindow>("FacebookSignIn").CloseWindow();
+                Press(Get<GameObject>(settings, "_buttonFacebook"));
+                Assert.True(Window<UIBaseWindow>("FacebookSignIn").IsWindowVisible());
+                Window<UIBaseWindow>("FacebookSignIn").CloseWindow();
 
-                    Press(settings, "ChangeNameButton");
-                    var input = Window<UIUserInputWindow>("UserInput");
-                    Assert.True(Opens(input));
-                    input.inputField.text = "Rose";
-                    Press(input, "SubmitButton");
-                    Assert.Equal("Rose", Game.GetUserInput("name"));
-                }
+                Press(settings, "ChangeNameButton");
+                var input = Window<UIUserInputWindow>("UserInput");
+                Assert.True(Opens(input));
+                input.inputField.text = "Rose";
+                Press(input, "SubmitButton");
+                Assert.Equal("Rose", Game.GetUserInput("name"));
             }
-            finally
+            // The next start keeps the language.
+            using (var garden = new Garden(data))
             {
-                Language.languageFilter = new List<string> { "EN" };
-                Language.SwitchLanguage(LanguageCode.EN);
+                Assert.True(garden.Running);
+                Assert.Equal("Anmelden", Get<TMPro.TMP_Text>(OpenSettings(), "_fbButtonText").text);
             }
+        }
+
+        static UISettingsWindow OpenSettings()
+        {
+            Press(Window<UIGameWindow>("GameUI"), "SettingsButton");
+            var settings = Window<UISettingsWindow>("Settings");
+            Assert.True(Opens(settings));
+            return settings;
         }
 
         [Fact]
