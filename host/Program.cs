@@ -58,6 +58,7 @@ namespace Host
                     var settings = ResourceManager.GetGeneralSettings();
                     settings.serverBaseUrl = gameServer.BaseUrl;
                     settings.mohicanAnalyticsUrl = analyticsServer.Url;
+                    RouteFacebook(gameServer);
                 }
 
                 Scenes.Register();
@@ -91,6 +92,12 @@ namespace Host
                 analyticsServer?.Stop();
             }
         }
+
+        /// <summary>
+        /// Points Facebook's address, which the game checks before each Facebook log-in (NetworkUtilities), at the game
+        /// server stand-in on this machine, which answers it.
+        /// </summary>
+        public static void RouteFacebook(StandInGameServer server) => Engine.Hosts["https://m.facebook.com/"] = server.BaseUrl + "v2/versions";
 
         static void Log(string message) => Console.WriteLine("[host] " + message);
 

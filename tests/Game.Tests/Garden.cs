@@ -11,8 +11,8 @@ using UnityEngine.UI;
 namespace Game.Tests
 {
     /// <summary>
-    /// Starts the game as the host does: a new process on a persistent-data folder, the stand-in game server in-process,
-    /// then setup (a test's server or game settings), GameStart loaded and its Start button pressed, frames run until
+    /// Starts the game as the host does: a new process on a persistent-data folder, the stand-in game server in-process
+    /// (Facebook's address pointed at it), then setup (a test's server or game settings), GameStart loaded and its Start button pressed, frames run until
     /// the garden runs. Dispose stops the server. Also the player's hands the tests share (windows, presses).
     /// </summary>
     public sealed class Garden : IDisposable
@@ -25,6 +25,7 @@ namespace Game.Tests
             NewProcess(dataFolder);
             Server.Start(0, Engine.AssetsRoot, Path.Combine(Application.persistentDataPath, "gameserver"));
             ResourceManager.GetGeneralSettings().serverBaseUrl = Server.BaseUrl;
+            Host.Program.RouteFacebook(Server);
             setup?.Invoke(Server);
             OpenStartScreen();
             Scenes.PressStart();

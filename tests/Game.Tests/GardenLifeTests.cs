@@ -143,12 +143,7 @@ namespace Game.Tests
             FB.LocalUser.Friends.Add(new FB.Friend { Id = "201", Name = "Ann" });
             FB.AppRequests.Clear();
             string me = FB.LocalUser.Id;
-            // The game checks Facebook's address before it logs in: the stand-in game server answers for it.
-            using (var garden = new Garden(setup: s =>
-                   {
-                       Engine.Hosts["https://m.facebook.com/"] = s.BaseUrl + "v2/versions";
-                       s.FacebookUsers[FB.LocalUser.Token] = me;
-                   }))
+            using (var garden = new Garden(setup: s => s.FacebookUsers[FB.LocalUser.Token] = me))
             {
                 try
                 {

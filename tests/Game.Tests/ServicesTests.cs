@@ -110,8 +110,7 @@ namespace Game.Tests
             FB.LocalUser.Friends.Add(new FB.Friend { Id = "201", Name = "Ann" });
             FB.LocalUser.InvitableFriends.AddRange(new[] { new FB.Friend { Id = "301", Name = "Bob" }, new FB.Friend { Id = "302", Name = "Cat" } });
             FB.AppRequests.Clear();
-            // The game checks Facebook's address before it logs in: here the stand-in game server answers for it.
-            using (var garden = new Garden(setup: s => { s.Invitations = JsonNode.Parse(invitations).AsArray(); Engine.Hosts["https://m.facebook.com/"] = s.BaseUrl + "v2/versions"; }))
+            using (var garden = new Garden(setup: s => s.Invitations = JsonNode.Parse(invitations).AsArray()))
             {
                 try
                 {
