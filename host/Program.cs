@@ -50,8 +50,6 @@ namespace Host
                     analyticsServer = new StandInAnalyticsServer();
                     analyticsServer.Start(int.Parse(Option(args, "--analytics-port", "ANALYTICS_HTTP_PORT") ?? "8086"), 0);
                     Log("game server stand-in on " + gameServer.BaseUrl + ", analytics stand-in on " + analyticsServer.Url);
-                    // The server's daily challenges (its events answer), for the garden's challenge popup.
-                    gameServer.Events = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(FindAssets()), "host", "events.json"))).AsArray();
 
                     // The settings name the default ports; the servers' actual addresses go to the game, as a build of it
                     // for another port would have them.

@@ -20,7 +20,8 @@
 //   stand-in's WWW.LoadFromCacheOrDownload reads over HTTP) of the whole Assets folder, entries named "Assets/…", so
 //   LoadAsset("Assets/SettingsBundles/quests.xml") finds Assets/SettingsBundles/quests.xml.
 // - offers.list, advertising, events and invitations answer the settings Offers, AdUnits, Events and Invitations
-//   (empty unless the host or a test puts something in); versions answers AndroidVersion/AndroidLeast (0: no gate).
+//   (empty unless the host or a test puts something in, but Events: the server's daily challenges, read at Start from
+//   events.json in its own folder); versions answers AndroidVersion/AndroidLeast (0: no gate).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -155,6 +156,7 @@ namespace GameServerStandIn
         public void Start(int port, string assetsRoot, string dataFolder = null)
         {
             _assetsRoot = assetsRoot;
+            Events = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "events.json"))).AsArray();
             if (dataFolder != null)
             {
                 Directory.CreateDirectory(dataFolder);

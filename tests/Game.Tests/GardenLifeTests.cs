@@ -236,7 +236,7 @@ namespace Game.Tests
         [Fact]
         public void PopupsQueueByPriorityAndTheReturnBonusComesBeforeTheRateUsReminder()
         {
-            using (var garden = new Garden())
+            using (var garden = new Garden(setup: s => s.Events.Clear())) // no daily challenge today
             {
                 Assert.True(garden.Running);
                 // A level-6 player back from a won level is asked to rate the game; the same player, back after four

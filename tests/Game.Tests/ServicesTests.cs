@@ -29,7 +29,7 @@ namespace Game.Tests
         [Fact]
         public void OffersAreShownAndBoughtWithCoinsOrThroughTheStore()
         {
-            using (var garden = new Garden(setup: s => { UnityPurchasing.Purchases.Clear(); s.Offers = JsonNode.Parse(Offers).AsObject(); }))
+            using (var garden = new Garden(setup: s => { UnityPurchasing.Purchases.Clear(); s.Offers = JsonNode.Parse(Offers).AsObject(); s.Events.Clear(); }))
             {
                 Assert.True(garden.Running);
                 var game = GameController.Instance;
