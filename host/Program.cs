@@ -50,14 +50,13 @@ namespace Host
                     analyticsServer = new StandInAnalyticsServer();
                     analyticsServer.Start(int.Parse(Option(args, "--analytics-port", "ANALYTICS_HTTP_PORT") ?? "8086"), 0);
                     Log("game server stand-in on " + gameServer.BaseUrl + ", analytics stand-in on " + analyticsServer.Url);
-                    // The server's daily challenges (its events answer), for the garden's challenge popup.
-                    gameServer.Events = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(FindAssets()), "host", "events.json"))).AsArray();
 
                     // The settings name the default ports; the servers' actual addresses go to the game, as a build of it
                     // for another port would have them.
                     var settings = ResourceManager.GetGeneralSettings();
                     settings.serverBaseUrl = gameServer.BaseUrl;
                     settings.mohicanAnalyticsUrl = analyticsServer.Url;
+                    RouteFacebook(gameServer);
                 }
 
                 Scenes.Register();
@@ -91,6 +90,12 @@ namespace Host
                 analyticsServer?.Stop();
             }
         }
+
+        /// <summary>
+        /// Points Facebook's address, which the game checks before each Facebook log-in (NetworkUtilities), at the game
+        /// server stand-in on this machine, which answers it.
+        /// </summary>
+        public static void RouteFacebook(StandInGameServer server) => Engine.Hosts["https://m.facebook.com/"] = server.BaseUrl + "v2/versions";
 
         static void Log(string message) => Console.WriteLine("[host] " + message);
 

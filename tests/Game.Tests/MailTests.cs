@@ -1,5 +1,6 @@
 using System.Linq;
 using Xunit;
+using static Game.Tests.Garden;
 
 namespace Game.Tests
 {
@@ -17,17 +18,17 @@ namespace Game.Tests
 
                 game.AddMail("MissingFor3Days"); // as the addmail action does
                 var panel = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").notificationsPanel;
-                var icon = panel.GetComponentsInChildren<UIMailNotificationElement>(true).Single(e => e != panel.notificationTemplate);
+                var icon = panel.GetComponentsInChildren<UIMailNotificationElement>().Single();
                 icon.button.onClick.Invoke();
                 var popup = UIMainController.Instance.GetWindow<UIBaseMailPopup>("MailPopup");
                 Assert.True(popup.IsWindowCompletelyOpen());
                 Assert.Equal(coins, game.GetCoins());
-                popup.CloseWindow();
+                Press(popup, "ClaimButton");
                 Assert.Equal(coins + 150, game.GetCoins());
 
                 // A second tap before the icon goes opens the mail again, but it is no longer pending.
                 icon.button.onClick.Invoke();
-                popup.CloseWindow();
+                Press(popup, "ClaimButton");
                 Assert.Equal(coins + 150, game.GetCoins());
                 Assert.Empty(game.GetMailIds());
             }
