@@ -868,13 +868,14 @@ namespace Match3Engine
         }
 
         /// <summary>
-        /// Bombs by type 0..5, the index of their pool; types 0..3 have the collect ids 21..24.
+        /// Bombs by type 0..5, the index of their pool; types 0..3 have the collect ids 21..24, the mega
+        /// bomb (4) and the depth bomb (5) the ids 26 and 27 their tutorials look for.
         /// </summary>
         internal Chip GetNewBomb(int x, int y, Vector3 pos, int type, bool loose)
         {
             var bomb = MonoSingleton<PoolManager>.Instance.Bomb_Pools[type].GetObject();
             bomb.Radius = Mathf.Clamp(type, 0, Constants.BOMB_MAX_RADIUS);
-            bomb.GetChip().id = type <= 3 ? 21 + type : Constants.OUT_OF_RANGE_COLOR;
+            bomb.GetChip().id = type <= 3 ? 21 + type : 22 + type;
             return Place(bomb, x, y, pos, loose);
         }
 

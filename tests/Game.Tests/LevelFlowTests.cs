@@ -294,6 +294,27 @@ namespace Game.Tests
             Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level1"));
         }
 
+        // A player whose save has the bomb tutorials scheduled (as the v4 migration leaves them past the unlock levels).
+        [Fact]
+        public void TheBombTutorialsPointAtTheBombBoostersPutOnTheBoardAndAreDone()
+        {
+            using var garden = new Garden();
+            Assert.True(garden.Running);
+            foreach (var fue in new[] { "match3_fue_v4", "match3_fue_depthbomb", "match3_fue_megabomb" })
+                Player.FUE.ScheduleFUE(fue);
+            foreach (var type in new[] { BoosterType.DepthBomb, BoosterType.MegaBomb })
+            {
+                Player.AddBooster(type, 1);
+                Player.SelectBooster(type);
+            }
+            Enter(9);
+            TutorialShows("FUE_Level200");
+            Assert.True(Engine.RunUntil(() => !Player.FUE.IsFUEScheduled("match3_fue_depthbomb"), 10));
+            TutorialShows("FUE_Level300");
+            Assert.True(Engine.RunUntil(() => Tutorial.currFUEInstance == null, 10));
+            Assert.False(Player.FUE.IsFUEScheduled("match3_fue_megabomb"));
+        }
+
         [Fact]
         public void TheTestersToolsLoadAndFinishLevelsCaptureThemAndMoveTheProgress()
         {
