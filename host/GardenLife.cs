@@ -159,7 +159,7 @@ namespace Host
         /// <summary>
         /// The character prefabs of the location_all bundle (Alice, the pet dog, the passing cat, the pigeon), the settings
         /// window's language button, the coins reward item, and the tutorial overlays of Resources/FUEPrefabs for the
-        /// garden and the daily challenges.
+        /// garden, the pre-level window and the daily challenges.
         /// </summary>
         public static void RegisterPrefabs()
         {
@@ -218,6 +218,9 @@ namespace Host
             Fue<UIFUEDCDogWin>("dc_dog_win", 1, f => f.OnButtonClick);
             Fue<UIFUEDCChest>("dc_chest", 1, f => f.OnIconClick, f => f.CloseFUE);
             Fue<UIFUEDCDogFeed>("dc_dog_feed", 1, f => f.OnButtonClick);
+            // The bomb boosters' unlock tutorials (FUEController.GetUnlockBoosterFUEKey): the booster to press.
+            Fue<UIFUEObjectUnlockBooster>("unlock_booster_depthbomb", 1, f => f.OnBoosterButtonClick, null, f => f.boosterType = BoosterType.DepthBomb);
+            Fue<UIFUEObjectUnlockBooster>("unlock_booster_megabomb", 1, f => f.OnBoosterButtonClick, null, f => f.boosterType = BoosterType.MegaBomb);
             Fue<UIFUEObjectHistoryPhotos>("historyphotos", 2, f => f.OnCloseButtonClick, f => f.OnHistoryPhotosTabClick);
             Fue<UIFUEObjectRecustomization>("recustomization", 1, null, null, f =>
             {

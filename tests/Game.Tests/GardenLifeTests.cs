@@ -234,7 +234,14 @@ namespace Game.Tests
             {
                 Assert.True(garden.Running);
                 Assert.DoesNotContain("historyphotos", Game.GetProgress().ScheduledFUEs);
-                Assert.False(Window<UIGameFUEWindow>("GameFUE").IsWindowVisible());
+                var fue = Window<UIGameFUEWindow>("GameFUE");
+                Assert.False(fue.IsWindowVisible());
+                // The mega bomb's unlock tutorial waits for the play button's window; its button selects the booster.
+                InFrame(() => Press(Window("GameUI"), "PlayButton"));
+                Assert.True(Engine.RunUntil(fue.IsWindowCompletelyOpen, 5));
+                InFrame(() => Press(fue.GetComponentInChildren<UIFUEObjectUnlockBooster>(), "Button"));
+                Assert.True(Game.IsBoosterSelected(BoosterType.MegaBomb));
+                Assert.DoesNotContain("unlock_booster_megabomb", Game.GetProgress().ScheduledFUEs);
             }
         }
 
