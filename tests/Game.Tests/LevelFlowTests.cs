@@ -84,6 +84,16 @@ namespace Game.Tests
             Assert.Equal(1, Logic.CurrLevelId);
             Assert.Equal(20, SessionAssistant.MovesCount);
             Assert.Equal(ResourceManager.GetGameSettings().maxHearts, Player.GetHearts());
+
+            // Won: back in the garden, Play boots the next level with its own goal and moves (level 2: ten of fruit 2, 25).
+            Press(Finish("LevelComplete"), "ContinueButton");
+            Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
+            Press(OpenTasks(), "PlayButton");
+            Assert.True(LevelRuns(), "the level runs");
+            Assert.Equal((2, 25, 2), (Logic.CurrLevelId, SessionAssistant.MovesCount, Assert.Single(Logic.Collecting).id));
+            // Each level a player can reach has its file and its balance.
+            Assert.All(Enumerable.Range(1, ResourceManager.GetGameSettings().playableLevelsLimit),
+                n => Assert.True(LevelLoadController.GetFieldData(n) != null && LevelLoadController.currLevelBalance != null, "level " + n));
         }
 
         [Fact]
