@@ -276,6 +276,8 @@ namespace Game.Tests
         [Fact]
         public void Level1sTutorialGuidesItsMovesAndIsClearedAndSavedWhenDone()
         {
+            // A seed on which the steps' chips were once broken up by the refills before their step came.
+            UnityEngine.Random.InitState(3);
             using var garden = new Garden();
             Assert.True(garden.Running);
             Enter(1);
@@ -286,11 +288,11 @@ namespace Game.Tests
             TutorialShows("FUE_Level1a");
             Drag(Slot(4, 3), Slot(5, 3));
             TutorialShows("FUE_Level1b");
-            Drag(Slot(4, 2), Slot(5, 2));
+            Drag(Slot(2, 4), Slot(2, 5));
             TutorialShows("FUE_Level1c");
-            Tap(Slot(0, 0));
+            Tap(Slot(4, 5));
             TutorialShows("FUE_Level1d");
-            Drag(Slot(4, 5), Slot(3, 5));
+            Drag(Slot(3, 1), Slot(3, 0));
             TutorialShows("FUE_Level1l");
             // The arrow points at the goal; then a tap on the dimmed screen ends the step.
             Assert.True(Engine.RunUntil(() => UIMainController.Instance.windowsRoot.Find("Arrow_Show(Clone)"), 5));

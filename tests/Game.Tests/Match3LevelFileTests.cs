@@ -17,7 +17,7 @@ namespace Game.Tests
             Assert.Equal(4, field.chipCount);
             Assert.True(field.GetCell(0, 5).birth);
             Assert.False(field.GetCell(0, 0).birth);
-            Assert.Equal(-1, field.GetCell(2, 2).fruit);
+            Assert.Equal(-1, field.GetCell(4, 5).fruit);
             Assert.Equal(0, field.goal1.colorId);
             Assert.Equal(10, field.goal1.count);
             Assert.Null(field.goal2);
