@@ -84,6 +84,16 @@ namespace Game.Tests
             Assert.Equal(1, Logic.CurrLevelId);
             Assert.Equal(20, SessionAssistant.MovesCount);
             Assert.Equal(ResourceManager.GetGameSettings().maxHearts, Player.GetHearts());
+
+            // Won: back in the garden, Play boots the next level with its own goal and moves (level 2: ten of fruit 2, 25).
+            Press(Finish("LevelComplete"), "ContinueButton");
+            Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
+            Press(OpenTasks(), "PlayButton");
+            Assert.True(LevelRuns(), "the level runs");
+            Assert.Equal((2, 25, 2), (Logic.CurrLevelId, SessionAssistant.MovesCount, Assert.Single(Logic.Collecting).id));
+            // Each level a player can reach has its file and its balance.
+            Assert.All(Enumerable.Range(1, ResourceManager.GetGameSettings().playableLevelsLimit),
+                n => Assert.True(LevelLoadController.GetFieldData(n) != null && LevelLoadController.currLevelBalance != null, "level " + n));
         }
 
         [Fact]
@@ -275,6 +285,8 @@ namespace Game.Tests
         [Fact]
         public void Level1sTutorialGuidesItsMovesAndIsClearedAndSavedWhenDone()
         {
+            // A seed on which the steps' chips were once broken up by the refills before their step came.
+            UnityEngine.Random.InitState(3);
             using var garden = new Garden();
             Assert.True(garden.Running);
             Enter(1);
@@ -285,11 +297,11 @@ namespace Game.Tests
             TutorialShows("FUE_Level1a");
             Drag(Slot(4, 3), Slot(5, 3));
             TutorialShows("FUE_Level1b");
-            Drag(Slot(4, 2), Slot(5, 2));
+            Drag(Slot(2, 4), Slot(2, 5));
             TutorialShows("FUE_Level1c");
-            Tap(Slot(0, 0));
+            Tap(Slot(4, 5));
             TutorialShows("FUE_Level1d");
-            Drag(Slot(4, 5), Slot(3, 5));
+            Drag(Slot(3, 1), Slot(3, 0));
             TutorialShows("FUE_Level1l");
             // The arrow points at the goal; then a tap on the dimmed screen ends the step.
             Assert.True(Engine.RunUntil(() => UIMainController.Instance.windowsRoot.Find("Arrow_Show(Clone)"), 5));
@@ -301,6 +313,27 @@ namespace Game.Tests
             using var again = new Garden(Application.persistentDataPath);
             Assert.True(again.Running);
             Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level1"));
+        }
+
+        // A player whose save has the bomb tutorials scheduled (as the v4 migration leaves them past the unlock levels).
+        [Fact]
+        public void TheBombTutorialsPointAtTheBombBoostersPutOnTheBoardAndAreDone()
+        {
+            using var garden = new Garden();
+            Assert.True(garden.Running);
+            foreach (var fue in new[] { "match3_fue_v4", "match3_fue_depthbomb", "match3_fue_megabomb" })
+                Player.FUE.ScheduleFUE(fue);
+            foreach (var type in new[] { BoosterType.DepthBomb, BoosterType.MegaBomb })
+            {
+                Player.AddBooster(type, 1);
+                Player.SelectBooster(type);
+            }
+            Enter(9);
+            TutorialShows("FUE_Level200");
+            Assert.True(Engine.RunUntil(() => !Player.FUE.IsFUEScheduled("match3_fue_depthbomb"), 10));
+            TutorialShows("FUE_Level300");
+            Assert.True(Engine.RunUntil(() => Tutorial.currFUEInstance == null, 10));
+            Assert.False(Player.FUE.IsFUEScheduled("match3_fue_megabomb"));
         }
 
         [Fact]
