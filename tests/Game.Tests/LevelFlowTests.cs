@@ -282,6 +282,10 @@ namespace Game.Tests
         static void TutorialShows(string step) =>
             Assert.True(Engine.RunUntil(() => Window("Match3FUEPopup") is UIMatch3FUEWindow popup && popup.IsWindowCompletelyOpen() && popup.textElement.text == step, 30), step);
 
+        /// <summary>A tap on the tutorial's dimmed screen.</summary>
+        static void TapMask() =>
+            Window("Match3PopupsRoot").GetComponentInChildren<UIImageMaskController>().OnPointerClick(new PointerEventData(EventSystem.current));
+
         [Fact]
         public void Level1sTutorialGuidesItsMovesAndIsClearedAndSavedWhenDone()
         {
@@ -305,7 +309,7 @@ namespace Game.Tests
             TutorialShows("FUE_Level1l");
             // The arrow points at the goal; then a tap on the dimmed screen ends the step.
             Assert.True(Engine.RunUntil(() => UIMainController.Instance.windowsRoot.Find("Arrow_Show(Clone)"), 5));
-            Window("Match3PopupsRoot").GetComponentInChildren<UIImageMaskController>().OnPointerClick(new PointerEventData(EventSystem.current));
+            TapMask();
 
             Assert.True(Engine.RunUntil(() => Tutorial.currFUEInstance == null, 5));
             Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level1"));
@@ -313,6 +317,36 @@ namespace Game.Tests
             using var again = new Garden(Application.persistentDataPath);
             Assert.True(again.Running);
             Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level1"));
+        }
+
+        // A new player at level 5, 7 or 9: each tutorial's steps shown and done as it asks, then the tutorial is over.
+        [Fact]
+        public void TheTutorialsOfLevels5_7And9RunToTheirEnd()
+        {
+            void Play(int level, Action steps)
+            {
+                using var garden = new Garden();
+                Assert.True(garden.Running);
+                Enter(level);
+                steps();
+                Assert.True(Engine.RunUntil(() => Tutorial.currFUEInstance == null, 10), "level " + level);
+                Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level" + level));
+            }
+            // A text, then the swap it shows.
+            Play(5, () => { TutorialShows("FUE_Level5"); TapMask(); TutorialShows("FUE_Level5a"); Drag(Slot(2, 2), Slot(2, 3)); });
+            // The jam pointed at, then a text.
+            Play(7, () => { TutorialShows("FUE_Level7"); TapMask(); TutorialShows("FUE_Level7a"); TapMask(); });
+            // The swap booster given and pressed, a fruit picked, then swapped with its neighbour.
+            Play(9, () =>
+            {
+                TutorialShows("FUE_Level9");
+                var swap = MonoSingleton<HUDController>.Instance.SwapBoosterButton2;
+                Assert.True(Engine.RunUntil(() => swap.Interactable, 5));
+                Press(swap);
+                Tap(Slot(2, 2));
+                TutorialShows("FUE_Level9b");
+                Drag(Slot(2, 2), Slot(3, 2));
+            });
         }
 
         // A player whose save has the bomb tutorials scheduled (as the v4 migration leaves them past the unlock levels).
