@@ -315,6 +315,39 @@ namespace Game.Tests
             Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level1"));
         }
 
+        [Fact]
+        public void Level2sAndLevel3sTutorialsRunToTheirEnds()
+        {
+            // Each step's popup, then the touch it teaches: a swap, or a tap (one slot: the bomb).
+            static void Steps(params (string step, int x, int y, int toX, int toY)[] steps)
+            {
+                foreach (var s in steps)
+                {
+                    TutorialShows(s.step);
+                    if (s.x == s.toX && s.y == s.toY) Tap(Slot(s.x, s.y));
+                    else Drag(Slot(s.x, s.y), Slot(s.toX, s.toY));
+                }
+            }
+            using var garden = new Garden();
+            Assert.True(garden.Running);
+            Enter(2);
+            // The line of five (2d) leaves a rainbow, swapped (4d) with the goal's fruit above it.
+            Steps(("FUE_Level2", 1, 5, 0, 5), ("FUE_Level2a", 5, 5, 5, 5), ("FUE_Level2b", 2, 5, 3, 5), ("FUE_Level2c", 2, 5, 1, 5),
+                ("FUE_Level2d", 2, 1, 2, 0), ("FUE_Level4d", 2, 0, 2, 1));
+            Assert.True(Engine.RunUntil(() => !Player.FUE.IsFUEScheduled("match3_fue_level2"), 5));
+
+            // Won (if the rainbow met the goal, its leftover moves go off first), then level 3.
+            Press(MonoSingleton<HUDController>.Instance.FinishButton);
+            Assert.True(Engine.RunUntil(Window("LevelComplete").IsWindowCompletelyOpen, 120));
+            Press(Window("LevelComplete"), "ContinueButton");
+            Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
+            Enter(3);
+            Steps(("FUE_Level3", 2, 1, 2, 0));
+            TutorialShows("FUE_Level3a");
+            Window("Match3PopupsRoot").GetComponentInChildren<UIImageMaskController>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.True(Engine.RunUntil(() => !Player.FUE.IsFUEScheduled("match3_fue_level3"), 5));
+        }
+
         // A player whose save has the bomb tutorials scheduled (as the v4 migration leaves them past the unlock levels).
         [Fact]
         public void TheBombTutorialsPointAtTheBombBoostersPutOnTheBoardAndAreDone()
