@@ -319,9 +319,9 @@ namespace Game.Tests
             Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level1"));
         }
 
-        // A new player at level 5, 7 or 9: each tutorial's steps shown and done as it asks, then the tutorial is over.
+        // A new player at levels 2 to 9: each tutorial's steps shown and done as it asks, then the tutorial is over.
         [Fact]
-        public void TheTutorialsOfLevels5_7And9RunToTheirEnd()
+        public void TheTutorialsOfLevels2To9RunToTheirEnd()
         {
             void Play(int level, Action steps)
             {
@@ -332,26 +332,6 @@ namespace Game.Tests
                 Assert.True(Engine.RunUntil(() => Tutorial.currFUEInstance == null, 10), "level " + level);
                 Assert.False(Player.FUE.IsFUEScheduled("match3_fue_level" + level));
             }
-            // A text, then the swap it shows.
-            Play(5, () => { TutorialShows("FUE_Level5"); TapMask(); TutorialShows("FUE_Level5a"); Drag(Slot(2, 2), Slot(2, 3)); });
-            // The jam pointed at, then a text.
-            Play(7, () => { TutorialShows("FUE_Level7"); TapMask(); TutorialShows("FUE_Level7a"); TapMask(); });
-            // The swap booster given and pressed, a fruit picked, then swapped with its neighbour.
-            Play(9, () =>
-            {
-                TutorialShows("FUE_Level9");
-                var swap = MonoSingleton<HUDController>.Instance.SwapBoosterButton2;
-                Assert.True(Engine.RunUntil(() => swap.Interactable, 5));
-                Press(swap);
-                Tap(Slot(2, 2));
-                TutorialShows("FUE_Level9b");
-                Drag(Slot(2, 2), Slot(3, 2));
-            });
-        }
-
-        [Fact]
-        public void Level2sAndLevel3sTutorialsRunToTheirEnds()
-        {
             // Each step's popup, then the touch it teaches: a swap, or a tap (one slot: the bomb).
             static void Steps(params (string step, int x, int y, int toX, int toY)[] steps)
             {
@@ -362,24 +342,25 @@ namespace Game.Tests
                     else Drag(Slot(s.x, s.y), Slot(s.toX, s.toY));
                 }
             }
-            using var garden = new Garden();
-            Assert.True(garden.Running);
-            Enter(2);
             // The line of five (2d) leaves a rainbow, swapped (4d) with the goal's fruit above it.
-            Steps(("FUE_Level2", 1, 5, 0, 5), ("FUE_Level2a", 5, 5, 5, 5), ("FUE_Level2b", 2, 5, 3, 5), ("FUE_Level2c", 2, 5, 1, 5),
-                ("FUE_Level2d", 2, 1, 2, 0), ("FUE_Level4d", 2, 0, 2, 1));
-            Assert.True(Engine.RunUntil(() => !Player.FUE.IsFUEScheduled("match3_fue_level2"), 5));
-
-            // Won (if the rainbow met the goal, its leftover moves go off first), then level 3.
-            Press(MonoSingleton<HUDController>.Instance.FinishButton);
-            Assert.True(Engine.RunUntil(Window("LevelComplete").IsWindowCompletelyOpen, 120));
-            Press(Window("LevelComplete"), "ContinueButton");
-            Assert.True(Engine.RunUntil(Host.Scenes.GardenIsRunning, 60), "back in the garden");
-            Enter(3);
-            Steps(("FUE_Level3", 2, 1, 2, 0));
-            TutorialShows("FUE_Level3a");
-            TapMask();
-            Assert.True(Engine.RunUntil(() => !Player.FUE.IsFUEScheduled("match3_fue_level3"), 5));
+            Play(2, () => Steps(("FUE_Level2", 1, 5, 0, 5), ("FUE_Level2a", 5, 5, 5, 5), ("FUE_Level2b", 2, 5, 3, 5),
+                ("FUE_Level2c", 2, 5, 1, 5), ("FUE_Level2d", 2, 1, 2, 0), ("FUE_Level4d", 2, 0, 2, 1)));
+            // A swap, then a text.
+            Play(3, () => { Steps(("FUE_Level3", 2, 1, 2, 0)); TutorialShows("FUE_Level3a"); TapMask(); });
+            // A text, then the swap it shows.
+            Play(5, () => { TutorialShows("FUE_Level5"); TapMask(); Steps(("FUE_Level5a", 2, 2, 2, 3)); });
+            // The jam pointed at, then a text.
+            Play(7, () => { TutorialShows("FUE_Level7"); TapMask(); TutorialShows("FUE_Level7a"); TapMask(); });
+            // The swap booster given and pressed, a fruit picked, then swapped with its neighbour.
+            Play(9, () =>
+            {
+                TutorialShows("FUE_Level9");
+                var swap = MonoSingleton<HUDController>.Instance.SwapBoosterButton2;
+                Assert.True(Engine.RunUntil(() => swap.Interactable, 5));
+                Press(swap);
+                Tap(Slot(2, 2));
+                Steps(("FUE_Level9b", 2, 2, 3, 2));
+            });
         }
 
         // A player whose save has the bomb tutorials scheduled (as the v4 migration leaves them past the unlock levels).
