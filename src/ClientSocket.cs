@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using ProtoBuf;
 using System.Text;
@@ -87,6 +88,8 @@ public class ClientSocket
         return true;
     }
 
+    // One Disconnect at a time: the main thread's shutdown wakes the worker's read, which then disconnects too.
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public bool Disconnect(bool fromWorkerFlag = false)
     {
         m_isConnected = false;

@@ -28,6 +28,17 @@ namespace Game.Tests
             return comm;
         }
 
+        // The program's quit (ServerComm logs out and disconnects), which logs no exception.
+        static void Quit()
+        {
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) exceptions.Add(text + trace); };
+            Application.logMessageReceived += log;
+            Engine.Quit();
+            Application.logMessageReceived -= log;
+            Assert.Empty(exceptions);
+        }
+
         [Fact]
         public void ServerCommMakesAnAccountReportsKeepsAliveAndLogsInWithTheSavedIdNextTime()
         {
@@ -52,6 +63,7 @@ namespace Game.Tests
                     Assert.Equal(account.UserId, PlayerPrefs.GetInt("SC_userId", -1));
                 }
                 Assert.True(loggedIn);
+                Quit();
 
                 // The next launch logs in with the saved id.
                 Garden.NewProcess(data);
@@ -61,6 +73,7 @@ namespace Game.Tests
                     Assert.Equal(Ids.LOGIN_REQUEST, server.TcpMessages.Last().Id);
                     Assert.Single(server.Accounts);
                 }
+                Quit();
             }
             finally
             {
