@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using System.Xml;
 
@@ -49,7 +50,7 @@ public class ActionFixCharactersPositions : Assets.Scripts.Cutscene.ActionBase
 			foreach (string charName in keys)
 			{
 				Assets.Scripts.Core.StorageController.SCharacter character = d[charName];
-				Vector3 pos = character.Position;
+				Vector3 pos = new Vector3(character.Position.x, 0, character.Position.z);
 				if (Vector3.Distance(pos, prev)<_prevradius)
 				{
 					character.Position = next;
@@ -81,19 +82,19 @@ public class ActionFixCharactersPositions : Assets.Scripts.Cutscene.ActionBase
 				switch (s)
 				{
 				case "prevx":
-					_prevx = Convert.ToSingle(value);
+					_prevx = Convert.ToSingle(value, CultureInfo.InvariantCulture);
 					break;
 				case "prevz":
-					_prevz = Convert.ToSingle(value);
+					_prevz = Convert.ToSingle(value, CultureInfo.InvariantCulture);
 					break;
 				case "prevradius":
-					_prevradius = Convert.ToSingle(value);
+					_prevradius = Convert.ToSingle(value, CultureInfo.InvariantCulture);
 					break;
 				case "newx":
-					_newx = Convert.ToSingle(value);
+					_newx = Convert.ToSingle(value, CultureInfo.InvariantCulture);
 					break;
 				case "newz":
-					_newz = Convert.ToSingle(value);
+					_newz = Convert.ToSingle(value, CultureInfo.InvariantCulture);
 					break;
 				case "donotwaitforfinish":
 					DoNotWaitForFinish = Convert.ToBoolean(value);
