@@ -55,12 +55,12 @@ public class AdUnit
         unit.LivesRequestsMin = json["lrMin"].AsInt;
         unit.LivesRequestsMax = json["lrMax"].AsInt;
 
-        // The presence of a block enables its location; only the "always" block carries a
-        // configurable reward.
+        // The presence of a block enables its location (the "always" block only with a recognised
+        // reward); only the "always" block carries a configurable reward.
         if (json["always"] != null)
         {
-            unit.LocationFlags |= AdLocation.Default;
-            unit.AddRewardByJSON(json["always"]["reward"]);
+            if (unit.AddRewardByJSON(json["always"]["reward"]))
+                unit.LocationFlags |= AdLocation.Default;
             unit.AlwaysCap = json["always"]["cap"].AsInt;
         }
 
