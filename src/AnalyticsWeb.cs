@@ -96,8 +96,15 @@ public class AnalyticsWeb : MonoBehaviour
 
         StartCoroutine(Request("CreateAccount", postData, (string resp, string error) =>
         {
-            // The response is parsed even when the request failed, in which case resp is an empty
-            // string.
+            // When the request failed, resp is an empty string and the login is reported as failed.
+            if (string.IsNullOrEmpty(resp))
+            {
+                if (callBack != null)
+                {
+                    callBack(false);
+                }
+                return;
+            }
             var parsedJSON = JSON.Parse(resp).AsObject;
             var loginIsSucceeded = parsedJSON["success"].AsBool;
             if (callBack != null)
