@@ -51,7 +51,7 @@ public class AppsFlyerAnalytics : MonoBehaviour
         // The revenue is the store's localized price in the product's own currency, converted from
         // decimal to float.
         Dictionary<string, string> eventValue = new Dictionary<string, string>() {
-            { "af_revenue", System.Convert.ToSingle(product.metadata.localizedPrice).ToString()},
+            { "af_revenue", System.Convert.ToSingle(product.metadata.localizedPrice).ToString(System.Globalization.CultureInfo.InvariantCulture)},
              { "af_content_id", product.definition.id},
               { "af_currency", product.metadata.isoCurrencyCode},
                { "af_quantity", "1"}
@@ -83,7 +83,7 @@ public class AppsFlyerAnalytics : MonoBehaviour
 
 
         Dictionary<string, string> eventValue = new Dictionary<string, string>() {
-            { "af_revenue", revenue.ToString()},
+            { "af_revenue", revenue.ToString(System.Globalization.CultureInfo.InvariantCulture)},
              { "af_content_id", productId},
               { "af_currency", currency},
                { "af_quantity", "1"}
