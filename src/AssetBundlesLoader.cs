@@ -420,6 +420,16 @@ public class AssetBundlesLoader : MonoSingleton<AssetBundlesLoader>
 
 			if (IsBundleCached(bundleName))
 		    {
+		        // A load already in progress is awaited and its result reported.
+		        while (_bundlesLoadingWWW.ContainsKey(bundleName))
+		        {
+		            yield return null;
+		        }
+		        if (IsAssetBundleLoaded(bundleName))
+		        {
+		            callback(true);
+		            yield break;
+		        }
 		        // Loads only from the local cache here; a failure is not queued for the retry
 		        // popup.
 		        LoadAssetBundle(bundleName, false, callback);
