@@ -1,5 +1,6 @@
 using Assets.Scripts.Quests;
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using CharacterSystem;
@@ -93,16 +94,19 @@ namespace Assets.Scripts.Cutscene
                             characterPrefabName = value;
                             break;
                         case "positionx":
-                            characterPosition.x = (float)Convert.ToDouble(value);
+                            characterPosition.x = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
                             break;
                         case "positiony":
-                            characterPosition.z = (float)Convert.ToDouble(value);
+                            characterPosition.z = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
                             break;
                         case "positionUp":
-                            characterPosition.y = (float)Convert.ToDouble(value);
+                            characterPosition.y = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
                             break;
                         case "donotwaitforfinish":
                             DoNotWaitForFinish = Convert.ToBoolean(value);
+                            break;
+                        case "aienabled":
+                            AIEnabled = Convert.ToBoolean(value);
                             break;
                         default:
                             Debug.LogFormat("Unknown parameter: {0} : {1}", param, value);
