@@ -1,5 +1,6 @@
 using Assets.Scripts.Quests;
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using CharacterSystem;
@@ -31,14 +32,13 @@ namespace Assets.Scripts.Cutscene
             character = GameController.Instance.GetCharacterByName(CharacterName);
             if (character == null)
             {
-                // If no character matches, the action stays running because Update never calls
-                // Finish.
+                // If no character matches, the action finishes at once.
+                Finish();
                 return;
             }
             character.MovementController.SetDirection(DirectionToLook);
-            // This call passes 0 and false, not PlayCount and PlayInReverse, so those parsed
-            // values have no effect here.
-            character.AnimController.PlayAnimation(Animation, Time, 0, false);
+            // This call passes the parsed PlayCount and PlayInReverse values.
+            character.AnimController.PlayAnimation(Animation, Time, PlayCount, PlayInReverse);
         }
 
         public override void Finish()
@@ -94,9 +94,9 @@ namespace Assets.Scripts.Cutscene
                             PlayInReverse = Convert.ToBoolean(value);
                             break;
                         case "time":
-                            // Time is parsed as an integer, so a fractional value such as 1.5
-                            // throws and rejects the action.
-                            Time = Convert.ToInt32(value);
+                            // Time is parsed as a float, so a fractional value such as 1.5
+                            // is accepted.
+                            Time = Convert.ToSingle(value, CultureInfo.InvariantCulture);
                             break;
                         case "donotwaitforfinish":
                             DoNotWaitForFinish = Convert.ToBoolean(value);
