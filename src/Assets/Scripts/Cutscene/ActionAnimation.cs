@@ -1,6 +1,7 @@
 using Assets.Scripts.Quests;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using CharacterSystem;
@@ -125,9 +126,8 @@ namespace Assets.Scripts.Cutscene
                             PlayInReverse = Convert.ToBoolean(value);
                             break;
                         case "time":
-                            // Parsed as an integer like the other animation action, so fractional
-                            // times are rejected.
-                            Time = Convert.ToInt32(value);
+                            // Parsed as a float, so fractional times are accepted.
+                            Time = Convert.ToSingle(value, CultureInfo.InvariantCulture);
                             break;
                         case "donotwaitforfinish":
                             DoNotWaitForFinish = Convert.ToBoolean(value);

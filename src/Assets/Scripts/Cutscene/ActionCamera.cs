@@ -92,12 +92,10 @@ namespace Assets.Scripts.Cutscene
                     switch (parseName)
                     {
                         case "targetx":
-                            // Coordinates are parsed as integers, so a value such as "12.5" throws
-                            // and ReadXml returns false.
-                            Target.x = System.Convert.ToInt32(parseValue);
+                            Target.x = System.Convert.ToSingle(parseValue, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "targety":
-                            Target.y = System.Convert.ToInt32(parseValue);
+                            Target.y = System.Convert.ToSingle(parseValue, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "charactertofollow":
                             CharacterToFollow = parseValue;
@@ -106,7 +104,7 @@ namespace Assets.Scripts.Cutscene
                             DetachCamera = System.Convert.ToBoolean(parseValue);
                             break;
                         case "time":
-                            Time = System.Convert.ToInt32(parseValue);
+                            Time = System.Convert.ToSingle(parseValue, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "donotwaitforfinish":
                             DoNotWaitForFinish = System.Convert.ToBoolean(parseValue);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using CharacterSystem;
 using UnityEngine;
@@ -74,10 +75,10 @@ namespace Assets.Scripts.Cutscene
 						DirectionToLookAfter = Convert.ToInt32(value);
 						break;
 					case "time":
-						Time = Convert.ToInt32(value);
+						Time = Convert.ToSingle(value, CultureInfo.InvariantCulture);
 						break;
 					case "speed":
-						Speed = Convert.ToInt32(value);
+						Speed = Convert.ToSingle(value, CultureInfo.InvariantCulture);
 						break;
 					case "donotwaitforfinish":
 						DoNotWaitForFinish = Convert.ToBoolean(value);
