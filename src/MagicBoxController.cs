@@ -139,11 +139,10 @@ public class MagicBoxController
                                     var petAnimal = new PetAnimal();
                                     petAnimal.Id = subread.GetAttribute("id");
                                     petAnimal.CharacterName = subread.GetAttribute("characterName");
-                                    // Convert.ToSingle uses the current culture, so decimal
-                                    // separators in the file must match it.
-                                    petAnimal.StartPosition.x = Convert.ToSingle(subread.GetAttribute("positionx"));
-                                    petAnimal.StartPosition.y = Convert.ToSingle(subread.GetAttribute("positiony"));
-                                    petAnimal.StartPosition.z = Convert.ToSingle(subread.GetAttribute("positionz"));
+                                    // Parsed with the invariant culture, so decimals take a dot.
+                                    petAnimal.StartPosition.x = Convert.ToSingle(subread.GetAttribute("positionx"), System.Globalization.CultureInfo.InvariantCulture);
+                                    petAnimal.StartPosition.y = Convert.ToSingle(subread.GetAttribute("positiony"), System.Globalization.CultureInfo.InvariantCulture);
+                                    petAnimal.StartPosition.z = Convert.ToSingle(subread.GetAttribute("positionz"), System.Globalization.CultureInfo.InvariantCulture);
                                     petAnimal.EatingCount = Convert.ToInt32(subread.GetAttribute("eatingcount"));
                                     petAnimal.TimeBetweenEating = Convert.ToInt32(subread.GetAttribute("timebetweeneating"));
 

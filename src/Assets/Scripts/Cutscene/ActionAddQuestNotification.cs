@@ -76,7 +76,7 @@ namespace Assets.Scripts.Cutscene
                             newQuestName = value;
                             break;
                         case "duration":
-                            this.duration = Convert.ToSingle(value);
+                            this.duration = Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "animationtype":
                             // Parsing is case-insensitive; an unknown name throws, and the action

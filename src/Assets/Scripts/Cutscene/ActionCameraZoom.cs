@@ -68,9 +68,8 @@ namespace Assets.Scripts.Cutscene
                     switch (parseName)
                     {
                         case "zoomvalue":
-                            // Uses the current culture's number format, so a decimal separator
-                            // that does not match it can throw and fail the parse.
-                            zoomValue = System.Convert.ToSingle(parseValue);
+                            // Parsed with the invariant culture's decimal separator.
+                            zoomValue = System.Convert.ToSingle(parseValue, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "immediately":
                             immediately = System.Convert.ToBoolean(parseValue);

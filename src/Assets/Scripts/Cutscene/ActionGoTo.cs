@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using CharacterSystem;
 using UnityEngine;
@@ -81,11 +82,11 @@ namespace Assets.Scripts.Cutscene
 					switch (s)
 					{
 					case "targetx":
-						Target.x = (float)Convert.ToDouble(value);
+						Target.x = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
 						break;
 					case "targety":
 						// The XML "targety" feeds the ground-plane Z axis; Y stays 0.
-						Target.z = (float)Convert.ToDouble(value);
+						Target.z = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
 						break;
 					case "character":
 						CharacterName = value;
@@ -94,12 +95,10 @@ namespace Assets.Scripts.Cutscene
 						DirectionToLookAfter = Convert.ToInt32(value);
 						break;
 					case "time":
-						// Time is parsed as an integer, so "1.5" throws and the whole read returns
-						// false.
-						Time = Convert.ToInt32(value);
+						Time = Convert.ToSingle(value, CultureInfo.InvariantCulture);
 						break;
 					case "speed":
-						Speed = (float)Convert.ToDouble(value);
+						Speed = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
 						break;
 					case "donotwaitforfinish":
 						DoNotWaitForFinish = Convert.ToBoolean(value);
