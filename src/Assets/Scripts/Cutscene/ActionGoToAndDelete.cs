@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using CharacterSystem;
 using UnityEngine;
@@ -87,18 +88,17 @@ namespace Assets.Scripts.Cutscene
 					switch (s)
 					{
 					case "targetx":
-						Target.x = (float)Convert.ToDouble(value);
+						Target.x = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
 						break;
 					case "targety":
-						Target.z = (float)Convert.ToDouble(value);
+						Target.z = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
 						break;
 					case "character":
 						CharacterName = value;
 						break;
 					case "speed":
-						// Speed is parsed as an integer even though the field is a float, so a
-						// fractional value throws and the read returns false.
-						Speed = Convert.ToInt32(value);
+						// Speed is parsed as a floating-point value, matching the field type.
+						Speed = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
 						break;
 					case "donotwaitforfinish":
 						DoNotWaitForFinish = Convert.ToBoolean(value);
