@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -222,6 +223,20 @@ namespace Game.Tests
                 Assert.True(Holds("match3level", "<match3level>1</match3level><comparetype>More</comparetype>"));
                 Assert.False(Holds("match3level", "<match3level>1</match3level><comparetype>Less</comparetype>"));
                 Assert.False(Holds("buildingcreated", "<buildingname>fountain</buildingname>"));
+            }
+        }
+
+        [Fact]
+        public void ACutsceneStageWithoutActionsIsPassedOverAndTheCutsceneEnds()
+        {
+            using (var garden = new Garden())
+            {
+                Assert.True(garden.Running);
+                var stage = new ActionStage(); // a stage of conditions only
+                stage.ReadXML(XmlReader.Create(new StringReader("<stage><condition type=\"currentchapter\"><chaptername>training</chaptername></condition></stage>")), null, "test");
+                Host.SceneParts.Get<List<ActionStage>>(ActionManager.Instance, "StageQueue").Add(stage);
+                Assert.True(ActionManager.Instance.Start());
+                Assert.True(Engine.RunUntil(CutsceneDone, 5));
             }
         }
 

@@ -642,7 +642,8 @@ namespace Assets.Scripts.Cutscene
         {
             if (StageQueue.Count > 0)
             {
-                StageQueue[0].Start();
+                if (!StageQueue[0].Start())
+                    StageQueue[0].IsFinished = true;
                 IsRunning = true;
                 return true;
             }
@@ -670,6 +671,8 @@ namespace Assets.Scripts.Cutscene
                 // The skipped stage has its remaining actions force-finished so their results
                 // still apply before the next stage starts.
                 StageQueue[0].ForceFinish();
+                if (StageQueue[0].IsRunning)
+                    StageQueue[0].Stop();
                 StageQueue.RemoveAt(0);
             }
             if (StageQueue.Count == 0)
