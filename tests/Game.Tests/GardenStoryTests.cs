@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -238,6 +239,25 @@ namespace Game.Tests
                 Assert.True(ActionManager.Instance.Start());
                 Assert.True(Engine.RunUntil(CutsceneDone, 5));
             }
+        }
+
+        // A cutscene's decimals have a dot, whatever the device's language.
+        [Fact]
+        public void CutsceneStepsReadDecimalsWithADotInAnyLanguage()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var stage = new ActionStage();
+                stage.ReadXML(XmlReader.Create(new StringReader("<stage><action type=\"pause\"><duration>1.5</duration></action>"
+                    + "<action type=\"gotoandremove\"><character>Cat</character><targetx>0.5</targetx><targety>4</targety><speed>1.5</speed></action></stage>")), null, "test");
+                Assert.Equal(1.5f, ((ActionPause)stage.ActionQueue[0]).Duration);
+                var walk = (ActionGoToAndDelete)stage.ActionQueue[1];
+                Assert.Equal(new Vector3(0.5f, 0, 4), walk.Target);
+                Assert.Equal(1.5f, walk.Speed);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         // ------------------------------------------------------------------ a player's hands

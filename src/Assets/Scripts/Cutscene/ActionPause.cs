@@ -81,7 +81,7 @@ namespace Assets.Scripts.Cutscene
 						WaitForAnyKey = Convert.ToBoolean(value);
 						break;
 					case "duration":
-						Duration = Convert.ToSingle(value);
+						Duration = Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					default:
 						// Unknown parameters are logged as errors here, not as plain messages.
