@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using Assets.Scripts.Quests;
 using UnityEngine;
@@ -51,14 +52,22 @@ namespace Assets.Scripts.Cutscene
             base.Finish();
 
             // Hides the bubble even when Start showed none.
-            UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").dialogueBubble.Hide();
+            var gameWindow = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
+            if (gameWindow != null)
+            {
+                gameWindow.dialogueBubble.Hide();
+            }
         }
 
         public override void ForceFinish()
         {
             base.ForceFinish();
 
-            UIMainController.Instance.GetWindow<UIGameWindow>("GameUI").dialogueBubble.Hide();
+            var gameWindow = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
+            if (gameWindow != null)
+            {
+                gameWindow.dialogueBubble.Hide();
+            }
         }
 
         public override void Update()
@@ -100,8 +109,8 @@ namespace Assets.Scripts.Cutscene
                                 break;
 
                             case "duration":
-                                // Parsed with the current culture's decimal separator.
-                                Duration = Convert.ToSingle(parameterValue);
+                                // Parsed with the invariant culture's decimal separator.
+                                Duration = Convert.ToSingle(parameterValue, CultureInfo.InvariantCulture);
                                 break;
 
                             case "donotwaitforfinish":
