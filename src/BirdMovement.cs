@@ -190,6 +190,7 @@ public class BirdMovement : MonoBehaviour, IWeightObject
         {
             isSpiralMovement = false;
             movementType = BirdMovementType.None;
+            _currentMovementType = BirdMovementType.None;
         }
         var pos = new Vector3(Xn, Yn, Zn);
         _transform.LookAt(_transform.parent.TransformPoint(pos));
