@@ -128,9 +128,9 @@ public class CameraController : MonoBehaviour
         Vector2 cameraPosition;
         if (GetPointOnCameraPlane(targetPosition, out cameraPosition))
         {
-            // This reset uses Default priority, so when MinCommandPriority is above Default the
-            // old follow target stays set and overrides the new position on the next LateUpdate.
-            ResetTargetTransform(CommandPriority.Default);
+            // This reset uses the command's priority, so an accepted move also clears the old
+            // follow target before the next LateUpdate.
+            ResetTargetTransform(commandPriority);
 
             MoveCameraToPosition(cameraPosition, lerpValue, commandPriority);
         }
@@ -420,6 +420,7 @@ public class CameraController : MonoBehaviour
         // Touch zoom uses its own min and max, separate from the mouse and wheel limits.
         _targetOrthograpicSize = Mathf.Clamp(_targetOrthograpicSize, minOrthographicSizeTouch, maxOrthographicSizeTouch);
         MainCamera.orthographicSize = Mathf.Lerp(MainCamera.orthographicSize, _targetOrthograpicSize, zoomLerpValue * Time.deltaTime);
+        RecalculateCameraRectLimits();
     }
 
     private void ClampTargetPosition()
