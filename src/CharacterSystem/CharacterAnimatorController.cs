@@ -27,8 +27,8 @@ namespace CharacterSystem
             {
                 if (!_animator){
 					// Falls back to any Animator under the root object when this object has none.
-					_animator = GetComponent<Animator>()??
-                        transform.root.GetComponentInChildren<Animator>();
+					_animator = GetComponent<Animator>();
+                    if (!_animator) _animator = transform.root.GetComponentInChildren<Animator>();
                }
 
               return _animator;
