@@ -148,7 +148,11 @@ public class ClientSocket
         }
         else
         {
-            return sendMessage(serviceId, msg);
+            lock (outgoingSyncLock)
+            {
+                pendingOutgoingMessagesQueue.Enqueue(new OutgoingNetworkMessage(serviceId, msg, action, failureAction));
+                return true;
+            }
         }
 
     }

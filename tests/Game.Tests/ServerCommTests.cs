@@ -80,5 +80,33 @@ namespace Game.Tests
                 server.Stop();
             }
         }
+
+        [Fact]
+        public void AConnectAskedForWhileAReportAwaitsItsAnswerGetsItsOwnAnswer()
+        {
+            Garden.NewProcess();
+            var server = new StandInAnalyticsServer();
+            server.Start(0, 0);
+            try
+            {
+                var comm = Start(server.TcpPort, null);
+                var socket = (ClientSocket)typeof(ServerComm).GetField("cs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(comm);
+                bool? connected = null;
+                // A slow server: the Facebook connect is asked for while the socket still waits on the level end's answer.
+                lock (server.Sync)
+                {
+                    Assert.True(comm.OnLevelEnd(3, true, 5, 60));
+                    Assert.True(SpinWait.SpinUntil(socket.IsConnected, 5000));
+                    Assert.True(comm.OnUserSNConnect(SNType.SNTypeEnum.FACEBOOK, "fb-1", (ok, level, score, lives, soft, hard, energy) => connected = ok));
+                }
+                Assert.True(Engine.RunUntil(() => { Thread.Sleep(5); return connected != null; }, 10));
+                Assert.True(connected);
+                Quit();
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
     }
 }
