@@ -157,6 +157,7 @@ public class DailyChallenge
 
     public void ApplyProgressMatch3UnlockCount(int count)
     {
+        GetOrCreateChallengeProgress();
         SetCurrentMatch3UnLockCount(count);
 
         if (match3Levels == null)
