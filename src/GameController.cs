@@ -909,7 +909,10 @@ public class GameController : MonoSingleton<GameController>
         character = null;
         CreateCharacterInScene(characterPrefabName, position, rotation, idleEnabled, string.Empty);
         character = GetCharacterByName(characterPrefabName);
-        character.CharacterAI.isOutsideCharacter = true;
+        if (character != null)
+        {
+            character.CharacterAI.isOutsideCharacter = true;
+        }
     }
 
     public void RemoveCharacterFromScene(string characterName)

@@ -146,6 +146,8 @@ public class PassersController : MonoBehaviour
             _unavailablePoints.Add(data.characterName, positionName);
         
         MonoSingleton<GameController>.Instance.CreateCharacterInScene(data.characterName, pos, Vector3.zero, out res, true);
+        if (res == null)
+            return;
         res.OnRemoveCharacter += OnRemoveCharacter;
         res.CharacterAI.passerData = data;
         SetSpecificSettings(res);
