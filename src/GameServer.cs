@@ -956,6 +956,7 @@ public class GameServer
 		else
 		{
 			account.InProgressSaveRequestBody = jo;
+			account.DelayedSaveRequestBody = null;
 		}
 		
 		return jo;

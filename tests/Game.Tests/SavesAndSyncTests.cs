@@ -144,6 +144,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASaveHeldBackBehindAFailedUploadDoesNotOverwriteANewerOne()
+        {
+            using (var garden = new Garden())
+            {
+                Assert.True(garden.Running);
+                var game = GameController.Instance;
+                Engine.RunUntil(() => false, 1);
+                // An upload that cannot reach the server, and a save made while it is in flight (each coin change saves).
+                Engine.Hosts[garden.Server.BaseUrl + "v2/state.save"] = "http://127.0.0.1:9/";
+                game.AddRewardCoins(100);
+                game.AddRewardCoins(100);
+                Engine.RunUntil(() => false, 1);
+                // The server is back: the newer save goes up and stays.
+                Engine.Hosts.Remove(garden.Server.BaseUrl + "v2/state.save");
+                game.AddRewardCoins(100);
+                Engine.RunUntil(() => false, 1);
+                lock (garden.Server.Sync)
+                    Assert.Equal("300", JsonNode.Parse(garden.Server.State.Accounts.Single().State)["Progress"]["Coins"].ToString());
+            }
+        }
+
+        [Fact]
         public void AnOfflineEventQueuedInPlayerPrefsIsSentOnTheNextCheckAndCleared()
         {
             string data, session;
