@@ -119,6 +119,12 @@ public class GameServerAPI : MonoSingleton<GameServerAPI>
 		// A non-JSON body makes the lookups below return null or empty nodes, so it is reported as
 		// Ok with no data.
 		var rootObject = JSON.Parse(response.responseString);
+		if (rootObject == null)
+		{
+			response.status = GameServerResponseStatus.Ok;
+			gsRequest.callback(response);
+			return;
+		}
 		string status = rootObject["status"];
 		if ("error".Equals(status))
 		{
