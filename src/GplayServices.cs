@@ -89,5 +89,6 @@ public static class GplayServices
     public static void Disconnect()
     {
         PlayGamesPlatform.Instance.SignOut();
+        PlayerPrefs.SetString(CONNECTED_TO_GP_SAVE_KEY, "false");
     }
 }
