@@ -616,7 +616,7 @@ public class HUDController : MonoSingleton<HUDController>
             return;
         }
 
-        SwapBoosterButton button = secondary ? Instance.SwapBoosterButton2 : Instance.SwapBoosterButton;
+        SwapBoosterButton button = secondary ? Instance.SwapBoosterButton : Instance.SwapBoosterButton2;
         if (locked)
             button.Disable();
         else
