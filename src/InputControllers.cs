@@ -13,6 +13,12 @@ public abstract class BaseInputController : MonoBehaviour
 
 public class KeyboardInputController : BaseInputController
 {
+	private void Update()
+	{
+		// Read every frame, as the camera uses them; the two zoom flags can't both be true.
+		ZoomIn = Input.GetAxis("Mouse ScrollWheel") > 0;
+		ZoomOut = Input.GetAxis("Mouse ScrollWheel") < 0;
+	}
 	/// <summary>
 	/// Polled every physics step; each flag holds only while its key is down at that step.
 	/// </summary>
@@ -22,9 +28,5 @@ public class KeyboardInputController : BaseInputController
 		MovingUp = Input.GetKey(KeyCode.UpArrow);
 		MovingRight = Input.GetKey(KeyCode.RightArrow);
 		MovingLeft = Input.GetKey(KeyCode.LeftArrow);
-
-		// Read twice; the two zoom flags can't both be true.
-		ZoomIn = Input.GetAxis("Mouse ScrollWheel") > 0;
-		ZoomOut = Input.GetAxis("Mouse ScrollWheel") < 0;
 	}
 }
