@@ -18,6 +18,7 @@ public class LogsReporter : MonoBehaviour
 	public ReportsContainer CrushesInfo;
 	public LogsContainer LogsInfo;
 	LogsReport _logsTmpReport;
+	bool _isSavingReport;
 
 	void Awake() 
 	{
@@ -83,7 +84,7 @@ public class LogsReporter : MonoBehaviour
 
 		// Only Warning, Error and Exception types get past this point, so ordinary Debug.Log calls
 		// made below cannot re-enter this handler.
-		if (type == LogType.Log || type == LogType.Assert) 
+		if (type == LogType.Log || type == LogType.Assert || _isSavingReport) 
 		{
 			return;
 		}
@@ -93,11 +94,19 @@ public class LogsReporter : MonoBehaviour
 		_logsTmpReport.Condition = condition;
 		_logsTmpReport.Type = type.ToString();
 
-		// The save path logs with LogWarning, which re-enters this handler and saves again, so
-		// each saved report can trigger further nested saves.
+		// The save path logs with LogWarning, which re-enters this handler; such nested messages
+		// are skipped while the save runs.
 		if (SaveReports)
 		{
-			_logsTmpReport.SaveDataToJson();
+			_isSavingReport = true;
+			try
+			{
+				_logsTmpReport.SaveDataToJson();
+			}
+			finally
+			{
+				_isSavingReport = false;
+			}
 		}
 
 		Debug.Log ("En" + type + "message:" + JsonUtility.ToJson(_logsTmpReport, true));
