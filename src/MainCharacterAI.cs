@@ -143,10 +143,10 @@ public class MainCharacterAI : MonoBehaviour
             return;
 
         //Save current Actions and remove availables
-        var bakActionQueue = ActionQueue;
-        // This keeps the same dictionary instance that LoadSpecialActions clears, so the earlier
-        // available stages are not restored.
-        var bakAvailableActions = AvailableActions;
+        var bakActionQueue = new List<ActionStage>(ActionQueue);
+        // A copy is kept because LoadSpecialActions clears the dictionary, so the earlier
+        // available stages can be restored.
+        var bakAvailableActions = new Dictionary<string, ActionStage>(AvailableActions);
 
         //Create a new queue with special stage ActionS
         LoadSpecialActions();
@@ -261,10 +261,10 @@ public class MainCharacterAI : MonoBehaviour
                         if (!LoadDefaultActions())
                             tryLoadCount++;
                 }
+                return;
             }
 
-            // Restarts a finished stage that was not removed; if the queue was reloaded above,
-            // this starts the stage just completed again.
+            // Starts the current stage if it is not running.
             if (!currentAction.IsRunning)
                 currentAction.Start();
         }
