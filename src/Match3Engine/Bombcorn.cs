@@ -246,12 +246,16 @@ namespace Match3Engine
         // Fallback fills the remaining points with random slots that hold a chip or a block and
         // are not already targeted by any bomb.
         for (int i = destSlots.Count; i < pointsCount; ++i)
-          destSlots.Add(FieldAssistant.main.GetRandomSlot((Predicate<Slot>) (x =>
+        {
+          Slot picked = FieldAssistant.main.GetRandomSlot((Predicate<Slot>) (x =>
           {
             if ((UnityEngine.Object) x.GetChip() == (UnityEngine.Object) null && (UnityEngine.Object) x.GetBlock() == (UnityEngine.Object) null)
               return false;
             return !globalSelectedSlots.Contains(x);
-          }), (Predicate<Slot>) (x => true)));
+          }), (Predicate<Slot>) (x => true));
+          destSlots.Add(picked);
+          globalSelectedSlots.Add(picked);
+        }
       }
       float animDuration = 0.1f;
       foreach (Slot s in destSlots)
