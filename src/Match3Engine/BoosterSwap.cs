@@ -114,6 +114,7 @@ namespace Match3Engine
 			
 			if (validSlots == 0)
 			{
+				_selected = false;
 				return;
 			}
 			
