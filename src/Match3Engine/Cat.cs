@@ -200,6 +200,8 @@ namespace Match3Engine
           // waiting.
           if ((UnityEngine.Object) slot.GetChip() != (UnityEngine.Object) null && slot.GetChip().lockReplace)
           {
+            this._chip.animation.Play("FadeIn");
+            yield return (object) new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
             SessionAssistant.main.animate--;
             SessionAssistant.main.matching--;
             globalSelSlots.Remove(slot);
