@@ -259,8 +259,7 @@ namespace Match3Engine
 
             float maxDuration = 0f;
 
-            // With no HUD slot for the id, no chip flies and collected is never raised for this
-            // item.
+            // With no HUD slot for the id, no chip flies and the item is counted after 0.1 s.
             if (slotPos != null)
             {
                 GameObject flyChip = null;
@@ -284,6 +283,10 @@ namespace Match3Engine
                 // The slot value is added 0.1 s after landing; the routine below waits 0.2 s, so
                 // the count is in place before IsComplete is checked.
                 StartCoroutine(AddCollectSlotValue(flyChip, data.id, 1, animDuration + 0.1f));
+            }
+            else
+            {
+                StartCoroutine(AddCollectSlotValue(null, data.id, 1, 0.1f));
             }
 
             WaitForSeconds wait = new WaitForSeconds(maxDuration + 0.2f);
@@ -331,11 +334,11 @@ namespace Match3Engine
         {
             WaitForSeconds wait = new WaitForSeconds(delay);
             yield return wait;
-            // Every goal with this id gets the count added; the flying object goes back to its
-            // pool when it has one, otherwise it is destroyed.
+            // The first unfinished goal with this id gets the count added; the flying object goes
+            // back to its pool when it has one, otherwise it is destroyed.
             foreach(var col in _collecting)
             {
-                if(col.id == slotId)
+                if(col.id == slotId && col.collected < col.need)
                 {
                     col.collected += count;
                     HUDController.SetCollectPanelSlotData(slotId, col.collected, col.need);
@@ -351,6 +354,7 @@ namespace Match3Engine
                             GameObject.Destroy(go);
                         }
                     }
+                    break;
                 }
             }
         }
@@ -362,7 +366,7 @@ namespace Match3Engine
             yield return wait;
             foreach (var col in _collecting)
             {
-                if (col.id == slotId)
+                if (col.id == slotId && col.collected < col.need)
                 {
                     col.collected += count;
                     HUDController.SetCollectPanelSlotData(slotId, col.collected, col.need);
@@ -370,6 +374,7 @@ namespace Match3Engine
                     {
                         GameObject.Destroy(go);
                     }
+                    break;
                 }
             }
             SessionAssistant.main.processing--;
