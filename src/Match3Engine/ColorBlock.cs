@@ -96,7 +96,10 @@ namespace Match3Engine
             if (level > 0)
             {
                 animation.Play("Damage");
-                _sr.sprite = spriteCollection.GetSpriteGroup(color).sprites[level - 1];
+                if (color >= 0 && spriteCollection.GetSpriteGroup(color) != null)
+                {
+                    _sr.sprite = spriteCollection.GetSpriteGroup(color).sprites[level - 1];
+                }
             }
 
             if (level == 0)
