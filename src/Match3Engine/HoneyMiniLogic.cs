@@ -125,7 +125,7 @@ namespace Match3Engine
                             // several honeys has a better chance.
                             var destSlot = _avalableHoneyMoveSlots[Random.Range(0, _avalableHoneyMoveSlots.Count)];
                             FieldAssistant.main.GetNewHoney(destSlot.x, destSlot.y, destSlot.transform.position, true);
-                            if(_plague)
+                            if(_plague && _collectedData != null)
                             {
                                 _collectedData.need++;
                                 SessionAssistant.logic.UpdateCollectingDataInHUD();
