@@ -72,7 +72,8 @@ namespace Match3Engine
 			else
 			{
 				level--;
-				sr.sprite = sprites[level - 1];
+				if (level - 1 < sprites.Length)
+					sr.sprite = sprites[level - 1];
 				FieldAssistant.main.field.jellies[slot.x, slot.y] = level;
 			}
 		}
