@@ -31,10 +31,18 @@ namespace Match3Engine
                 Utils.WaitWhile wait_canWait500 = new Utils.WaitWhile(SessionAssistant.main.CanIWait, 0.5f);
                 yield return wait_canWait500;
 
-                // This early exit skips the cleanup below, so buttons, colliders and hints stay
-                // off.
+                // This early exit restores buttons, colliders and hints before finishing.
                 if(bomb == null || bomb.GetChip() == null || bomb.GetChip().parentSlot == null)
+                {
+                    EnableSlotColliders();
+                    HUDController.EnableButtons();
+                    SessionAssistant.main.showHint = true;
+                    AnimationAssistant.main.SwapChecker = null;
+                    if (scheduledExtraFUE)
+                        currLevel = 0;
+                    FinishTutor();
                     yield break;
+                }
 
                 Slot centerSlot = bomb.GetChip().parentSlot.slot;
                 Vector3 centerSlotPos = MonoSingleton<FieldCamera>.Instance.camera.WorldToScreenPoint(centerSlot.transform.position);
