@@ -110,6 +110,14 @@ namespace Match3Engine
 				}
 			}
 
+			// No usable neighbour yet: give inTask back and run the lesson again for a later rainbow.
+			if (nearSlot == null) {
+				inTask = false;
+				yield return null;
+				yield return StartCoroutine (UseFruitFUE (levelName));
+				yield break;
+			}
+
 			HUDController.DisableButtons ();
 
 			//show my fue
