@@ -37,8 +37,15 @@ namespace Match3Engine
 				// it is checked again.
 				yield return new Utils.WaitWhile (SessionAssistant.main.CanIWait, 0.5f);
 				if (bomb == null || bomb.GetChip () == null || bomb.GetChip ().parentSlot == null) {
-					// Leaving here skips the restore steps below, so buttons, colliders and hints
-					// stay off.
+					// Leaving here restores buttons, colliders and hints first.
+					EnableSlotColliders ();
+					HUDController.EnableButtons ();
+					SessionAssistant.main.showHint = true;
+					AnimationAssistant.main.SwapChecker = null;
+					if (scheduledExtraFUE) {
+						currLevel = 0;
+					}
+					FinishTutor ();
 					yield break;
 				}
 

@@ -384,6 +384,26 @@ namespace Game.Tests
             Assert.False(Player.FUE.IsFUEScheduled("match3_fue_megabomb"));
         }
 
+        // A bomb booster set off before its tutorial's pointer came: the tutorial ends, gives the board back and stays due.
+        [Theory]
+        [InlineData(BoosterType.DepthBomb, "match3_fue_depthbomb", 27)]
+        [InlineData(BoosterType.MegaBomb, "match3_fue_megabomb", 26)]
+        public void ABombTutorialWhoseBombIsGoneBeforeItsStepEndsAndGivesTheBoardBack(BoosterType type, string fue, int chip)
+        {
+            using var garden = new Garden();
+            Assert.True(garden.Running);
+            Player.FUE.ScheduleFUE("match3_fue_v4");
+            Player.FUE.ScheduleFUE(fue);
+            Player.AddBooster(type, 1);
+            Player.SelectBooster(type);
+            Enter(8);
+            Tap(FieldAssistant.main.allBombs.Single(b => b.GetChip().id == chip).GetChip().parentSlot.slot);
+
+            Assert.True(Engine.RunUntil(() => Tutorial.currFUEInstance == null, 10));
+            Assert.True(SessionAssistant.main.showHint);
+            Assert.True(Player.FUE.IsFUEScheduled(fue));
+        }
+
         [Fact]
         public void TheTestersToolsLoadAndFinishLevelsCaptureThemAndMoveTheProgress()
         {
