@@ -198,6 +198,12 @@ namespace Match3Engine
 				}
 			}
 
+			if (nearSlot == null) {
+				EnableSlotColliders ();
+				inTask = false;
+				yield break;
+			}
+
 			HUDController.DisableButtons ();
 
 			//show my fue
