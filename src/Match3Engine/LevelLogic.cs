@@ -1089,7 +1089,7 @@ namespace Match3Engine
             {
                 // In a timer session _movesCount holds int.MaxValue, so the cap at the end limits
                 // this sum.
-                _collectedCoinsCount = _rewardForLevelComplete + _movesCount;
+                _collectedCoinsCount = (int)Math.Min((long)_rewardForLevelComplete + _movesCount, int.MaxValue);
                 HUDController.ResetProgress();
                 HUDController.AddSlotToCollectPanel(14);
                 HUDController.SetCollectPanelSlotData(14, _collectedCoinsCount);
