@@ -77,6 +77,7 @@ namespace Match3Engine
                 if (SessionAssistant.MovesCount <= 0)
                 {
                     yield return 0;
+                    continue;
                 }
                 // A rise in moves, for example from bought extras, only moves the baseline and
                 // does not trigger a spread.

@@ -88,7 +88,9 @@ namespace Match3Engine
             }
 
             // Fills up to the field limit without passing the level total.
-            AddLizardOnField(Mathf.Min(_maxOnField - _cachedLizardList.Count, _total - _bornCount));
+            int startLizards = Mathf.Min(_maxOnField - _cachedLizardList.Count, _total - _bornCount);
+            if (startLizards > 0)
+                AddLizardOnField(startLizards);
 
             WaitForSeconds wait_300 = new WaitForSeconds(0.3f);
             Utils.WaitWhile wait_canWait100 = new Utils.WaitWhile(SessionAssistant.main.CanIWait, 0.1f);
@@ -97,10 +99,16 @@ namespace Match3Engine
             while (true)
             {
                 if (_failed)
+                {
                     yield return 0;
+                    continue;
+                }
 
                 if (SessionAssistant.MovesCount <= 0)
+                {
                     yield return 0;
+                    continue;
+                }
 
                 // Moves went up, e.g. an extra-moves purchase: shift the last-birth mark by the
                 // same amount so the respawn delay is unchanged.

@@ -83,6 +83,27 @@ namespace Game.Tests
             Assert.Equal(level + 1, player.GetMatch3Level());
         }
 
+        // Level 15: lizards born from holes after the first move, at most 2 on the board and 2 in all.
+        [Fact]
+        public void NoLizardIsBornWhenThoseAlreadyOnTheBoardMeetTheLimit()
+        {
+            using var game = new Match3Game();
+            var fd = LevelLoadController.GetFieldData(15);
+            var cells = new[] { fd.GetCell(2, 1), fd.GetCell(3, 1) };
+            cells[0].lizardColor = 1;
+            cells[1].lizardColor = 2;
+            try
+            {
+                game.Play(15, seed: 1);
+                Assert.Equal(2, FieldAssistant.main.GetCachedItemsCount(typeof(Lizard)));
+
+                Drag(SessionAssistant.main.FindMoves().First(m => m.fromY > 3 && m.toY > 3));
+
+                Assert.Equal(2, FieldAssistant.main.GetCachedItemsCount(typeof(Lizard)));
+            }
+            finally { foreach (var c in cells) c.lizardColor = 0; }
+        }
+
         /// <summary>The bot (a QA tool nothing in the game adds) started on the loaded level with a budget of moves.</summary>
         static void StartBot(int level, int budget)
         {
