@@ -117,6 +117,11 @@ namespace Match3Engine
                 AudioAssistant.Shot("MatchFly", 0.4f);
                 StartCoroutine(AddCollectSlotValue(photo.gameObject, 11, 1, animTime + 0.1f));
             }
+            else
+            {
+                _collectedCount += 1;
+                Destroy(photo.gameObject);
+            }
         }
 
         /// <summary>
