@@ -133,7 +133,7 @@ namespace Match3Engine
 						availSlots.Add(nextSlot);
 					}
 
-				} while (i != endPos);
+				} while (directionX > 0 ? i < endPos : i > endPos);
 			}
             else if (directionY != 0)
             {
@@ -153,15 +153,15 @@ namespace Match3Engine
 						nextSlot.waitChip = true;
 						availSlots.Add(nextSlot);
 					}
-				} while (i != endPos);
+				} while (directionY > 0 ? i < endPos : i > endPos);
 			}
 
-			// maxSlot must be found; with no reachable slot, DOMove below is given a null slot.
+			// With no reachable slot, the roller stays where it is.
 			_animation.Play("Move");
             float time = dist / moveSpeed;
 			var tween =
 				transform
-					.DOMove(maxSlot.transform.position, time)
+					.DOMove(maxSlot != null ? maxSlot.transform.position : transform.position, time)
 					.SetEase(Ease.Linear);
 			yield return new WaitForSeconds(tween.Duration(true));
 

@@ -83,6 +83,30 @@ namespace Game.Tests
             Assert.Equal(level + 1, player.GetMatch3Level());
         }
 
+        // Level 17 with a roller added in the first column, rolling left: no slot lies in its path.
+        [Fact]
+        public void ARollerInTheFirstColumnRollingLeftBreaksWhenCharged()
+        {
+            using var game = new Match3Game();
+            var fd = LevelLoadController.GetFieldData(17);
+            fd.rollerSettings = new[] { new Match3Level.RollerSettings { xPos = 0, yPos = 0, color = 0, charge = 1, angle = 270 } };
+            try
+            {
+                game.Play(17, seed: 1);
+                var roller = (Roller)Assert.Single(FieldAssistant.main.GetCachedItems(typeof(Roller)));
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+
+                // A match of its colour charges it, and it rolls off the board.
+                Drag(SessionAssistant.main.FindMoves().First(m => m.solution.id == 0));
+
+                Assert.True(Engine.RunUntil(() => !roller, 30), "the roller breaks");
+                Assert.True(clock.Elapsed.TotalSeconds < 20, "the game does not freeze");
+                Settle();
+                Assert.True(Slot(0, 0).GetChip(), "its slot is filled again");
+            }
+            finally { fd.rollerSettings = null; }
+        }
+
         // Level 15: lizards born from holes after the first move, at most 2 on the board and 2 in all.
         [Fact]
         public void NoLizardIsBornWhenThoseAlreadyOnTheBoardMeetTheLimit()
