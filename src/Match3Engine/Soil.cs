@@ -180,10 +180,13 @@ namespace Match3Engine
         _chip.lockMatch   = _defChipLockMatch;
         _chip.lockReplace = _defChipLockReplace;
         _chip.shell       = null;
-        foreach(SpriteRenderer sr in _chip.GetComponentsInChildren<SpriteRenderer>())
-          sr.sortingOrder -= (int)Depth.interactiveShell;
-        foreach(var p in _chip.GetComponentsInChildren<ParticleSystem>(false))
-          p.GetComponent<Renderer>().sortingOrder -= (int)Depth.interactiveShell;
+        if(_chip.id != (int)Chip.SpecialType.Brick)
+        {
+          foreach(SpriteRenderer sr in _chip.GetComponentsInChildren<SpriteRenderer>())
+            sr.sortingOrder -= (int)Depth.interactiveShell;
+          foreach(var p in _chip.GetComponentsInChildren<ParticleSystem>(false))
+            p.GetComponent<Renderer>().sortingOrder -= (int)Depth.interactiveShell;
+        }
         gameObject.SetActive(false);
         _chip.animation.Play("Idle");
         Destroy(gameObject);
