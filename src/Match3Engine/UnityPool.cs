@@ -6,6 +6,7 @@ namespace Match3Engine {
 
     public sealed class UnityPool<T> : Pool<T> where T : UnityEngine.Object, IUnityPoolable {
         private readonly Transform _parent;
+        private readonly bool _ownParent;
         private readonly bool _active;
 
         /// <summary>
@@ -19,6 +20,7 @@ namespace Match3Engine {
                 var go = new GameObject(name);
                 go.transform.SetParent(parent, false);
                 _parent = go.transform;
+                _ownParent = true;
             }
             _active = activePool;
             // An inactive holder hides everything under it, so objects are toggled one by one only
@@ -73,9 +75,14 @@ namespace Match3Engine {
         }
 
         public override void Clear() {
+            foreach ( var obj in GetObjectReferences() ) {
+                UnityEngine.Object.Destroy(obj.gameObject);
+            }
             base.Clear();
 
-            UnityEngine.Object.Destroy(_parent);
+            if ( _ownParent ) {
+                UnityEngine.Object.Destroy(_parent.gameObject);
+            }
         }
     }
 }
