@@ -96,7 +96,7 @@ public class OnConnectResolverBehaviour : BaseResolverBehaviour
 {
     public override bool IsMismatchBehaviour()
     {
-        return true;
+        return false;
     }
 
     public override AutoMergeBehaviour GetAutoMergeBehaviour()
