@@ -264,10 +264,10 @@ public class MohicanAnalytics : SimpleMonoSingleton<MohicanAnalytics>
     private void OnUserSNConnectResponse(WWW www)
     {
         JSONNode root = JSON.Parse(www.text);
-        // As in ServerComm, the account bound to the social network replaces the user id only.
+        // As in ServerComm, the account bound to the social network replaces the user and session ids.
         if (root != null && root["success"].AsBool)
         {
-            ApplyLoginResponse(root["loginResponse"], false);
+            ApplyLoginResponse(root["loginResponse"], true);
         }
     }
 

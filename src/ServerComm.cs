@@ -4,6 +4,7 @@ using System.IO;
 using System;
 using jaldator.protocol;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class ServerComm : MonoBehaviour {
 	private const int GET_GAME_SERVER_INTERVAL_SECONDS = 300;
@@ -140,6 +141,7 @@ public class ServerComm : MonoBehaviour {
 					if (response.success) {
 						log ("UserSNConnectRequest, new user id:" + response.loginResponse.userId);
 						userId = response.loginResponse.userId;
+						sessionId = response.loginResponse.sessionId;
 						// The account id returned by the social-network link replaces the stored
 						// one, so later launches log in as that account.
 						PlayerPrefs.SetInt(USER_ID_FIELD_NAME, userId);
@@ -431,9 +433,9 @@ public class ServerComm : MonoBehaviour {
 		form.AddField("receipt", receipt);
 		form.AddField("testing", testing ? 1 : 0);
 		form.AddField("item_name", itemName);
-		// The price is formatted with the device culture's ToString, so the decimal separator
-		// depends on the device locale.
-		form.AddField("item_price", itemPrice.ToString());
+		// The price is formatted with the invariant culture, so the decimal separator does not
+		// depend on the device locale.
+		form.AddField("item_price", itemPrice.ToString(CultureInfo.InvariantCulture));
 		form.AddField("level_id", levelId);
 		
 		string requestUrl = baseUrl + gameId + "/";
