@@ -31,7 +31,7 @@ public class SessionTracker {
 		{
 			if(!_dict.ContainsKey(newSessionId))
 			{
-				_dict.Add (newSessionId, new GameServerOfflineEventsPack ());
+				_dict.Add (newSessionId, new GameServerOfflineEventsPack (newSessionId));
 			}
 			// The new pack keeps its own events first, followed by the moved ones.
 			_dict[newSessionId].List.AddRange(_dict[oldSessionId].List);
