@@ -33,12 +33,11 @@ public class SpecialOffersController
     }
 
     /// <summary>
-    /// Returns true while no offer data has been stored, so it is true before the server reply and
-    /// after a failed parse.
+    /// Returns true once offer data has been stored, so it is false before the server reply.
     /// </summary>
     public bool IsOffersReceived()
     {
-        return _specialOffers == null;
+        return _specialOffers != null;
     }
 
     /// <summary>
