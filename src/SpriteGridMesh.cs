@@ -47,7 +47,7 @@ public class SpriteGridMesh : MonoBehaviour
 	        MeshSize.y * 0.5f * sc.y
         );
         
-		Vector2 realCellSize = new Vector2(x * CellSize.x + CellSize.x * 0.5f, y * CellSize.y + CellSize.y * 0.5f);
+		Vector2 realCellSize = new Vector2((x * CellSize.x + CellSize.x * 0.5f) * sc.x, (y * CellSize.y + CellSize.y * 0.5f) * sc.y);
 		
 		// With 4 cells of width 1 at scale 1, cell 0 gives 2 - 0.5 = 1.5. Cells left of or below
 		// the centre give positive values.
@@ -119,6 +119,7 @@ public class SpriteGridMesh : MonoBehaviour
 		
 		// Vertices are assigned before triangles so that every triangle index refers to an
 		// existing vertex.
+		mesh.Clear();
 		mesh.vertices = vertices;
 		mesh.triangles = triangles;
 		mesh.uv = uv;

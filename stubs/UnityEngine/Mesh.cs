@@ -7,5 +7,12 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
         public int[] triangles { get; set; } = new int[0];
         public void RecalculateNormals() { }
+
+        public void Clear()
+        {
+            vertices = new Vector3[0];
+            uv = new Vector2[0];
+            triangles = new int[0];
+        }
     }
 }
