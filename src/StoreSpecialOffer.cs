@@ -31,9 +31,9 @@ public class StoreSpecialOffer : SpecialOffer, ISpecialOfferProduct
         // platform key prefixed with "$".
         StoreKey = json["productKey"][ConstantsNetwork.GetPlatformType()];
         PreviousProductKey = json["previousProductKey"]["key"];
-        // Convert.ToSingle uses the current culture, so the format of the price string depends on
-        // the device locale.
-        Price = System.Convert.ToSingle(json["productKey"]["$" + ConstantsNetwork.GetPlatformType()]);
+        // The price string is parsed with the invariant culture, so it does not depend on the
+        // device locale.
+        Price = System.Convert.ToSingle((string)json["productKey"]["$" + ConstantsNetwork.GetPlatformType()], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     #endregion
