@@ -30,9 +30,9 @@ public class StoreSpecialOfferMiniPack : SpecialOfferMiniPack, ISpecialOfferProd
         ProductKey = json["productKey"]["key"];
         StoreKey = json["productKey"][ConstantsNetwork.GetPlatformType()];
         PreviousProductKey = json["previousProductKey"]["key"];
-        // Convert.ToSingle uses the current culture, so the format of the price string depends on
-        // the device locale.
-        Price = System.Convert.ToSingle(json["productKey"]["$" + ConstantsNetwork.GetPlatformType()]);
+        // The price string is parsed with the invariant culture, so it does not depend on the
+        // device locale.
+        Price = System.Convert.ToSingle((string)json["productKey"]["$" + ConstantsNetwork.GetPlatformType()], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     #endregion
