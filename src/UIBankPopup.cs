@@ -399,8 +399,8 @@ public class UIBankPopup : UIPopupWindow
     /// </summary>
     private void ActivateCurrentTopTab(int curIndx)
     {
-        ButtonBankToggle.isOn = curIndx == _offersCount - 1;
-        ButtonSalesToggle.isOn = curIndx >= 0 && curIndx < _offersCount - 1;
+        ButtonBankToggle.SetIsOnWithoutNotify(curIndx == _offersCount - 1);
+        ButtonSalesToggle.SetIsOnWithoutNotify(curIndx >= 0 && curIndx < _offersCount - 1);
     }
 
     /// <summary>

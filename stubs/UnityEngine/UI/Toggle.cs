@@ -45,6 +45,15 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(m_isOn);
             }
         }
+
+        // As isOn, without raising onValueChanged.
+        public void SetIsOnWithoutNotify(bool value)
+        {
+            ToggleEvent listeners = onValueChanged;
+            onValueChanged = new ToggleEvent();
+            isOn = value;
+            onValueChanged = listeners;
+        }
     }
 
     public class ToggleGroup : MonoBehaviour
