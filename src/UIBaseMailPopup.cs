@@ -25,13 +25,15 @@ public class UIBaseMailPopup : UIPopupWindow
     {
         _mail = null;
 
-        if (_callback != null)
-        {
-            _callback(new PopupCallbackParameters { CallbackType = PopupCallbackType.Accepted });
-            _callback = null;
-        }
+        Action<PopupCallbackParameters> callback = _callback;
+        _callback = null;
 
         base.CloseWindow();
+
+        if (callback != null)
+        {
+            callback(new PopupCallbackParameters { CallbackType = PopupCallbackType.Accepted });
+        }
     }
 
     public void OpenMailPopup(Mail mail, Action<PopupCallbackParameters> callback)
