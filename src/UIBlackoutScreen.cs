@@ -17,6 +17,7 @@ public class UIBlackoutScreen : MonoBehaviour
 
     public void Show(string textKey)
     {
+        DOTween.Kill(this);
         gameObject.SetActive(true);
         textElement.gameObject.SetActive(false);
         textElement.text = Language.Get(textKey, "Dialogues");
@@ -24,23 +25,24 @@ public class UIBlackoutScreen : MonoBehaviour
         // open.
         topBlind.anchorMin = new Vector2(0, 1);
         DOTween.To(() => topBlind.anchorMin, (Vector2 v2) => { topBlind.anchorMin = v2; },
-            new Vector2(0f, 0.45f), animDuration);
+            new Vector2(0f, 0.45f), animDuration).SetTarget(this);
         bottomBlind.anchorMax = new Vector2(1f, 0f);
         // The text and deactivation wait on the bottom blind's tween; both tweens share
         // animDuration so they end together.
         _topTweener = DOTween.To(() => bottomBlind.anchorMax, (Vector2 v2) => { bottomBlind.anchorMax = v2; },
-            new Vector2(1f, 0.55f), animDuration);
+            new Vector2(1f, 0.55f), animDuration).SetTarget(this);
         _topTweener.OnComplete(ShowTextElement);
     }
 
     public void Hide()
     {
+        DOTween.Kill(this);
         // Text goes away before the blinds open again.
         textElement.gameObject.SetActive(false);
         DOTween.To(() => topBlind.anchorMin, (Vector2 v2) => { topBlind.anchorMin = v2; },
-            new Vector2(0, 1), animDuration);
+            new Vector2(0, 1), animDuration).SetTarget(this);
         _topTweener = DOTween.To(() => bottomBlind.anchorMax, (Vector2 v2) => { bottomBlind.anchorMax = v2; },
-            new Vector2(1f, 0f), animDuration);
+            new Vector2(1f, 0f), animDuration).SetTarget(this);
         _topTweener.OnComplete(SetGameObjectNotActive);
     }
 

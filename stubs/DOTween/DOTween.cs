@@ -60,7 +60,7 @@ namespace DG.Tweening
         }
 
         // Kills the tweens with this target; answers how many.
-        internal static int Kill(object target, bool complete)
+        public static int Kill(object target, bool complete = false)
         {
             int n = 0;
             foreach (Tween t in Tweens.ToArray())

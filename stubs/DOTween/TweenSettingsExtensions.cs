@@ -38,6 +38,12 @@ namespace DG.Tweening
             return t.SetLoops(loops);
         }
 
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onComplete = action;

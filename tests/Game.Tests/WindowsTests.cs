@@ -30,5 +30,20 @@ namespace Game.Tests
             Assert.False(window.gameObject.activeSelf);
             Assert.Equal(PopupCallbackType.Accepted, answer);
         }
+
+        [Fact]
+        public void TheBlackoutScreenShownAgainWhileItHidesStaysShownWithItsText()
+        {
+            Engine.Reset();
+            var screen = new GameObject("blackoutScreen").AddComponent<UIBlackoutScreen>();
+            Host.SceneParts.Parts(screen);
+            screen.Show("Day.1");
+            Engine.RunUntil(() => false, 2);
+            screen.Hide();
+            Engine.Frame();
+            screen.Show("Day.2");
+            Engine.RunUntil(() => false, 2);
+            Assert.True(screen.gameObject.activeSelf && screen.textElement.gameObject.activeSelf);
+        }
     }
 }
