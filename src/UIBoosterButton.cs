@@ -33,8 +33,11 @@ public class UIBoosterButton : MonoBehaviour
 		if (active) {
 			highlight.gameObject.SetActive(true);
 			highlight.color = Color.white;
-			// Only the newest sequence is kept, so calling this twice while active leaves the
-			// earlier loop running.
+			// Only the newest sequence is kept, so any earlier loop is killed before a new
+			// one starts.
+			if (_highlightSq != null) {
+				_highlightSq.Kill();
+			}
 			_highlightSq = DOTween.Sequence();
 			_highlightSq
 			.Append(highlight.DOColor(new Color(1f, 1f, 1f, 0f), 0.8f).SetEase(Ease.Linear))
