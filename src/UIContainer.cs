@@ -103,9 +103,9 @@ public abstract class UIContainer<T, TOrigin> : MonoBehaviour where T : UIObject
 
     protected virtual void DestroyAllInstances()
     {
-        foreach (Transform child in GetComponent<Transform>())
+        foreach (T element in _elements.Values)
         {
-            Destroy(child.gameObject);
+            DestroyInstance(element);
         }
     }
 
