@@ -64,7 +64,7 @@ public class UIMapAttachedElement : MonoBehaviour
                 // Keeps the whole element inside the borders, so the upper limit subtracts the
                 // element size from the border extent.
                 float x = Mathf.Clamp(rectTransform.anchoredPosition.x, bordersRectTransform.offsetMin.x, rectBorders.width + bordersRectTransform.offsetMax.x - elementRect.width);
-                float y = Mathf.Clamp(rectTransform.anchoredPosition.y, bordersRectTransform.offsetMin.y, rectBorders.height - bordersRectTransform.offsetMax.y - elementRect.height);
+                float y = Mathf.Clamp(rectTransform.anchoredPosition.y, bordersRectTransform.offsetMin.y, bordersRectTransform.offsetMin.y + rectBorders.height - elementRect.height);
                 rectTransform.anchoredPosition = new Vector2(x, y);
             }
         }
