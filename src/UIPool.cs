@@ -186,7 +186,7 @@ public struct UIPool<T> where T : Component, IPoolableObject
 		if (_itemPool == null || _activedPool == null) {
 			return;
 		}
-        int instanceID = cTransform.gameObject.GetInstanceID();
+        int instanceID = cTransform.GetInstanceID();
 		for (int i = _activedPool.Count - 1; i >= 0; i--) {	
 			T result = _activedPool[i];
 			if (result.gameObject.transform.parent.GetInstanceID() == instanceID) {
