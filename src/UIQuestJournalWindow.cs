@@ -193,7 +193,10 @@ public class UIQuestJournalWindow : UISimpleWindow
         if (incompleteQuestCount == 1)
         {
             giftLights.gameObject.SetActive(true);
-            completedQuestCount++;
+            if (completedQuestCount < totalQuestCount)
+            {
+                completedQuestCount++;
+            }
         }
         else
         {
