@@ -11,6 +11,7 @@ public class UISelectLevelWindow : UIBaseWindow
 	public int LevelsCount = 0;
 	public GameObject LevelButtonTemplate;
 	public Transform ChildsContainer;
+	private List<GameObject> levelButtons = new List<GameObject>();
 
 	public override void OpenWindow()
 	{
@@ -25,11 +26,16 @@ public class UISelectLevelWindow : UIBaseWindow
 		while (!MonoSingleton<LevelLoadController>.HasInstance)
 			yield return 0;
 
-		// Buttons are added on every open and are never removed here, so each reopen adds another
-		// LevelsCount buttons.
+		// Buttons from a previous open are removed before LevelsCount new ones are added.
+		foreach (var oldButton in levelButtons)
+			if (oldButton != null)
+				Destroy(oldButton);
+		levelButtons.Clear();
+
 		for (int i = 0; i < LevelsCount; i++)
 		{
 			var newButton = Instantiate(LevelButtonTemplate);
+			levelButtons.Add(newButton);
 			newButton.transform.parent = ChildsContainer;
 			newButton.GetComponent<Button>().onClick.AddListener(GetAction(i));
 			// Labels start at 0, matching the index passed to LoadLevel.
