@@ -53,6 +53,7 @@ public class UIInviteFriendsPopUp : UIPopupWindow
         _permissionRequestsCounter = 0;
 
         NoFriendsLabel.SetActive(false);
+        ButtonObject.gameObject.SetActive(true);
         topPanel.SetActive(false);
         LoadingLabel.SetActive(true);
         // The flag records the subscription so the unsubscribe in CloseWindow and OnDestroy runs
@@ -110,6 +111,7 @@ public class UIInviteFriendsPopUp : UIPopupWindow
                         return;
                     }
                     _permissionRequestsCounter++;
+                    FacebookActions.OnFacebookInvitableFriendsReady -= FacebookFriendsReady;
                     FacebookActions.OnFacebookInvitableFriendsReady += FacebookFriendsReady;
                     _isSubscridedForFb = true;
                 } else {
@@ -126,6 +128,7 @@ public class UIInviteFriendsPopUp : UIPopupWindow
                         return;
                     }
                     _permissionRequestsCounter++;
+                    FacebookActions.OnFacebookInvitableFriendsReady -= FacebookFriendsReady;
                     FacebookActions.OnFacebookInvitableFriendsReady += FacebookFriendsReady;
                     _isSubscridedForFb = true;
                 } else {

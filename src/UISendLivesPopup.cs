@@ -33,6 +33,7 @@ public class UISendLivesPopup : UIPopupWindow {
 		// not missed.
 		FacebookActions.OnFacebookFriendsReady += FacebookFriendsReady;
 		NoFriendsLabel.SetActive (false);
+		ButtonObject.gameObject.SetActive (true);
 		this._isSubscridedForFb = true;
 
 		FacebookActions.FacebookGetFriendsList ();
@@ -81,6 +82,7 @@ public class UISendLivesPopup : UIPopupWindow {
 						}
 						this._permissionRequestsCounter++;
 
+						FacebookActions.OnFacebookFriendsReady -= FacebookFriendsReady;
 						FacebookActions.OnFacebookFriendsReady += FacebookFriendsReady;
 						this._isSubscridedForFb = true;
 					} else {
@@ -97,6 +99,7 @@ public class UISendLivesPopup : UIPopupWindow {
 						}
 						this._permissionRequestsCounter++;
 
+						FacebookActions.OnFacebookFriendsReady -= FacebookFriendsReady;
 						FacebookActions.OnFacebookFriendsReady += FacebookFriendsReady;
 						this._isSubscridedForFb = true;
 					} else {

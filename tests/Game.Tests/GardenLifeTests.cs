@@ -140,7 +140,6 @@ namespace Game.Tests
         [Fact]
         public void LivesAreAskedAndSentToFacebookFriendsAndTakenFromTheInbox()
         {
-            FB.LocalUser.Friends.Add(new FB.Friend { Id = "201", Name = "Ann" });
             FB.AppRequests.Clear();
             string me = FB.LocalUser.Id;
             using (var garden = new Garden(setup: s => s.FacebookUsers[FB.LocalUser.Token] = me))
@@ -158,7 +157,16 @@ namespace Game.Tests
                     Press(lives, "AskForLivesButton");
                     Press(Window<UIBaseWindow>("FacebookSignIn"), "LoginButton");
                     var ask = Window<UIAskLivesPopup>("AskLivesPopup");
+                    // No friends yet: the popup says so and hides its button. Ann joins and it is opened again.
+                    Assert.True(Engine.RunUntil(() => ask.IsWindowCompletelyOpen() && ask.NoFriendsLabel.activeSelf, 5));
+                    Assert.False(ask.ButtonObject.gameObject.activeSelf);
+                    ask.CloseWindow();
+                    FB.LocalUser.Friends.Add(new FB.Friend { Id = "201", Name = "Ann" });
+                    Press(hud, "HeartsButton");
+                    Assert.True(Opens(lives));
+                    Press(lives, "AskForLivesButton");
                     Assert.True(Engine.RunUntil(() => ask.IsWindowCompletelyOpen() && ask.FriendsContainer.GetAllItems().Count == 1, 5));
+                    Assert.True(ask.ButtonObject.gameObject.activeSelf);
                     ask.ButtonObject.onClick.Invoke();
                     Assert.True(Engine.RunUntil(() => gifts.Any(g => g.From == me && g.To == "201" && g.Request), 5));
 
