@@ -189,7 +189,10 @@ public class UISpecialOfferPopup : UIBaseSpecialOfferPopup
                     .Where(x => !(x is CoinsReward))
                     .ToList();
 
-            _rewards = new UISpecialOfferReward[orderedRewards.Count];
+            if (_rewardElementsPlacement == null)
+            {
+                _rewards = new UISpecialOfferReward[orderedRewards.Count];
+            }
             int rewardIndex = 0;
             foreach (BaseReward baseReward in orderedRewards)
             {
@@ -212,6 +215,10 @@ public class UISpecialOfferPopup : UIBaseSpecialOfferPopup
 
                 element.SetAmount(baseReward.GetAmount());
                 _layoutElements.Add(element.gameObject);
+                if (_rewardElementsPlacement == null)
+                {
+                    _rewards[rewardIndex] = element;
+                }
 
                 rewardIndex++;
             }
