@@ -96,14 +96,14 @@ namespace Match3Engine
         AudioAssistant.ShotForced(Constants.BombCrushSounds[1], 0.1f);
         // The half-second pause lets the destroy animation and crush effect play before debris
         // launches.
-        yield return (object) new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(0.5f);
         // Waits for all debris to land before the bomb leaves its slot, so matching stays true for
         // the whole volley.
-        yield return (object) this.StartCoroutine(this.TaskChipsDestroyRoutine(3));
+        yield return this.StartCoroutine(this.TaskChipsDestroyRoutine(3));
         this.matching = false;
         this.chip.ParentRemove();
         WaitWhile wait_anim = new WaitWhile((Func<bool>) (() => anim.isPlaying));
-        yield return (object) wait_anim;
+        yield return wait_anim;
         this.Despawn();
       }
     }
@@ -270,7 +270,7 @@ namespace Match3Engine
         s.Invoke("ProcessExplode", animDuration);
         AudioAssistant.ShotForced(Constants.BombCrushSounds[0], animDuration - 0.1f);
       }
-      yield return (object) new WaitForSeconds(animDuration);
+      yield return new WaitForSeconds(animDuration);
       // Releases the shared reservations only after impact, so other bombs can target these slots
       // again.
       foreach (Slot s in destSlots)

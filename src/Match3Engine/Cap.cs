@@ -82,7 +82,7 @@ namespace Match3Engine
         this.chip.animation.Play("Destroy");
         AudioAssistant.Shot("ChipCrush");
         // The short delay lets the crush animation start before the moves counter changes.
-        yield return (object) new WaitForSeconds(0.1f);
+        yield return new WaitForSeconds(0.1f);
         SessionAssistant.logic.ApplyGoods(new ExtraMoves()
         {
           Count = this.MovesCount
@@ -90,7 +90,7 @@ namespace Match3Engine
         this.matching = false;
         this.chip.ParentRemove();
         WaitWhile wait_anim = new WaitWhile((Func<bool>) (() => anim.isPlaying));
-        yield return (object) wait_anim;
+        yield return wait_anim;
         this.Despawn();
       }
     }

@@ -172,7 +172,7 @@ namespace Match3Engine
     private IEnumerator ThieveChipsRoutine()
     {
       // Waits until the session allows waiting, polling every 0.2 s, before choosing a slot.
-      yield return (object) this.StartCoroutine(Utils.WaitFor(new Func<bool>(SessionAssistant.main.CanIWait), 0.2f));
+      yield return this.StartCoroutine(Utils.WaitFor(new Func<bool>(SessionAssistant.main.CanIWait), 0.2f));
       if (SessionAssistant.MovesCount <= 0)
       {
         this._thieveCoroutineRef = (Coroutine) null;
@@ -195,13 +195,13 @@ namespace Match3Engine
           SessionAssistant.main.animate++;
           SessionAssistant.main.matching++;
           this._chip.animation.Play("FadeOut");
-          yield return (object) new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
+          yield return new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
           // Re-checked after the fade-out because the target may have become unreplaceable while
           // waiting.
           if ((UnityEngine.Object) slot.GetChip() != (UnityEngine.Object) null && slot.GetChip().lockReplace)
           {
             this._chip.animation.Play("FadeIn");
-            yield return (object) new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
+            yield return new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
             SessionAssistant.main.animate--;
             SessionAssistant.main.matching--;
             globalSelSlots.Remove(slot);
@@ -221,10 +221,10 @@ namespace Match3Engine
             this.transform.position = slot.transform.position;
             SlotGravity.Reshading();
             this._chip.animation.Play("FadeIn");
-            yield return (object) new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
+            yield return new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
             this.ChangeState("Thieve", "Idle");
             // Thieve is one-shot with Idle queued, so this ends when the thieve frames finish.
-            yield return (object) new WaitWhile((Func<bool>) (() => this._state == "Thieve"));
+            yield return new WaitWhile((Func<bool>) (() => this._state == "Thieve"));
             this.CollectNearChips(slot);
             SessionAssistant.main.animate--;
             SessionAssistant.main.matching--;
@@ -340,7 +340,7 @@ namespace Match3Engine
           this._chip.ParentRemove();
           SlotGravity.Reshading();
           this._chip.animation.Play("FadeOut");
-          yield return (object) new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
+          yield return new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
           UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
         }
       }

@@ -71,7 +71,7 @@ namespace Match3Engine
         MonoSingleton<PoolManager>.Instance.BombBlotEffect_Pools[1].GetObject().Spawn((Transform) null, this.transform.position);
         if ((UnityEngine.Object) this.chip.parentSlot == (UnityEngine.Object) null)
         {
-          Debug.LogError((object) "[Bomb.DestroyChipFunction] Bomb not in slot");
+          Debug.LogError("[Bomb.DestroyChipFunction] Bomb not in slot");
           this.matching = false;
           this.chip.destroing = false;
         }
@@ -82,7 +82,7 @@ namespace Match3Engine
           int sy = this.chip.parentSlot.slot.y;
           this.chip.ParentRemove();
           FieldAssistant.main.GetSlot(sx, sy).ProcessExplode();
-          yield return (object) new WaitForEndOfFrame();
+          yield return new WaitForEndOfFrame();
           float explosionDelay = 0.5f;
           if (this.horizontal)
           {
@@ -125,7 +125,7 @@ namespace Match3Engine
           // The shake radius scales with the larger field side, 0.4 per cell.
           AnimationAssistant.main.Explode(this.transform.position, (float) Mathf.Max(FieldAssistant.fieldWidth, FieldAssistant.fieldHeight) * 0.4f, 15f, 0.2f);
           SessionAssistant.logic.CollectEnergy(this.energy, this);
-          yield return (object) new WaitForSeconds(0.35f);
+          yield return new WaitForSeconds(0.35f);
           this.matching = false;
           UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
         }

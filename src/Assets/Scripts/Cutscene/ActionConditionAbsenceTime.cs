@@ -47,7 +47,7 @@ namespace Assets.Scripts.Cutscene
                 this.maxAbsenceTime = Convert.ToInt32(str);
                 break;
               default:
-                Debug.LogFormat("Unknown parameter: {0} : {1}", (object) name, (object) str);
+                Debug.LogFormat("Unknown parameter: {0} : {1}", name, str);
                 break;
             }
           }
@@ -58,7 +58,7 @@ namespace Assets.Scripts.Cutscene
       {
         // On any failure it logs and returns false. Fields parsed before the failure keep their
         // values.
-        Debug.LogError((object) ex.Message);
+        Debug.LogError(ex.Message);
       }
       return false;
     }

@@ -47,7 +47,7 @@ namespace Assets.Scripts.Cutscene
                 this.BuildingCurrentSkin = str;
                 break;
               default:
-                Debug.LogFormat("Unknown parameter: {0} : {1}", (object) name, (object) str);
+                Debug.LogFormat("Unknown parameter: {0} : {1}", name, str);
                 break;
             }
           }
@@ -57,7 +57,7 @@ namespace Assets.Scripts.Cutscene
       catch (Exception ex)
       {
         // Fields parsed before the exception keep their values.
-        Debug.LogError((object) ex.Message);
+        Debug.LogError(ex.Message);
       }
       return false;
     }

@@ -66,7 +66,7 @@ namespace Assets.Scripts.Cutscene
                 this.isComplete = Convert.ToBoolean(str);
                 break;
               default:
-                Debug.LogFormat("Unknown parameter: {0} : {1}", (object) name, (object) str);
+                Debug.LogFormat("Unknown parameter: {0} : {1}", name, str);
                 break;
             }
           }
@@ -75,7 +75,7 @@ namespace Assets.Scripts.Cutscene
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex.Message);
+        Debug.LogError(ex.Message);
       }
       return false;
     }

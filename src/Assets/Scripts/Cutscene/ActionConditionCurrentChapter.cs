@@ -36,14 +36,14 @@ namespace Assets.Scripts.Cutscene
             if (name == "chaptername")
               this.ChapterName = str;
             else
-              Debug.LogFormat("Unknown parameter: {0} : {1}", (object) name, (object) str);
+              Debug.LogFormat("Unknown parameter: {0} : {1}", name, str);
           }
         }
         return true;
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex.Message);
+        Debug.LogError(ex.Message);
       }
       return false;
     }

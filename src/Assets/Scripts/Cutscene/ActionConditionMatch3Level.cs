@@ -47,7 +47,7 @@ namespace Assets.Scripts.Cutscene
                 this.CompareType = (CompareType) Enum.Parse(typeof (CompareType), str);
                 break;
               default:
-                Debug.LogFormat("Unknown parameter: {0} : {1}", (object) name, (object) str);
+                Debug.LogFormat("Unknown parameter: {0} : {1}", name, str);
                 break;
             }
           }
@@ -56,7 +56,7 @@ namespace Assets.Scripts.Cutscene
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex.Message);
+        Debug.LogError(ex.Message);
       }
       return false;
     }

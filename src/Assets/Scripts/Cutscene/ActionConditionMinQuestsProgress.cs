@@ -49,7 +49,7 @@ namespace Assets.Scripts.Cutscene
                 this.DayNo = Convert.ToInt32(str);
                 break;
               default:
-                Debug.LogFormat("Unknown parameter: {0} : {1}", (object) name, (object) str);
+                Debug.LogFormat("Unknown parameter: {0} : {1}", name, str);
                 break;
             }
           }
@@ -58,7 +58,7 @@ namespace Assets.Scripts.Cutscene
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex.Message);
+        Debug.LogError(ex.Message);
       }
       return false;
     }

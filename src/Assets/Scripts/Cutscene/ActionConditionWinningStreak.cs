@@ -35,14 +35,14 @@ namespace Assets.Scripts.Cutscene
             if (name == "minvalue")
               this.minValue = Convert.ToInt32(str);
             else
-              Debug.LogFormat("Unknown parameter: {0} : {1}", (object) name, (object) str);
+              Debug.LogFormat("Unknown parameter: {0} : {1}", name, str);
           }
         }
         return true;
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex.Message);
+        Debug.LogError(ex.Message);
       }
       return false;
     }
