@@ -102,7 +102,7 @@ namespace Match3Engine
         yield return this.StartCoroutine(this.TaskChipsDestroyRoutine(3));
         this.matching = false;
         this.chip.ParentRemove();
-        WaitWhile wait_anim = new WaitWhile((Func<bool>) (() => anim.isPlaying));
+        WaitWhile wait_anim = new WaitWhile(() => anim.isPlaying);
         yield return wait_anim;
         this.Despawn();
       }
@@ -134,9 +134,9 @@ namespace Match3Engine
           {
             // Only the shortfall is requested, e.g. with one slot already chosen and pointsCount
             // 3, two more are picked.
-            List<Slot> randGrassSlots = Utils.GetRandomElements<Slot>(grassOnPhotos, (Predicate<Slot>) (x => true), pointsCount - destSlots.Count);
-            destSlots.AddRange((IEnumerable<Slot>) randGrassSlots);
-            globalSelectedSlots.AddRange((IEnumerable<Slot>) randGrassSlots);
+            List<Slot> randGrassSlots = Utils.GetRandomElements<Slot>(grassOnPhotos, x => true, pointsCount - destSlots.Count);
+            destSlots.AddRange(randGrassSlots);
+            globalSelectedSlots.AddRange(randGrassSlots);
           }
         }
       }
@@ -153,9 +153,9 @@ namespace Match3Engine
           }
           if (groundWithJewels.Count > 0)
           {
-            List<Slot> randGroundSlots = Utils.GetRandomElements<Slot>(groundWithJewels, (Predicate<Slot>) (x => true), pointsCount - destSlots.Count);
-            destSlots.AddRange((IEnumerable<Slot>) randGroundSlots);
-            globalSelectedSlots.AddRange((IEnumerable<Slot>) randGroundSlots);
+            List<Slot> randGroundSlots = Utils.GetRandomElements<Slot>(groundWithJewels, x => true, pointsCount - destSlots.Count);
+            destSlots.AddRange(randGroundSlots);
+            globalSelectedSlots.AddRange(randGroundSlots);
           }
         }
       }
@@ -171,9 +171,9 @@ namespace Match3Engine
               fruitboxSlots.Add(f.slot);
           }
           // Unlike the photo and ground steps, this runs even when the candidate list is empty.
-          List<Slot> randFruitboxSlots = Utils.GetRandomElements<Slot>(fruitboxSlots, (Predicate<Slot>) (x => true), pointsCount - destSlots.Count);
-          destSlots.AddRange((IEnumerable<Slot>) randFruitboxSlots);
-          globalSelectedSlots.AddRange((IEnumerable<Slot>) randFruitboxSlots);
+          List<Slot> randFruitboxSlots = Utils.GetRandomElements<Slot>(fruitboxSlots, x => true, pointsCount - destSlots.Count);
+          destSlots.AddRange(randFruitboxSlots);
+          globalSelectedSlots.AddRange(randFruitboxSlots);
         }
       }
       if (destSlots.Count < pointsCount)
@@ -187,9 +187,9 @@ namespace Match3Engine
             if (!globalSelectedSlots.Contains(f.slot))
               bottleSlots.Add(f.slot);
           }
-          List<Slot> randBottleSlots = Utils.GetRandomElements<Slot>(bottleSlots, (Predicate<Slot>) (x => true), pointsCount - destSlots.Count);
-          destSlots.AddRange((IEnumerable<Slot>) randBottleSlots);
-          globalSelectedSlots.AddRange((IEnumerable<Slot>) randBottleSlots);
+          List<Slot> randBottleSlots = Utils.GetRandomElements<Slot>(bottleSlots, x => true, pointsCount - destSlots.Count);
+          destSlots.AddRange(randBottleSlots);
+          globalSelectedSlots.AddRange(randBottleSlots);
         }
       }
       if (destSlots.Count < pointsCount)
@@ -203,14 +203,14 @@ namespace Match3Engine
           // locked list so they rank ahead of plain chips.
           if (c.id == 17)
           {
-            List<Slot> randBlocks = Utils.GetRandomElements<Slot>(new List<Slot>((IEnumerable<Slot>) FieldAssistant.main.allSlots), (Predicate<Slot>) (x =>
+            List<Slot> randBlocks = Utils.GetRandomElements<Slot>(new List<Slot>(FieldAssistant.main.allSlots), x =>
             {
               if ((UnityEngine.Object) x.GetBlock() != (UnityEngine.Object) null && x.GetBlock().color >= 0)
                 return !x.GetBlock().persistant;
               return false;
-            }), pointsCount - destSlots.Count);
+            }, pointsCount - destSlots.Count);
             if (randBlocks != null)
-              lockedCollectChipSlots.AddRange((IEnumerable<Slot>) randBlocks);
+              lockedCollectChipSlots.AddRange(randBlocks);
           }
           // Ids 0..6 are chip colours; locked chips of the goal colour are preferred since
           // ordinary matches cannot clear them.
@@ -230,15 +230,15 @@ namespace Match3Engine
         }
         if (lockedCollectChipSlots.Count > 0)
         {
-          List<Slot> randChipSlots = Utils.GetRandomElements<Slot>(lockedCollectChipSlots, (Predicate<Slot>) (x => true), pointsCount - destSlots.Count);
-          destSlots.AddRange((IEnumerable<Slot>) randChipSlots);
-          globalSelectedSlots.AddRange((IEnumerable<Slot>) randChipSlots);
+          List<Slot> randChipSlots = Utils.GetRandomElements<Slot>(lockedCollectChipSlots, x => true, pointsCount - destSlots.Count);
+          destSlots.AddRange(randChipSlots);
+          globalSelectedSlots.AddRange(randChipSlots);
         }
         if (destSlots.Count < pointsCount && collectChipSlots.Count > 0)
         {
-          List<Slot> randChipSlots = Utils.GetRandomElements<Slot>(collectChipSlots, (Predicate<Slot>) (x => true), pointsCount - destSlots.Count);
-          destSlots.AddRange((IEnumerable<Slot>) randChipSlots);
-          globalSelectedSlots.AddRange((IEnumerable<Slot>) randChipSlots);
+          List<Slot> randChipSlots = Utils.GetRandomElements<Slot>(collectChipSlots, x => true, pointsCount - destSlots.Count);
+          destSlots.AddRange(randChipSlots);
+          globalSelectedSlots.AddRange(randChipSlots);
         }
       }
       if (destSlots.Count < pointsCount)
@@ -247,12 +247,12 @@ namespace Match3Engine
         // are not already targeted by any bomb.
         for (int i = destSlots.Count; i < pointsCount; ++i)
         {
-          Slot picked = FieldAssistant.main.GetRandomSlot((Predicate<Slot>) (x =>
+          Slot picked = FieldAssistant.main.GetRandomSlot(x =>
           {
             if ((UnityEngine.Object) x.GetChip() == (UnityEngine.Object) null && (UnityEngine.Object) x.GetBlock() == (UnityEngine.Object) null)
               return false;
             return !globalSelectedSlots.Contains(x);
-          }), (Predicate<Slot>) (x => true));
+          }, x => true);
           destSlots.Add(picked);
           globalSelectedSlots.Add(picked);
         }

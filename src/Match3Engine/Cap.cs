@@ -89,7 +89,7 @@ namespace Match3Engine
         });
         this.matching = false;
         this.chip.ParentRemove();
-        WaitWhile wait_anim = new WaitWhile((Func<bool>) (() => anim.isPlaying));
+        WaitWhile wait_anim = new WaitWhile(() => anim.isPlaying);
         yield return wait_anim;
         this.Despawn();
       }

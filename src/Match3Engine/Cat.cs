@@ -195,13 +195,13 @@ namespace Match3Engine
           SessionAssistant.main.animate++;
           SessionAssistant.main.matching++;
           this._chip.animation.Play("FadeOut");
-          yield return new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
+          yield return new WaitWhile(() => this._chip.animation.isPlaying);
           // Re-checked after the fade-out because the target may have become unreplaceable while
           // waiting.
           if ((UnityEngine.Object) slot.GetChip() != (UnityEngine.Object) null && slot.GetChip().lockReplace)
           {
             this._chip.animation.Play("FadeIn");
-            yield return new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
+            yield return new WaitWhile(() => this._chip.animation.isPlaying);
             SessionAssistant.main.animate--;
             SessionAssistant.main.matching--;
             globalSelSlots.Remove(slot);
@@ -221,10 +221,10 @@ namespace Match3Engine
             this.transform.position = slot.transform.position;
             SlotGravity.Reshading();
             this._chip.animation.Play("FadeIn");
-            yield return new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
+            yield return new WaitWhile(() => this._chip.animation.isPlaying);
             this.ChangeState("Thieve", "Idle");
             // Thieve is one-shot with Idle queued, so this ends when the thieve frames finish.
-            yield return new WaitWhile((Func<bool>) (() => this._state == "Thieve"));
+            yield return new WaitWhile(() => this._state == "Thieve");
             this.CollectNearChips(slot);
             SessionAssistant.main.animate--;
             SessionAssistant.main.matching--;
@@ -250,12 +250,12 @@ namespace Match3Engine
           {
             if ((UnityEngine.Object) allSlot.GetChip() != (UnityEngine.Object) null && ((int) allSlot.GetChip().id == this._collectId || allSlot.GetChip().lockReplace))
               continue;
-            if (!((UnityEngine.Object) FieldAssistant.main.GetSlotAround(allSlot, (Predicate<Slot>) (x =>
+            if (!((UnityEngine.Object) FieldAssistant.main.GetSlotAround(allSlot, x =>
             {
               if ((UnityEngine.Object) x.GetChip() != (UnityEngine.Object) null && x.GetChip().id == this._collectId)
                 return !FieldAssistant.main.IsSlotLocked(x, false);
               return false;
-            })) == (UnityEngine.Object) null))
+            }) == (UnityEngine.Object) null))
             {
               slotList.Add(allSlot);
               // The break stops at the first match in allSlots order, so the random pick below
@@ -273,12 +273,12 @@ namespace Match3Engine
           {
             if ((UnityEngine.Object) allSlot.GetChip() != (UnityEngine.Object) null && (allSlot.GetChip().chipType == this._collectChipType || allSlot.GetChip().lockReplace))
               continue;
-            if (!((UnityEngine.Object) FieldAssistant.main.GetSlotAround(allSlot, (Predicate<Slot>) (x =>
+            if (!((UnityEngine.Object) FieldAssistant.main.GetSlotAround(allSlot, x =>
             {
               if ((UnityEngine.Object) x.GetChip() != (UnityEngine.Object) null && x.GetChip().chipType == this._collectChipType)
                 return !FieldAssistant.main.IsSlotLocked(x, false);
               return false;
-            })) == (UnityEngine.Object) null))
+            }) == (UnityEngine.Object) null))
             {
               slotList.Add(allSlot);
               break;
@@ -302,19 +302,19 @@ namespace Match3Engine
     private void CollectNearChips(Slot slot)
     {
       if (this._collectId != -1)
-        FieldAssistant.main.ApplySlotsAround(slot, (Action<Slot>) (x =>
+        FieldAssistant.main.ApplySlotsAround(slot, x =>
         {
           if ((UnityEngine.Object) x.GetChip() == (UnityEngine.Object) null || (int) x.GetChip().id != this._collectId || FieldAssistant.main.IsSlotLocked(x, false))
             return;
           x.GetChip().HideChip();
-        }));
+        });
       else if (!string.IsNullOrEmpty(this._collectChipType))
-        FieldAssistant.main.ApplySlotsAround(slot, (Action<Slot>) (x =>
+        FieldAssistant.main.ApplySlotsAround(slot, x =>
         {
           if ((UnityEngine.Object) x.GetChip() == (UnityEngine.Object) null || x.GetChip().chipType != this._collectChipType || FieldAssistant.main.IsSlotLocked(x, false))
             return;
           x.GetChip().HideChip();
-        }));
+        });
     }
 
     private IEnumerator DestroyChipFunction()
@@ -340,7 +340,7 @@ namespace Match3Engine
           this._chip.ParentRemove();
           SlotGravity.Reshading();
           this._chip.animation.Play("FadeOut");
-          yield return new WaitWhile((Func<bool>) (() => this._chip.animation.isPlaying));
+          yield return new WaitWhile(() => this._chip.animation.isPlaying);
           UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
         }
       }
