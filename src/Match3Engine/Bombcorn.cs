@@ -126,7 +126,7 @@ namespace Match3Engine
             {
               // Skips slots without jelly and slots holding another Bombcorn, which would
               // otherwise be chained as a target.
-              if (!((UnityEngine.Object) ps == (UnityEngine.Object) null) && !((UnityEngine.Object) ps.GetJelly() == (UnityEngine.Object) null) && !((UnityEngine.Object) ps.GetChip() != (UnityEngine.Object) null && ps.GetChip().chipType == "Bombcorn") && !globalSelectedSlots.Contains(ps))
+              if (!(ps == null) && !(ps.GetJelly() == null) && !(ps.GetChip() != null && ps.GetChip().chipType == "Bombcorn") && !globalSelectedSlots.Contains(ps))
                 grassOnPhotos.Add(ps);
             }
           }
@@ -148,7 +148,7 @@ namespace Match3Engine
           List<Slot> groundWithJewels = new List<Slot>();
           foreach (Ground ground in grounds)
           {
-            if (ground.Jewels > 0 && (UnityEngine.Object) ground.GetChip().parentSlot != (UnityEngine.Object) null && !globalSelectedSlots.Contains(ground.GetChip().parentSlot.slot))
+            if (ground.Jewels > 0 && ground.GetChip().parentSlot != null && !globalSelectedSlots.Contains(ground.GetChip().parentSlot.slot))
               groundWithJewels.Add(ground.GetChip().parentSlot.slot);
           }
           if (groundWithJewels.Count > 0)
@@ -205,7 +205,7 @@ namespace Match3Engine
           {
             List<Slot> randBlocks = Utils.GetRandomElements<Slot>(new List<Slot>(FieldAssistant.main.allSlots), x =>
             {
-              if ((UnityEngine.Object) x.GetBlock() != (UnityEngine.Object) null && x.GetBlock().color >= 0)
+              if (x.GetBlock() != null && x.GetBlock().color >= 0)
                 return !x.GetBlock().persistant;
               return false;
             }, pointsCount - destSlots.Count);
@@ -218,7 +218,7 @@ namespace Match3Engine
           {
             foreach (Chip chip in FieldAssistant.main.allChips)
             {
-              if ((int) chip.id == c.id && !chip.destroing && !((UnityEngine.Object) chip.parentSlot == (UnityEngine.Object) null) && !globalSelectedSlots.Contains(chip.parentSlot.slot))
+              if ((int) chip.id == c.id && !chip.destroing && !(chip.parentSlot == null) && !globalSelectedSlots.Contains(chip.parentSlot.slot))
               {
                 if (chip.lockDestroy)
                   lockedCollectChipSlots.Add(chip.parentSlot.slot);
@@ -249,7 +249,7 @@ namespace Match3Engine
         {
           Slot picked = FieldAssistant.main.GetRandomSlot(x =>
           {
-            if ((UnityEngine.Object) x.GetChip() == (UnityEngine.Object) null && (UnityEngine.Object) x.GetBlock() == (UnityEngine.Object) null)
+            if (x.GetChip() == null && x.GetBlock() == null)
               return false;
             return !globalSelectedSlots.Contains(x);
           }, x => true);

@@ -48,7 +48,7 @@ namespace Match3Engine
       if (!(bool) Sr)
         this.Sr = this.GetComponentInChildren<SpriteRenderer>();
       // Sprites come from the asset bundle by name when none are assigned in the inspector.
-      if ((UnityEngine.Object) this.AnimSprites == (UnityEngine.Object) null)
+      if (this.AnimSprites == null)
         this.AnimSprites = AssetBundlesLoader.Instance.GetBundleAssetByName<SpriteCollection>("uibundle", this._catAnimSprites, true);
       this._chip = this.GetComponent<Chip>();
       this._chip.friable = true;
@@ -181,7 +181,7 @@ namespace Match3Engine
       {
         List<Slot> globalSelSlots = SessionAssistant.GetSelectedSlots(typeof (Cat));
         Slot slot = this.FindSlotsForNextAction(globalSelSlots);
-        if ((UnityEngine.Object) slot == (UnityEngine.Object) null)
+        if (slot == null)
         {
           this._thieveCoroutineRef = (Coroutine) null;
         }
@@ -198,7 +198,7 @@ namespace Match3Engine
           yield return new WaitWhile(() => this._chip.animation.isPlaying);
           // Re-checked after the fade-out because the target may have become unreplaceable while
           // waiting.
-          if ((UnityEngine.Object) slot.GetChip() != (UnityEngine.Object) null && slot.GetChip().lockReplace)
+          if (slot.GetChip() != null && slot.GetChip().lockReplace)
           {
             this._chip.animation.Play("FadeIn");
             yield return new WaitWhile(() => this._chip.animation.isPlaying);
@@ -214,7 +214,7 @@ namespace Match3Engine
             // the field refills around the cat.
             parentSlot.gravity = true;
             this._chip.ParentRemove();
-            if ((UnityEngine.Object) slot.GetChip() != (UnityEngine.Object) null)
+            if (slot.GetChip() != null)
               slot.GetChip().HideChip();
             slot.gravity = false;
             slot.SetChip(this._chip);
@@ -248,14 +248,14 @@ namespace Match3Engine
         {
           if (!FieldAssistant.main.IsSlotLocked(allSlot, true))
           {
-            if ((UnityEngine.Object) allSlot.GetChip() != (UnityEngine.Object) null && ((int) allSlot.GetChip().id == this._collectId || allSlot.GetChip().lockReplace))
+            if (allSlot.GetChip() != null && ((int) allSlot.GetChip().id == this._collectId || allSlot.GetChip().lockReplace))
               continue;
-            if (!((UnityEngine.Object) FieldAssistant.main.GetSlotAround(allSlot, x =>
+            if (!(FieldAssistant.main.GetSlotAround(allSlot, x =>
             {
-              if ((UnityEngine.Object) x.GetChip() != (UnityEngine.Object) null && x.GetChip().id == this._collectId)
+              if (x.GetChip() != null && x.GetChip().id == this._collectId)
                 return !FieldAssistant.main.IsSlotLocked(x, false);
               return false;
-            }) == (UnityEngine.Object) null))
+            }) == null))
             {
               slotList.Add(allSlot);
               // The break stops at the first match in allSlots order, so the random pick below
@@ -271,14 +271,14 @@ namespace Match3Engine
         {
           if (!FieldAssistant.main.IsSlotLocked(allSlot, true))
           {
-            if ((UnityEngine.Object) allSlot.GetChip() != (UnityEngine.Object) null && (allSlot.GetChip().chipType == this._collectChipType || allSlot.GetChip().lockReplace))
+            if (allSlot.GetChip() != null && (allSlot.GetChip().chipType == this._collectChipType || allSlot.GetChip().lockReplace))
               continue;
-            if (!((UnityEngine.Object) FieldAssistant.main.GetSlotAround(allSlot, x =>
+            if (!(FieldAssistant.main.GetSlotAround(allSlot, x =>
             {
-              if ((UnityEngine.Object) x.GetChip() != (UnityEngine.Object) null && x.GetChip().chipType == this._collectChipType)
+              if (x.GetChip() != null && x.GetChip().chipType == this._collectChipType)
                 return !FieldAssistant.main.IsSlotLocked(x, false);
               return false;
-            }) == (UnityEngine.Object) null))
+            }) == null))
             {
               slotList.Add(allSlot);
               break;
@@ -304,14 +304,14 @@ namespace Match3Engine
       if (this._collectId != -1)
         FieldAssistant.main.ApplySlotsAround(slot, x =>
         {
-          if ((UnityEngine.Object) x.GetChip() == (UnityEngine.Object) null || (int) x.GetChip().id != this._collectId || FieldAssistant.main.IsSlotLocked(x, false))
+          if (x.GetChip() == null || (int) x.GetChip().id != this._collectId || FieldAssistant.main.IsSlotLocked(x, false))
             return;
           x.GetChip().HideChip();
         });
       else if (!string.IsNullOrEmpty(this._collectChipType))
         FieldAssistant.main.ApplySlotsAround(slot, x =>
         {
-          if ((UnityEngine.Object) x.GetChip() == (UnityEngine.Object) null || x.GetChip().chipType != this._collectChipType || FieldAssistant.main.IsSlotLocked(x, false))
+          if (x.GetChip() == null || x.GetChip().chipType != this._collectChipType || FieldAssistant.main.IsSlotLocked(x, false))
             return;
           x.GetChip().HideChip();
         });
@@ -341,7 +341,7 @@ namespace Match3Engine
           SlotGravity.Reshading();
           this._chip.animation.Play("FadeOut");
           yield return new WaitWhile(() => this._chip.animation.isPlaying);
-          UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+          UnityEngine.Object.Destroy(this.gameObject);
         }
       }
     }

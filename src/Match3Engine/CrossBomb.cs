@@ -69,7 +69,7 @@ namespace Match3Engine
         AudioAssistant.Shot(Constants.BombCrushSounds[0]);
         MonoSingleton<PoolManager>.Instance.BombCrushEffect_Pools[1].GetObject().Spawn((Transform) null, this.transform.position);
         MonoSingleton<PoolManager>.Instance.BombBlotEffect_Pools[1].GetObject().Spawn((Transform) null, this.transform.position);
-        if ((UnityEngine.Object) this.chip.parentSlot == (UnityEngine.Object) null)
+        if (this.chip.parentSlot == null)
         {
           Debug.LogError("[Bomb.DestroyChipFunction] Bomb not in slot");
           this.matching = false;
@@ -93,7 +93,7 @@ namespace Match3Engine
               if (i != sx)
               {
                 Slot s = FieldAssistant.main.GetSlot(i, sy);
-                if (s != (UnityEngine.Object) null)
+                if (s != null)
                 {
                   int distance = Mathf.Abs(sx - s.x);
                   // Delay grows with distance: on a 9-wide field a slot 3 away fires at 0.5 +
@@ -113,7 +113,7 @@ namespace Match3Engine
             while (i < fieldHeight)
             {
               Slot s = FieldAssistant.main.GetSlot(sx, i);
-              if (s != (UnityEngine.Object) null)
+              if (s != null)
               {
                 int distance = Mathf.Abs(sy - s.y);
                 float delay = explosionDelay + (float) distance / (float) fieldHeight * 0.2f;
@@ -127,7 +127,7 @@ namespace Match3Engine
           SessionAssistant.logic.CollectEnergy(this.energy, this);
           yield return new WaitForSeconds(0.35f);
           this.matching = false;
-          UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+          UnityEngine.Object.Destroy(this.gameObject);
         }
       }
     }
