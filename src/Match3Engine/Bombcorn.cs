@@ -30,7 +30,7 @@ namespace Match3Engine
     private void OnDestroy()
     {
       this.matching = false;
-      FieldAssistant.main.RemoveCachedItem((MonoBehaviour) this);
+      FieldAssistant.main.RemoveCachedItem(this);
     }
 
     public void Initialize()
@@ -52,7 +52,7 @@ namespace Match3Engine
       this.matching = false;
       this.chip.animation.Stop();
       this.StopAllCoroutines();
-      FieldAssistant.main.RemoveCachedItem((MonoBehaviour) this);
+      FieldAssistant.main.RemoveCachedItem(this);
     }
 
     public override void OnPoolExit()
@@ -65,7 +65,7 @@ namespace Match3Engine
       this.chip.artRoot.transform.localScale = Vector3.one;
       this.chip.animation.Play("FadeIn");
       this.chip.animation.PlayQueued("Idle");
-      FieldAssistant.main.CacheItem((MonoBehaviour) this);
+      FieldAssistant.main.CacheItem(this);
     }
 
     public override Chip GetChip()
@@ -92,7 +92,7 @@ namespace Match3Engine
         this.matching = true;
         Animation anim = this.GetComponent<Animation>();
         this.chip.animation.Play("Destroy");
-        MonoSingleton<PoolManager>.Instance.BombcornCrushEffect_Pool.GetObject().Spawn((Transform) null, this.transform.position);
+        MonoSingleton<PoolManager>.Instance.BombcornCrushEffect_Pool.GetObject().Spawn(null, this.transform.position);
         AudioAssistant.ShotForced(Constants.BombCrushSounds[1], 0.1f);
         // The half-second pause lets the destroy animation and crush effect play before debris
         // launches.
@@ -218,7 +218,7 @@ namespace Match3Engine
           {
             foreach (Chip chip in FieldAssistant.main.allChips)
             {
-              if ((int) chip.id == c.id && !chip.destroing && !(chip.parentSlot == null) && !globalSelectedSlots.Contains(chip.parentSlot.slot))
+              if (chip.id == c.id && !chip.destroing && !(chip.parentSlot == null) && !globalSelectedSlots.Contains(chip.parentSlot.slot))
               {
                 if (chip.lockDestroy)
                   lockedCollectChipSlots.Add(chip.parentSlot.slot);
@@ -260,7 +260,7 @@ namespace Match3Engine
       float animDuration = 0.1f;
       foreach (Slot s in destSlots)
       {
-        EffectBase debris = MonoSingleton<PoolManager>.Instance.CornDebrisEffect_Pool.GetObject().Spawn((Transform) null, this.RocketStart.transform.position);
+        EffectBase debris = MonoSingleton<PoolManager>.Instance.CornDebrisEffect_Pool.GetObject().Spawn(null, this.RocketStart.transform.position);
         debris.GetComponent<IPainter>().SetColor(this.Id);
         // Every debris uses the same duration, so the last returned value is also the wait for the
         // whole volley.

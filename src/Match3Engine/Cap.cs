@@ -27,7 +27,7 @@ namespace Match3Engine
     private void OnDestroy()
     {
       this.matching = false;
-      FieldAssistant.main.RemoveCachedItem((MonoBehaviour) this);
+      FieldAssistant.main.RemoveCachedItem(this);
     }
 
     public override void OnPoolEnter()
@@ -36,7 +36,7 @@ namespace Match3Engine
       this.matching = false;
       this.chip.animation.Stop();
       this.StopAllCoroutines();
-      FieldAssistant.main.RemoveCachedItem((MonoBehaviour) this);
+      FieldAssistant.main.RemoveCachedItem(this);
     }
 
     public override void OnPoolExit()
@@ -48,7 +48,7 @@ namespace Match3Engine
       this.chip.lockReplace = true;
       this.chip.friable = true;
       this.chip.bonus = true;
-      FieldAssistant.main.CacheItem((MonoBehaviour) this);
+      FieldAssistant.main.CacheItem(this);
     }
 
     public override Chip GetChip()

@@ -60,13 +60,13 @@ namespace Match3Engine
       this._chip.onMatchNear = new Func<int, bool>(this.ProcessMatchNear);
       // Stores the event number of creation so the event that spawned the cat cannot also stun it.
       this._birth = SessionAssistant.EventCount;
-      FieldAssistant.main.CacheItem((MonoBehaviour) this);
+      FieldAssistant.main.CacheItem(this);
       this.ChangeState("Idle", string.Empty);
     }
 
     private void OnDestroy()
     {
-      FieldAssistant.main.RemoveCachedItem((MonoBehaviour) this);
+      FieldAssistant.main.RemoveCachedItem(this);
     }
 
     private void Update()
@@ -175,7 +175,7 @@ namespace Match3Engine
       yield return this.StartCoroutine(Utils.WaitFor(new Func<bool>(SessionAssistant.main.CanIWait), 0.2f));
       if (SessionAssistant.MovesCount <= 0)
       {
-        this._thieveCoroutineRef = (Coroutine) null;
+        this._thieveCoroutineRef = null;
       }
       else
       {
@@ -183,7 +183,7 @@ namespace Match3Engine
         Slot slot = this.FindSlotsForNextAction(globalSelSlots);
         if (slot == null)
         {
-          this._thieveCoroutineRef = (Coroutine) null;
+          this._thieveCoroutineRef = null;
         }
         else
         {
@@ -205,7 +205,7 @@ namespace Match3Engine
             SessionAssistant.main.animate--;
             SessionAssistant.main.matching--;
             globalSelSlots.Remove(slot);
-            this._thieveCoroutineRef = (Coroutine) null;
+            this._thieveCoroutineRef = null;
           }
           else
           {
@@ -229,7 +229,7 @@ namespace Match3Engine
             SessionAssistant.main.animate--;
             SessionAssistant.main.matching--;
             globalSelSlots.Remove(slot);
-            this._thieveCoroutineRef = (Coroutine) null;
+            this._thieveCoroutineRef = null;
           }
         }
       }
@@ -248,7 +248,7 @@ namespace Match3Engine
         {
           if (!FieldAssistant.main.IsSlotLocked(allSlot, true))
           {
-            if (allSlot.GetChip() != null && ((int) allSlot.GetChip().id == this._collectId || allSlot.GetChip().lockReplace))
+            if (allSlot.GetChip() != null && (allSlot.GetChip().id == this._collectId || allSlot.GetChip().lockReplace))
               continue;
             if (!(FieldAssistant.main.GetSlotAround(allSlot, x =>
             {
@@ -296,7 +296,7 @@ namespace Match3Engine
       }
       if (slotList.Count > 0)
         return slotList[UnityEngine.Random.Range(0, slotList.Count)];
-      return (Slot) null;
+      return null;
     }
 
     private void CollectNearChips(Slot slot)
@@ -304,7 +304,7 @@ namespace Match3Engine
       if (this._collectId != -1)
         FieldAssistant.main.ApplySlotsAround(slot, x =>
         {
-          if (x.GetChip() == null || (int) x.GetChip().id != this._collectId || FieldAssistant.main.IsSlotLocked(x, false))
+          if (x.GetChip() == null || x.GetChip().id != this._collectId || FieldAssistant.main.IsSlotLocked(x, false))
             return;
           x.GetChip().HideChip();
         });

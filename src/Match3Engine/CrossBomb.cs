@@ -21,7 +21,7 @@ namespace Match3Engine
 
     private void Awake()
     {
-      FieldAssistant.main.CacheItem((MonoBehaviour) this);
+      FieldAssistant.main.CacheItem(this);
       if (!(bool) sr)
         sr = this.GetComponentInChildren<SpriteRenderer>();
       this.chip = this.GetComponent<Chip>();
@@ -39,7 +39,7 @@ namespace Match3Engine
     private void OnDestroy()
     {
       this.matching = false;
-      FieldAssistant.main.RemoveCachedItem((MonoBehaviour) this);
+      FieldAssistant.main.RemoveCachedItem(this);
     }
 
     private void Start()
@@ -67,8 +67,8 @@ namespace Match3Engine
         Animation anim = this.GetComponent<Animation>();
         this.chip.animation.Play("Destroy");
         AudioAssistant.Shot(Constants.BombCrushSounds[0]);
-        MonoSingleton<PoolManager>.Instance.BombCrushEffect_Pools[1].GetObject().Spawn((Transform) null, this.transform.position);
-        MonoSingleton<PoolManager>.Instance.BombBlotEffect_Pools[1].GetObject().Spawn((Transform) null, this.transform.position);
+        MonoSingleton<PoolManager>.Instance.BombCrushEffect_Pools[1].GetObject().Spawn(null, this.transform.position);
+        MonoSingleton<PoolManager>.Instance.BombBlotEffect_Pools[1].GetObject().Spawn(null, this.transform.position);
         if (this.chip.parentSlot == null)
         {
           Debug.LogError("[Bomb.DestroyChipFunction] Bomb not in slot");

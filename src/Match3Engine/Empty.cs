@@ -18,12 +18,12 @@ namespace Match3Engine
       this.chip.lockMatch = true;
       this.chip.lockGravity = true;
       this.chip.lockReplace = true;
-      FieldAssistant.main.CacheItem((MonoBehaviour) this);
+      FieldAssistant.main.CacheItem(this);
     }
 
     private void OnDestroy()
     {
-      FieldAssistant.main.RemoveCachedItem((MonoBehaviour) this);
+      FieldAssistant.main.RemoveCachedItem(this);
     }
 
     public override Chip GetChip()
