@@ -18,26 +18,26 @@ public class SaveSerializerV1 : ISaveSerializer
 	/// </summary>
 	public virtual Dictionary<string, List<SQuest>> ReadQuests(SimpleJSON.JSONClass cls, out string currentChapter, out int currentDayId)
 	{
-		Dictionary<string, List<SQuest>> dictionary = new Dictionary<string, List<SQuest>>();
+		Dictionary<string, List<SQuest>> quests = new Dictionary<string, List<SQuest>>();
 		currentChapter = string.Empty;
 		currentDayId = 0;
 		if (cls == null)
 		{
-			return dictionary;
+			return quests;
 		}
 		for (int i = 0; i < cls["QuestsBlock"].Count; i++)
 		{
-			string text = (string)cls["QuestsBlock"][i]["name"];
+			string chapterName = (string)cls["QuestsBlock"][i]["name"];
 			// If several blocks are marked current, the last one wins.
 			if (cls["QuestsBlock"][i]["current"].AsBool)
 			{
-				currentChapter = text;
+				currentChapter = chapterName;
 				currentDayId = cls["QuestsBlock"][i]["currentday"].AsInt;
 			}
 			// Repeated chapter names merge their quests into one list.
-			if (!dictionary.ContainsKey(text))
+			if (!quests.ContainsKey(chapterName))
 			{
-				dictionary.Add(text, new List<SQuest>());
+				quests.Add(chapterName, new List<SQuest>());
 			}
 			for (int j = 0; j < cls["QuestsBlock"][i]["Quests"].Count; j++)
 			{
@@ -49,10 +49,10 @@ public class SaveSerializerV1 : ISaveSerializer
 				item.EndTime = cls["QuestsBlock"][i]["Quests"][j]["endtime"].AsInt;
 				item.TimedBuilding = (string)cls["QuestsBlock"][i]["Quests"][j]["timedbuilding"];
 				item.DurationTotal = cls["QuestsBlock"][i]["Quests"][j]["durationtotal"].AsInt;
-				dictionary[text].Add(item);
+				quests[chapterName].Add(item);
 			}
 		}
-		return dictionary;
+		return quests;
 	}
 
 	/// <summary>
@@ -62,74 +62,74 @@ public class SaveSerializerV1 : ISaveSerializer
 	public virtual JSONObject SaveQuests(Dictionary<string, List<SQuest>> cachedQuests)
 	{
 		cachedQuests = new Dictionary<string, List<SQuest>>();
-		JSONObject jSONObject = new JSONObject(JSONObject.Type.ARRAY);
+		JSONObject questsBlockJson = new JSONObject(JSONObject.Type.ARRAY);
 		// Every chapter is written, even one with no started quests, so its name and current flag
 		// survive the load.
-		foreach (KeyValuePair<string, Chapter> current in MonoSingleton<QuestSystem>.Instance.Chapters)
+		foreach (KeyValuePair<string, Chapter> chapter in MonoSingleton<QuestSystem>.Instance.Chapters)
 		{
-			JSONObject jSONObject2 = new JSONObject();
-			jSONObject2.AddField("name", current.Key);
-			if (MonoSingleton<QuestSystem>.Instance.CurrentChaperId == current.Key)
+			JSONObject chapterJson = new JSONObject();
+			chapterJson.AddField("name", chapter.Key);
+			if (MonoSingleton<QuestSystem>.Instance.CurrentChaperId == chapter.Key)
 			{
-				jSONObject2.AddField("current", true);
-				jSONObject2.AddFieldIfNotZero("currentday", MonoSingleton<QuestSystem>.Instance.GetCurrentChapter().CurrentDayId);
+				chapterJson.AddField("current", true);
+				chapterJson.AddFieldIfNotZero("currentday", MonoSingleton<QuestSystem>.Instance.GetCurrentChapter().CurrentDayId);
 			}
-			if (!cachedQuests.ContainsKey(current.Key))
+			if (!cachedQuests.ContainsKey(chapter.Key))
 			{
-				cachedQuests.Add(current.Key, new List<SQuest>());
+				cachedQuests.Add(chapter.Key, new List<SQuest>());
 			}
-			JSONObject jSONObject3 = new JSONObject(JSONObject.Type.ARRAY);
-			foreach (KeyValuePair<int, Day> current2 in current.Value.Days)
+			JSONObject questsJson = new JSONObject(JSONObject.Type.ARRAY);
+			foreach (KeyValuePair<int, Day> day in chapter.Value.Days)
 			{
-				foreach (KeyValuePair<string, Quest> current3 in current2.Value.Quests)
+				foreach (KeyValuePair<string, Quest> quest in day.Value.Quests)
 				{
 					// Quests whose status is the zero enum value are skipped, which keeps the save
 					// small; loading treats an absent quest as that default.
-					if (current3.Value.Status != 0)
+					if (quest.Value.Status != 0)
 					{
-						JSONObject jSONObject4 = new JSONObject();
-						jSONObject4.AddField("id", current3.Value.Id);
+						JSONObject questJson = new JSONObject();
+						questJson.AddField("id", quest.Value.Id);
 						// The status is stored by name, so renaming a Quest.State member breaks
 						// older saves.
-						jSONObject4.AddField("status", current3.Value.Status.ToString());
-						if (!string.IsNullOrEmpty(current3.Value.TimedBuilding))
+						questJson.AddField("status", quest.Value.Status.ToString());
+						if (!string.IsNullOrEmpty(quest.Value.TimedBuilding))
 						{
-							jSONObject4.AddField("timedbuilding", current3.Value.TimedBuilding);
+							questJson.AddField("timedbuilding", quest.Value.TimedBuilding);
 						}
-						jSONObject4.AddFieldIfNotZero("endtime", current3.Value.GetEndTime());
-						jSONObject4.AddFieldIfNotZero("durationtotal", current3.Value.DurationTotal);
-						jSONObject3.Add(jSONObject4);
+						questJson.AddFieldIfNotZero("endtime", quest.Value.GetEndTime());
+						questJson.AddFieldIfNotZero("durationtotal", quest.Value.DurationTotal);
+						questsJson.Add(questJson);
 						SQuest item = default(SQuest);
-						item.Name = current3.Value.Id;
-						item.State = current3.Value.Status;
-						item.TimedBuilding = current3.Value.TimedBuilding;
-						item.EndTime = current3.Value.GetEndTime();
-						item.DurationTotal = current3.Value.DurationTotal;
-						cachedQuests[current.Key].Add(item);
+						item.Name = quest.Value.Id;
+						item.State = quest.Value.Status;
+						item.TimedBuilding = quest.Value.TimedBuilding;
+						item.EndTime = quest.Value.GetEndTime();
+						item.DurationTotal = quest.Value.DurationTotal;
+						cachedQuests[chapter.Key].Add(item);
 					}
 				}
 			}
-			jSONObject2.AddField("Quests", jSONObject3);
-			jSONObject.Add(jSONObject2);
+			chapterJson.AddField("Quests", questsJson);
+			questsBlockJson.Add(chapterJson);
 		}
-		return jSONObject;
+		return questsBlockJson;
 	}
 
 	public virtual void SaveBoosters(JSONObject savesJson, Dictionary<BoosterType, int> boosters)
 	{
-		JSONObject jSONObject = new JSONObject(JSONObject.Type.ARRAY);
-		foreach (KeyValuePair<BoosterType, int> current in boosters)
+		JSONObject boostersJson = new JSONObject(JSONObject.Type.ARRAY);
+		foreach (KeyValuePair<BoosterType, int> booster in boosters)
 		{
 			// Only boosters in the list below are written; other types are silently dropped.
-			if (this.IsBoosterExists(current.Key))
+			if (this.IsBoosterExists(booster.Key))
 			{
-				JSONObject jSONObject2 = new JSONObject();
-				jSONObject2.AddField("Type", current.Key.ToString());
-				jSONObject2.AddField("Count", current.Value.ToString());
-				jSONObject.Add(jSONObject2);
+				JSONObject boosterJson = new JSONObject();
+				boosterJson.AddField("Type", booster.Key.ToString());
+				boosterJson.AddField("Count", booster.Value.ToString());
+				boostersJson.Add(boosterJson);
 			}
 		}
-		savesJson.AddField("Boosters", jSONObject);
+		savesJson.AddField("Boosters", boostersJson);
 	}
 
 	/// <summary>

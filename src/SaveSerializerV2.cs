@@ -16,111 +16,111 @@ public class SaveSerializerV2 : SaveSerializerV1
 	public override JSONObject SaveQuests(Dictionary<string, List<SQuest>> cachedQuests)
 	{
 		cachedQuests = new Dictionary<string, List<SQuest>>();
-		JSONObject jSONObject = new JSONObject(JSONObject.Type.ARRAY);
-		foreach (KeyValuePair<string, Chapter> current in MonoSingleton<QuestSystem>.Instance.Chapters)
+		JSONObject questsBlockJson = new JSONObject(JSONObject.Type.ARRAY);
+		foreach (KeyValuePair<string, Chapter> chapter in MonoSingleton<QuestSystem>.Instance.Chapters)
 		{
-			JSONObject jSONObject2 = new JSONObject();
-			jSONObject2.AddField("name", current.Key);
-			if (MonoSingleton<QuestSystem>.Instance.CurrentChaperId == current.Key)
+			JSONObject chapterJson = new JSONObject();
+			chapterJson.AddField("name", chapter.Key);
+			if (MonoSingleton<QuestSystem>.Instance.CurrentChaperId == chapter.Key)
 			{
-				jSONObject2.AddField("current", true);
-				jSONObject2.AddFieldIfNotZero("currentday", MonoSingleton<QuestSystem>.Instance.GetCurrentChapter().CurrentDayId);
+				chapterJson.AddField("current", true);
+				chapterJson.AddFieldIfNotZero("currentday", MonoSingleton<QuestSystem>.Instance.GetCurrentChapter().CurrentDayId);
 			}
-			if (!cachedQuests.ContainsKey(current.Key))
+			if (!cachedQuests.ContainsKey(chapter.Key))
 			{
-				cachedQuests.Add(current.Key, new List<SQuest>());
+				cachedQuests.Add(chapter.Key, new List<SQuest>());
 			}
-			JSONObject jSONObject3 = new JSONObject(JSONObject.Type.ARRAY);
-			foreach (KeyValuePair<int, Day> current2 in current.Value.Days)
+			JSONObject questsJson = new JSONObject(JSONObject.Type.ARRAY);
+			foreach (KeyValuePair<int, Day> day in chapter.Value.Days)
 			{
-				foreach (KeyValuePair<string, Quest> current3 in current2.Value.Quests)
+				foreach (KeyValuePair<string, Quest> quest in day.Value.Quests)
 				{
-					if (current3.Value.Status != 0)
+					if (quest.Value.Status != 0)
 					{
-						JSONObject jSONObject4 = new JSONObject();
-						jSONObject4.AddField("id", current3.Value.Id);
-						jSONObject4.AddField("status", current3.Value.Status.ToString());
-						if (!string.IsNullOrEmpty(current3.Value.TimedBuilding))
+						JSONObject questJson = new JSONObject();
+						questJson.AddField("id", quest.Value.Id);
+						questJson.AddField("status", quest.Value.Status.ToString());
+						if (!string.IsNullOrEmpty(quest.Value.TimedBuilding))
 						{
-							jSONObject4.AddField("timedbuilding", current3.Value.TimedBuilding);
+							questJson.AddField("timedbuilding", quest.Value.TimedBuilding);
 						}
-						jSONObject4.AddFieldIfNotZero("endtime", current3.Value.GetEndTime());
-						jSONObject4.AddFieldIfNotZero("durationtotal", current3.Value.DurationTotal);
-						jSONObject3.Add(jSONObject4);
+						questJson.AddFieldIfNotZero("endtime", quest.Value.GetEndTime());
+						questJson.AddFieldIfNotZero("durationtotal", quest.Value.DurationTotal);
+						questsJson.Add(questJson);
 						SQuest item = default(SQuest);
-						item.Name = current3.Value.Id;
-						item.State = current3.Value.Status;
-						item.TimedBuilding = current3.Value.TimedBuilding;
-						item.EndTime = current3.Value.GetEndTime();
-						item.DurationTotal = current3.Value.DurationTotal;
-						cachedQuests[current.Key].Add(item);
+						item.Name = quest.Value.Id;
+						item.State = quest.Value.Status;
+						item.TimedBuilding = quest.Value.TimedBuilding;
+						item.EndTime = quest.Value.GetEndTime();
+						item.DurationTotal = quest.Value.DurationTotal;
+						cachedQuests[chapter.Key].Add(item);
 					}
 				}
 			}
-			jSONObject2.AddField("Quests", jSONObject3);
-			jSONObject.Add(jSONObject2);
+			chapterJson.AddField("Quests", questsJson);
+			questsBlockJson.Add(chapterJson);
 		}
 		// Event pack entries carry a "name" and "EventPackQuests" but never "current" or "Quests",
 		// so the reader treats them as chapters that have only event quests.
-		foreach (KeyValuePair<string, EventPack> current4 in MonoSingleton<QuestSystem>.Instance.EventPacks)
+		foreach (KeyValuePair<string, EventPack> eventPack in MonoSingleton<QuestSystem>.Instance.EventPacks)
 		{
-			JSONObject jSONObject6 = new JSONObject();
-			jSONObject6.AddField("name", current4.Key);
+			JSONObject eventPackJson = new JSONObject();
+			eventPackJson.AddField("name", eventPack.Key);
 			// If an event pack shares a name with a chapter, its quests join that chapter's list.
-			if (!cachedQuests.ContainsKey(current4.Key))
+			if (!cachedQuests.ContainsKey(eventPack.Key))
 			{
-				cachedQuests.Add(current4.Key, new List<SQuest>());
+				cachedQuests.Add(eventPack.Key, new List<SQuest>());
 			}
-			JSONObject jSONObject7 = new JSONObject(JSONObject.Type.ARRAY);
-			foreach (KeyValuePair<string, Quest> current5 in current4.Value.EventPackQuests)
+			JSONObject eventQuestsJson = new JSONObject(JSONObject.Type.ARRAY);
+			foreach (KeyValuePair<string, Quest> eventQuest in eventPack.Value.EventPackQuests)
 			{
-				if (current5.Value.Status != 0)
+				if (eventQuest.Value.Status != 0)
 				{
-					JSONObject jSONObject8 = new JSONObject();
-					jSONObject8.AddField("id", current5.Value.Id);
-					jSONObject8.AddField("status", current5.Value.Status.ToString());
-					if (!string.IsNullOrEmpty(current5.Value.TimedBuilding))
+					JSONObject eventQuestJson = new JSONObject();
+					eventQuestJson.AddField("id", eventQuest.Value.Id);
+					eventQuestJson.AddField("status", eventQuest.Value.Status.ToString());
+					if (!string.IsNullOrEmpty(eventQuest.Value.TimedBuilding))
 					{
-						jSONObject8.AddField("timedbuilding", current5.Value.TimedBuilding);
+						eventQuestJson.AddField("timedbuilding", eventQuest.Value.TimedBuilding);
 					}
-					jSONObject8.AddFieldIfNotZero("endtime", current5.Value.GetEndTime());
-					jSONObject8.AddFieldIfNotZero("durationtotal", current5.Value.DurationTotal);
-					jSONObject7.Add(jSONObject8);
-					SQuest item2 = default(SQuest);
-					item2.Name = current5.Value.Id;
-					item2.State = current5.Value.Status;
-					item2.TimedBuilding = current5.Value.TimedBuilding;
-					item2.EndTime = current5.Value.GetEndTime();
-					item2.DurationTotal = current5.Value.DurationTotal;
-					cachedQuests[current4.Key].Add(item2);
+					eventQuestJson.AddFieldIfNotZero("endtime", eventQuest.Value.GetEndTime());
+					eventQuestJson.AddFieldIfNotZero("durationtotal", eventQuest.Value.DurationTotal);
+					eventQuestsJson.Add(eventQuestJson);
+					SQuest item = default(SQuest);
+					item.Name = eventQuest.Value.Id;
+					item.State = eventQuest.Value.Status;
+					item.TimedBuilding = eventQuest.Value.TimedBuilding;
+					item.EndTime = eventQuest.Value.GetEndTime();
+					item.DurationTotal = eventQuest.Value.DurationTotal;
+					cachedQuests[eventPack.Key].Add(item);
 				}
 			}
-			jSONObject6.AddField("EventPackQuests", jSONObject7);
-			jSONObject.Add(jSONObject6);
+			eventPackJson.AddField("EventPackQuests", eventQuestsJson);
+			questsBlockJson.Add(eventPackJson);
 		}
-		return jSONObject;
+		return questsBlockJson;
 	}
 
 	public override Dictionary<string, List<SQuest>> ReadQuests(SimpleJSON.JSONClass cls, out string currentChapter, out int currentDayId)
 	{
-		Dictionary<string, List<SQuest>> dictionary = new Dictionary<string, List<SQuest>>();
+		Dictionary<string, List<SQuest>> quests = new Dictionary<string, List<SQuest>>();
 		currentChapter = string.Empty;
 		currentDayId = 0;
 		if (cls == null)
 		{
-			return dictionary;
+			return quests;
 		}
 		for (int i = 0; i < cls["QuestsBlock"].Count; i++)
 		{
-			string text = (string)cls["QuestsBlock"][i]["name"];
+			string chapterName = (string)cls["QuestsBlock"][i]["name"];
 			if (cls["QuestsBlock"][i]["current"].AsBool)
 			{
-				currentChapter = text;
+				currentChapter = chapterName;
 				currentDayId = cls["QuestsBlock"][i]["currentday"].AsInt;
 			}
-			if (!dictionary.ContainsKey(text))
+			if (!quests.ContainsKey(chapterName))
 			{
-				dictionary.Add(text, new List<SQuest>());
+				quests.Add(chapterName, new List<SQuest>());
 			}
 			for (int j = 0; j < cls["QuestsBlock"][i]["Quests"].Count; j++)
 			{
@@ -130,21 +130,21 @@ public class SaveSerializerV2 : SaveSerializerV1
 				item.EndTime = cls["QuestsBlock"][i]["Quests"][j]["endtime"].AsInt;
 				item.TimedBuilding = (string)cls["QuestsBlock"][i]["Quests"][j]["timedbuilding"];
 				item.DurationTotal = cls["QuestsBlock"][i]["Quests"][j]["durationtotal"].AsInt;
-				dictionary[text].Add(item);
+				quests[chapterName].Add(item);
 			}
 			// Runs for every block, so chapter blocks with no "EventPackQuests" simply read zero
 			// entries.
-			for (int i2 = 0; i2 < cls["QuestsBlock"][i]["EventPackQuests"].Count; i2++)
+			for (int j = 0; j < cls["QuestsBlock"][i]["EventPackQuests"].Count; j++)
 			{
-				SQuest item2 = default(SQuest);
-				item2.Name = (string)cls["QuestsBlock"][i]["EventPackQuests"][i2]["id"];
-				item2.State = (Quest.State)((int)Enum.Parse(typeof(Quest.State), (string)cls["QuestsBlock"][i]["EventPackQuests"][i2]["status"]));
-				item2.EndTime = cls["QuestsBlock"][i]["EventPackQuests"][i2]["endtime"].AsInt;
-				item2.TimedBuilding = (string)cls["QuestsBlock"][i]["EventPackQuests"][i2]["timedbuilding"];
-				item2.DurationTotal = cls["QuestsBlock"][i]["EventPackQuests"][i2]["durationtotal"].AsInt;
-				dictionary[text].Add(item2);
+				SQuest item = default(SQuest);
+				item.Name = (string)cls["QuestsBlock"][i]["EventPackQuests"][j]["id"];
+				item.State = (Quest.State)((int)Enum.Parse(typeof(Quest.State), (string)cls["QuestsBlock"][i]["EventPackQuests"][j]["status"]));
+				item.EndTime = cls["QuestsBlock"][i]["EventPackQuests"][j]["endtime"].AsInt;
+				item.TimedBuilding = (string)cls["QuestsBlock"][i]["EventPackQuests"][j]["timedbuilding"];
+				item.DurationTotal = cls["QuestsBlock"][i]["EventPackQuests"][j]["durationtotal"].AsInt;
+				quests[chapterName].Add(item);
 			}
 		}
-		return dictionary;
+		return quests;
 	}
 }

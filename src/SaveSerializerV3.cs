@@ -13,19 +13,19 @@ public class SaveSerializerV3 : SaveSerializerV2
 
 	public override void SaveBoosters(JSONObject savesJson, Dictionary<BoosterType, int> boosters)
 	{
-		JSONObject jSONObject = new JSONObject(JSONObject.Type.ARRAY);
-		foreach (KeyValuePair<BoosterType, int> current in boosters)
+		JSONObject boostersJson = new JSONObject(JSONObject.Type.ARRAY);
+		foreach (KeyValuePair<BoosterType, int> booster in boosters)
 		{
-			JSONObject jSONObject2 = new JSONObject();
+			JSONObject boosterJson = new JSONObject();
 			// Zero counts are left out of "BoostsV3" but are still written by the base call.
-			if (current.Value != 0)
+			if (booster.Value != 0)
 			{
-				jSONObject2.AddField("Type", (int)current.Key);
-				jSONObject2.AddField("Count", current.Value);
-				jSONObject.Add(jSONObject2);
+				boosterJson.AddField("Type", (int)booster.Key);
+				boosterJson.AddField("Count", booster.Value);
+				boostersJson.Add(boosterJson);
 			}
 		}
-		savesJson.AddField("BoostsV3", jSONObject);
+		savesJson.AddField("BoostsV3", boostersJson);
 		base.SaveBoosters(savesJson, boosters);
 	}
 
