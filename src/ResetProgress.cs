@@ -34,10 +34,9 @@ public class ResetProgress : MonoBehaviour
 		}
 		DirectoryInfo directoryInfo = new DirectoryInfo(Application.persistentDataPath);
 		FileInfo[] files = directoryInfo.GetFiles();
-		FileInfo[] array = files;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < files.Length; i++)
 		{
-			FileInfo fileInfo = array[i];
+			FileInfo fileInfo = files[i];
 			if ("data.json".Equals(fileInfo.Name) || "settings.xml".Equals(fileInfo.Name))
 			{
 				fileInfo.Delete();

@@ -102,8 +102,7 @@ namespace Match3Engine
         yield return this.StartCoroutine(this.TaskChipsDestroyRoutine(3));
         this.matching = false;
         this.chip.ParentRemove();
-        WaitWhile wait_anim = new WaitWhile(() => anim.isPlaying);
-        yield return wait_anim;
+        yield return new WaitWhile(() => anim.isPlaying);
         this.Despawn();
       }
     }

@@ -523,13 +523,12 @@ namespace Match3Engine
 			List<Slot> slots = new List<Slot>(FieldAssistant.main.allSlots);
 			slots.Sort(delegate(Slot sA, Slot sB)
 			{
-				float num = Mathf.Pow((float)sA.x - center.x, 2f) + Mathf.Pow((float)sA.y - center.y, 2f);
-				float num2 = num;
-				num = Mathf.Pow((float)sB.x - center.x, 2f) + Mathf.Pow((float)sB.y - center.y, 2f);
+				float sqrDistanceA = Mathf.Pow((float)sA.x - center.x, 2f) + Mathf.Pow((float)sA.y - center.y, 2f);
+				float sqrDistanceB = Mathf.Pow((float)sB.x - center.x, 2f) + Mathf.Pow((float)sB.y - center.y, 2f);
 				// The float difference is truncated to int, so squared distances closer than 1
 				// compare as equal. List.Sort is not stable, so the order within such ties is not
 				// fixed.
-				return (int)(num2 - num);
+				return (int)(sqrDistanceA - sqrDistanceB);
 			});
 			SessionAssistant.EventCount++;
 			SessionAssistant.main.animate++;

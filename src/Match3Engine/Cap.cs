@@ -89,8 +89,7 @@ namespace Match3Engine
         });
         this.matching = false;
         this.chip.ParentRemove();
-        WaitWhile wait_anim = new WaitWhile(() => anim.isPlaying);
-        yield return wait_anim;
+        yield return new WaitWhile(() => anim.isPlaying);
         this.Despawn();
       }
     }
