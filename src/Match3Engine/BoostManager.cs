@@ -103,19 +103,19 @@ namespace Match3Engine
 			// loosens the circle slightly. For radius 1: reach 2, limit (2*1.06)^2 = 4.49, so
 			// (2,0) and (1,1) are included but (2,1) at 5 is not.
 			radius++;
-			int num = FieldAssistant.fieldWidth - 1;
-			int num2 = FieldAssistant.fieldHeight - 1;
-			float num3 = Mathf.Pow((float)radius * 1.06f, 2f);
+			int maxX = FieldAssistant.fieldWidth - 1;
+			int maxY = FieldAssistant.fieldHeight - 1;
+			float sqrReach = Mathf.Pow((float)radius * 1.06f, 2f);
 			// The loop bounds are clamped to the field, so a centre near an edge yields a partial
 			// disc rather than out-of-range lookups.
-			for (int i = Mathf.Max(0, sx - radius); i <= Mathf.Min(num, sx + radius); i++)
+			for (int i = Mathf.Max(0, sx - radius); i <= Mathf.Min(maxX, sx + radius); i++)
 			{
-				for (int j = Mathf.Max(0, sy - radius); j <= Mathf.Min(num2, sy + radius); j++)
+				for (int j = Mathf.Max(0, sy - radius); j <= Mathf.Min(maxY, sy + radius); j++)
 				{
 					if (i != sx || j != sy)
 					{
-						float num4 = Mathf.Pow((float)i - (float)sx, 2f) + Mathf.Pow((float)j - (float)sy, 2f);
-						if (num4 <= num3)
+						float sqrDistance = Mathf.Pow((float)i - (float)sx, 2f) + Mathf.Pow((float)j - (float)sy, 2f);
+						if (sqrDistance <= sqrReach)
 						{
 							Slot slot = FieldAssistant.main.GetSlot(i, j);
 							// GetSlot returns null for holes in the board, and those cells are
@@ -125,7 +125,7 @@ namespace Match3Engine
 								resList.Add(new BoostManager.SlotDistance
 								{
 									slot = slot,
-									distance = Mathf.Sqrt(num4)
+									distance = Mathf.Sqrt(sqrDistance)
 								});
 							}
 						}
@@ -190,65 +190,66 @@ namespace Match3Engine
 		{
 			int fieldWidth = FieldAssistant.fieldWidth;
 			int fieldHeight = FieldAssistant.fieldHeight;
-			int num = sx;
-			int num2 = sy;
-			// The && short-circuits, so once num runs past the width num2 is no longer advanced.
+			int topRightX = sx;
+			int topRightY = sy;
+			// The && short-circuits, so once topRightX runs past the width topRightY is no longer
+			// advanced.
 			// Each walk uses its own copies of the start coordinates.
-			while (++num < fieldWidth && ++num2 < fieldHeight)
+			while (++topRightX < fieldWidth && ++topRightY < fieldHeight)
 			{
-				Slot s = FieldAssistant.main.GetSlot(num, num2);
-				if (!(s == null) && !resList.Exists((BoostManager.SlotDistance x) => x.slot == s))
+				Slot topRightSlot = FieldAssistant.main.GetSlot(topRightX, topRightY);
+				if (!(topRightSlot == null) && !resList.Exists((BoostManager.SlotDistance x) => x.slot == topRightSlot))
 				{
-					float num3 = Mathf.Pow((float)num - (float)sx, 2f) + Mathf.Pow((float)num2 - (float)sy, 2f);
+					float sqrDistance = Mathf.Pow((float)topRightX - (float)sx, 2f) + Mathf.Pow((float)topRightY - (float)sy, 2f);
 					resList.Add(new BoostManager.SlotDistance
 					{
-						slot = s,
-						distance = Mathf.Sqrt(num3)
+						slot = topRightSlot,
+						distance = Mathf.Sqrt(sqrDistance)
 					});
 				}
 			}
-			int num4 = sx;
-			int num5 = sy;
-			while (--num4 >= 0 && --num5 >= 0)
+			int bottomLeftX = sx;
+			int bottomLeftY = sy;
+			while (--bottomLeftX >= 0 && --bottomLeftY >= 0)
 			{
-				Slot s2 = FieldAssistant.main.GetSlot(num4, num5);
-				if (!(s2 == null) && !resList.Exists((BoostManager.SlotDistance x) => x.slot == s2))
+				Slot bottomLeftSlot = FieldAssistant.main.GetSlot(bottomLeftX, bottomLeftY);
+				if (!(bottomLeftSlot == null) && !resList.Exists((BoostManager.SlotDistance x) => x.slot == bottomLeftSlot))
 				{
-					float num6 = Mathf.Pow((float)num4 - (float)sx, 2f) + Mathf.Pow((float)num5 - (float)sy, 2f);
+					float sqrDistance = Mathf.Pow((float)bottomLeftX - (float)sx, 2f) + Mathf.Pow((float)bottomLeftY - (float)sy, 2f);
 					resList.Add(new BoostManager.SlotDistance
 					{
-						slot = s2,
-						distance = Mathf.Sqrt(num6)
+						slot = bottomLeftSlot,
+						distance = Mathf.Sqrt(sqrDistance)
 					});
 				}
 			}
-			int num7 = sx;
-			int num8 = sy;
-			while (--num7 >= 0 && ++num8 < fieldHeight)
+			int topLeftX = sx;
+			int topLeftY = sy;
+			while (--topLeftX >= 0 && ++topLeftY < fieldHeight)
 			{
-				Slot s3 = FieldAssistant.main.GetSlot(num7, num8);
-				if (!(s3 == null) && !resList.Exists((BoostManager.SlotDistance x) => x.slot == s3))
+				Slot topLeftSlot = FieldAssistant.main.GetSlot(topLeftX, topLeftY);
+				if (!(topLeftSlot == null) && !resList.Exists((BoostManager.SlotDistance x) => x.slot == topLeftSlot))
 				{
-					float num9 = Mathf.Pow((float)num7 - (float)sx, 2f) + Mathf.Pow((float)num8 - (float)sy, 2f);
+					float sqrDistance = Mathf.Pow((float)topLeftX - (float)sx, 2f) + Mathf.Pow((float)topLeftY - (float)sy, 2f);
 					resList.Add(new BoostManager.SlotDistance
 					{
-						slot = s3,
-						distance = Mathf.Sqrt(num9)
+						slot = topLeftSlot,
+						distance = Mathf.Sqrt(sqrDistance)
 					});
 				}
 			}
-			int num10 = sx;
-			int num11 = sy;
-			while (++num10 < fieldWidth && --num11 >= 0)
+			int bottomRightX = sx;
+			int bottomRightY = sy;
+			while (++bottomRightX < fieldWidth && --bottomRightY >= 0)
 			{
-				Slot s4 = FieldAssistant.main.GetSlot(num10, num11);
-				if (!(s4 == null) && !resList.Exists((BoostManager.SlotDistance x) => x.slot == s4))
+				Slot bottomRightSlot = FieldAssistant.main.GetSlot(bottomRightX, bottomRightY);
+				if (!(bottomRightSlot == null) && !resList.Exists((BoostManager.SlotDistance x) => x.slot == bottomRightSlot))
 				{
-					float num12 = Mathf.Pow((float)num10 - (float)sx, 2f) + Mathf.Pow((float)num11 - (float)sy, 2f);
+					float sqrDistance = Mathf.Pow((float)bottomRightX - (float)sx, 2f) + Mathf.Pow((float)bottomRightY - (float)sy, 2f);
 					resList.Add(new BoostManager.SlotDistance
 					{
-						slot = s4,
-						distance = Mathf.Sqrt(num12)
+						slot = bottomRightSlot,
+						distance = Mathf.Sqrt(sqrDistance)
 					});
 				}
 			}
@@ -334,25 +335,25 @@ namespace Match3Engine
 				}
 				if (a.powerup == Chip.PowerupType.Bomb)
 				{
-					Bomb component = a.GetComponent<Bomb>();
-					Bomb component2 = b.GetComponent<Bomb>();
-					if (component.Radius > 3 || component2.Radius > 3)
+					Bomb bombA = a.GetComponent<Bomb>();
+					Bomb bombB = b.GetComponent<Bomb>();
+					if (bombA.Radius > 3 || bombB.Radius > 3)
 					{
 						return false;
 					}
-					if (component.GetChip().parentSlot == null || component2.GetChip().parentSlot == null)
+					if (bombA.GetChip().parentSlot == null || bombB.GetChip().parentSlot == null)
 					{
 						return false;
 					}
-					if (component.Radius == component2.Radius)
+					if (bombA.Radius == bombB.Radius)
 					{
 						return true;
 					}
-					int num = Mathf.Min(component.Radius, component2.Radius);
-					int num2 = Mathf.Max(component.Radius, component2.Radius);
+					int minRadius = Mathf.Min(bombA.Radius, bombB.Radius);
+					int maxRadius = Mathf.Max(bombA.Radius, bombB.Radius);
 					// Together with the equal-radius case above, this covers every ordered pair in
 					// 0..3, so any two placed bombs within range mix.
-					if ((num2 == 1 && num == 0) || (num2 == 2 && num == 0) || (num2 == 2 && num == 1) || (num2 == 3 && num == 0) || (num2 == 3 && num == 1) || (num2 == 3 && num == 2))
+					if ((maxRadius == 1 && minRadius == 0) || (maxRadius == 2 && minRadius == 0) || (maxRadius == 2 && minRadius == 1) || (maxRadius == 3 && minRadius == 0) || (maxRadius == 3 && minRadius == 1) || (maxRadius == 3 && minRadius == 2))
 					{
 						return true;
 					}
@@ -380,51 +381,51 @@ namespace Match3Engine
 				}
 				if (a.powerup == Chip.PowerupType.Bomb)
 				{
-					Bomb component = a.GetComponent<Bomb>();
-					Bomb component2 = b.GetComponent<Bomb>();
-					if (component.Radius > 3 || component2.Radius > 3)
+					Bomb bombA = a.GetComponent<Bomb>();
+					Bomb bombB = b.GetComponent<Bomb>();
+					if (bombA.Radius > 3 || bombB.Radius > 3)
 					{
 						return false;
 					}
-					if (component.GetChip().parentSlot == null || component2.GetChip().parentSlot == null)
+					if (bombA.GetChip().parentSlot == null || bombB.GetChip().parentSlot == null)
 					{
 						return false;
 					}
 					// Equal rows mean the bombs were swapped sideways, giving a horizontal line.
 					// Otherwise the line is vertical.
-					int y = component.GetChip().parentSlot.slot.y;
-					int y2 = component2.GetChip().parentSlot.slot.y;
-					if (component.Radius == component2.Radius)
+					int yA = bombA.GetChip().parentSlot.slot.y;
+					int yB = bombB.GetChip().parentSlot.slot.y;
+					if (bombA.Radius == bombB.Radius)
 					{
-						switch (component.Radius)
+						switch (bombA.Radius)
 						{
 						case 0:
-							if (y != y2)
+							if (yA != yB)
 							{
-								component.ExplosionMix = BoostManager.ExplosionMixType.R0x0_vert;
+								bombA.ExplosionMix = BoostManager.ExplosionMixType.R0x0_vert;
 							}
 							else
 							{
-								component.ExplosionMix = BoostManager.ExplosionMixType.R0x0_hor;
+								bombA.ExplosionMix = BoostManager.ExplosionMixType.R0x0_hor;
 							}
 							// The energy bonus depends on the radius: 1, 2, 3, or 5 for radius 3.
 							// Unequal pairs always get +2.
-							component.Energy++;
+							bombA.Energy++;
 							break;
 						case 1:
-							component.ExplosionMix = BoostManager.ExplosionMixType.R1x1_rad;
-							component.Energy += 2;
+							bombA.ExplosionMix = BoostManager.ExplosionMixType.R1x1_rad;
+							bombA.Energy += 2;
 							break;
 						case 2:
-							component.ExplosionMix = BoostManager.ExplosionMixType.R2x2_rad;
-							component.Energy += 3;
+							bombA.ExplosionMix = BoostManager.ExplosionMixType.R2x2_rad;
+							bombA.Energy += 3;
 							break;
 						case 3:
-							component.ExplosionMix = BoostManager.ExplosionMixType.R3x3_rad;
-							component.Energy += 5;
+							bombA.ExplosionMix = BoostManager.ExplosionMixType.R3x3_rad;
+							bombA.Energy += 5;
 							break;
 						default:
-							Debug.Log("No such bomb mix! " + component.Radius + "x" + component2.Radius);
+							Debug.Log("No such bomb mix! " + bombA.Radius + "x" + bombB.Radius);
 							return false;
 						}
 						SessionAssistant.logic.Collect(new CollectItemData
@@ -443,54 +444,54 @@ namespace Match3Engine
 						a.DestroyChip();
 						return true;
 					}
-					int num = Mathf.Min(component.Radius, component2.Radius);
-					int num2 = Mathf.Max(component.Radius, component2.Radius);
-					if (num2 == 1 && num == 0)
+					int minRadius = Mathf.Min(bombA.Radius, bombB.Radius);
+					int maxRadius = Mathf.Max(bombA.Radius, bombB.Radius);
+					if (maxRadius == 1 && minRadius == 0)
 					{
-						if (y != y2)
+						if (yA != yB)
 						{
-							component.ExplosionMix = BoostManager.ExplosionMixType.R1x0_vert;
+							bombA.ExplosionMix = BoostManager.ExplosionMixType.R1x0_vert;
 						}
 						else
 						{
-							component.ExplosionMix = BoostManager.ExplosionMixType.R1x0_hor;
+							bombA.ExplosionMix = BoostManager.ExplosionMixType.R1x0_hor;
 						}
 					}
-					else if (num2 == 2 && num == 0)
+					else if (maxRadius == 2 && minRadius == 0)
 					{
-						if (y != y2)
+						if (yA != yB)
 						{
-							component.ExplosionMix = BoostManager.ExplosionMixType.R2x0_vert;
+							bombA.ExplosionMix = BoostManager.ExplosionMixType.R2x0_vert;
 						}
 						else
 						{
-							component.ExplosionMix = BoostManager.ExplosionMixType.R2x0_hor;
+							bombA.ExplosionMix = BoostManager.ExplosionMixType.R2x0_hor;
 						}
 					}
-					else if (num2 == 2 && num == 1)
+					else if (maxRadius == 2 && minRadius == 1)
 					{
-						component.ExplosionMix = BoostManager.ExplosionMixType.R2x1_cross;
+						bombA.ExplosionMix = BoostManager.ExplosionMixType.R2x1_cross;
 					}
-					else if (num2 == 3 && num == 0)
+					else if (maxRadius == 3 && minRadius == 0)
 					{
-						if (y != y2)
+						if (yA != yB)
 						{
-							component.ExplosionMix = BoostManager.ExplosionMixType.R3x0_vert;
+							bombA.ExplosionMix = BoostManager.ExplosionMixType.R3x0_vert;
 						}
 						else
 						{
-							component.ExplosionMix = BoostManager.ExplosionMixType.R3x0_hor;
+							bombA.ExplosionMix = BoostManager.ExplosionMixType.R3x0_hor;
 						}
 					}
-					else if (num2 == 3 && num == 1)
+					else if (maxRadius == 3 && minRadius == 1)
 					{
-						component.ExplosionMix = BoostManager.ExplosionMixType.R3x1_cross;
+						bombA.ExplosionMix = BoostManager.ExplosionMixType.R3x1_cross;
 					}
-					else if (num2 == 3 && num == 2)
+					else if (maxRadius == 3 && minRadius == 2)
 					{
-						component.ExplosionMix = BoostManager.ExplosionMixType.R3x2_diag;
+						bombA.ExplosionMix = BoostManager.ExplosionMixType.R3x2_diag;
 					}
-					component.Energy += 2;
+					bombA.Energy += 2;
 					SessionAssistant.logic.Collect(new CollectItemData
 					{
 						id = b.id,
@@ -611,16 +612,16 @@ namespace Match3Engine
 			}
 			else if (Mathf.Abs(bombA.Radius - bombB.Radius) == 1)
 			{
-				int num = Mathf.Max(bombA.Radius, bombB.Radius);
-				if (num == 1)
+				int maxRadius = Mathf.Max(bombA.Radius, bombB.Radius);
+				if (maxRadius == 1)
 				{
 					return Bomb.mixExplosionMap[0];
 				}
-				if (num == 2)
+				if (maxRadius == 2)
 				{
 					return Bomb.mixExplosionMap[1];
 				}
-				if (num == 3)
+				if (maxRadius == 3)
 				{
 					return new int[,]
 					{
