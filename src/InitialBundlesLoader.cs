@@ -54,15 +54,15 @@ public class InitialBundlesLoader
     /// </summary>
     public float GetProgressValue()
     {
-        int num = 0;
-        float val = 0f;
+        int taskCount = 0;
+        float progressSum = 0f;
         foreach (BaseBundleAssetTask task in _tasksDict.Values)
         {
-            num++;
-            val += MonoSingleton<AssetBundlesLoader>.Instance.GeBundleLoadingProgress(task.BundleName);
+            taskCount++;
+            progressSum += MonoSingleton<AssetBundlesLoader>.Instance.GeBundleLoadingProgress(task.BundleName);
         }
 
-        return (num > 0) ? (val / num) : 1;
+        return (taskCount > 0) ? (progressSum / taskCount) : 1;
     }
 
     private void CreateTasks()

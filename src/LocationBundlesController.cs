@@ -52,13 +52,13 @@ public class LocationBundlesController
 
     public string GetProgressString()
     {
-        int num = 0;
+        int loadTaskCount = 0;
         int completed = 0;
         foreach (BaseBundleAssetTask task in _tasksDict.Values)
         {
             if(task is LoadLocationAssetsTask)
             {
-                num++;
+                loadTaskCount++;
                 if(task.IsCompleted)
                 {
                     completed++;
@@ -67,23 +67,23 @@ public class LocationBundlesController
         }
 
         // Counts only load tasks, for example "2/5"; preload and unload tasks are excluded.
-        return string.Format("{0}/{1}", completed, num);
+        return string.Format("{0}/{1}", completed, loadTaskCount);
     }
 
     public float GetProgressValue()
     {
-        int num = 0;
-        float val = 0f;
+        int loadTaskCount = 0;
+        float progressSum = 0f;
         foreach(BaseBundleAssetTask task in _tasksDict.Values)
         {
             if (task is LoadLocationAssetsTask)
             {
-                num++;
-                val += MonoSingleton<AssetBundlesLoader>.Instance.GeBundleLoadingProgress(task.BundleName);
+                loadTaskCount++;
+                progressSum += MonoSingleton<AssetBundlesLoader>.Instance.GeBundleLoadingProgress(task.BundleName);
             }
         }
 
-        return (num > 0) ? (val / num) : 1;
+        return (loadTaskCount > 0) ? (progressSum / loadTaskCount) : 1;
     }
 
     #region service

@@ -20,9 +20,9 @@ public class UIMailNotificationElement : MonoBehaviour
 		// time; later clicks reuse the existing window found by PrefabName.
 		if(!UIMainController.Instance.HasWindow(_mail.PrefabName))
 		{
-			GameObject gameObject = Resources.Load<GameObject>("MailWindows/" + _mail.PrefabName);
+			GameObject mailPrefab = Resources.Load<GameObject>("MailWindows/" + _mail.PrefabName);
 			UIGameWindow window = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
-			window.AddChildPopup(gameObject.GetComponent<UIBaseWindow>());
+			window.AddChildPopup(mailPrefab.GetComponent<UIBaseWindow>());
 		}
 		UIMainController.Instance.GetWindow<UIBaseMailPopup>(_mail.PrefabName).OpenMailPopup(_mail, new System.Action<PopupCallbackParameters>(OnCloseMailPopupWindow));
 	}

@@ -83,14 +83,14 @@ public class UIMatch3TaskAdvancedWindow : UIBaseWindow
 		}
 		if (currLevelTasks != null)
 		{
-			foreach (KeyValuePair<string, KeyValuePair<int, int>> item2 in currLevelTasks)
+			foreach (KeyValuePair<string, KeyValuePair<int, int>> levelTask in currLevelTasks)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(_levelTaskTemplate, _levelTasksContainer, worldPositionStays: false) as GameObject;
-				UICollectTaskInfo component = gameObject.GetComponent<UICollectTaskInfo>();
-				component.SetIcon(item2.Value.Key);
+				GameObject taskObject = UnityEngine.Object.Instantiate(_levelTaskTemplate, _levelTasksContainer, worldPositionStays: false) as GameObject;
+				UICollectTaskInfo taskInfo = taskObject.GetComponent<UICollectTaskInfo>();
+				taskInfo.SetIcon(levelTask.Value.Key);
 				// Each key is a format string that gets the goal count padded with spaces; the
 				// value pair holds the icon id and the count.
-				component.SetData(string.Format(item2.Key, " " + item2.Value.Value + " "), item2.Value.Value);
+				taskInfo.SetData(string.Format(levelTask.Key, " " + levelTask.Value.Value + " "), levelTask.Value.Value);
 			}
 		}
 		_buyBoostersPanel.UpdateBoosters();

@@ -143,8 +143,8 @@ public class UINewBankOfferElement : MonoBehaviour
 			{
 				// Hours are not wrapped into days: 90061 seconds shows as 25:01:01.
 				TimeSpan timeSpan = new TimeSpan(0, 0, secondsLeft);
-				int num = (int)Math.Floor(timeSpan.TotalHours);
-				_timerTextElement.text = $"{num:00}:{timeSpan.Minutes:00}:{timeSpan.Seconds:00}";
+				int hours = (int)Math.Floor(timeSpan.TotalHours);
+				_timerTextElement.text = $"{hours:00}:{timeSpan.Minutes:00}:{timeSpan.Seconds:00}";
 			}
 		}
 	}
@@ -176,13 +176,13 @@ public class UINewBankOfferElement : MonoBehaviour
 			// A reward whose prefab is not found in "uibundle" is skipped without an icon.
 			if (!(bundleAssetByName == null))
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(bundleAssetByName, _rewardsLayourGroup.transform, worldPositionStays: false) as GameObject;
-				if (gameObject != null)
+				GameObject rewardObject = UnityEngine.Object.Instantiate(bundleAssetByName, _rewardsLayourGroup.transform, worldPositionStays: false) as GameObject;
+				if (rewardObject != null)
 				{
-					UISpecialOfferReward component = gameObject.GetComponent<UISpecialOfferReward>();
-					AssetReferenceUtils.LoadAssets(component.gameObject);
-					component.SetAmount(item.GetAmount());
-					_layoutElements.Add(component.gameObject);
+					UISpecialOfferReward reward = rewardObject.GetComponent<UISpecialOfferReward>();
+					AssetReferenceUtils.LoadAssets(reward.gameObject);
+					reward.SetAmount(item.GetAmount());
+					_layoutElements.Add(reward.gameObject);
 				}
 			}
 		}

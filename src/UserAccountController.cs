@@ -53,20 +53,20 @@ public class UserAccountController
 	public bool UpdateUserAccount()
 	{
 		// Id and token are cached here; callers see new values only after this runs again.
-		UserAccount currentAccount = this._currentAccount;
+		UserAccount previousAccount = this._currentAccount;
 		this._currentAccount = this.GetActualAccount();
 		this._currentId = this._currentAccount.GetId();
 		this._currentToken = this._currentAccount.GetToken();
 		// Compares account instances, not ids, so a different user on the same service returns
 		// false.
-		bool flag = currentAccount != this._currentAccount;
-		if (flag && ResourceManager.GetGeneralSettings().DebugMode)
+		bool accountChanged = previousAccount != this._currentAccount;
+		if (accountChanged && ResourceManager.GetGeneralSettings().DebugMode)
 		{
-			if (currentAccount != null)
+			if (previousAccount != null)
 			{
 				Debug.LogWarningFormat("Account changed (from {0} to {1}); Current id now = {2}", new object[]
 				{
-					currentAccount.GetType(),
+					previousAccount.GetType(),
 					this._currentAccount.GetType(),
 					this._currentId
 				});
@@ -80,7 +80,7 @@ public class UserAccountController
 				});
 			}
 		}
-		return flag;
+		return accountChanged;
 	}
 
 	private UserAccount GetActualAccount()

@@ -22,16 +22,16 @@ namespace Assets.Scripts.Cutscene
       {
         // True when the quest's completion matches isComplete. For example, isComplete false
         // passes only while the quest is not Complete.
-        bool flag = questByName.Status == Quest.State.Complete;
-        if (this.isComplete && flag)
+        bool questComplete = questByName.Status == Quest.State.Complete;
+        if (this.isComplete && questComplete)
           this._state = true;
-        else if (this.isComplete && !flag)
+        else if (this.isComplete && !questComplete)
           this._state = false;
-        else if (!this.isComplete && flag)
+        else if (!this.isComplete && questComplete)
           this._state = false;
         else if (!this.isComplete)
         {
-          if (flag)
+          if (questComplete)
             return;
           this._state = true;
         }
