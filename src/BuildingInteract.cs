@@ -54,14 +54,14 @@ public class BuildingInteract : InteractableObject3D
     {
       // Held longer than 1.15 seconds opens customization. Between 0.25 and 1.15 seconds the press
       // arrow is shown.
-      if (pressDuration > 1.15f)
+      if (pressDuration > Constants.BUILDING_END_PRESS_DURATION)
       {
         UIGameWindow window = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
         window.iconsContainer.HidePressArrow(this);
 
         targetBuilding.Parent.StartBuildingCustomize();
       }
-      else if (pressDuration > 0.25f)
+      else if (pressDuration > Constants.BUILDING_START_PRESS_DURATION)
       {
         UIGameWindow window = UIMainController.Instance.GetWindow<UIGameWindow>("GameUI");
         window.iconsContainer.ShowPressArrow(this);

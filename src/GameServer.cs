@@ -239,7 +239,7 @@ public class GameServer
 	/// An interval of 0 or less turns polling off, as IsAutoCheckerEnabled requires a positive
 	/// value; a check runs immediately.
 	/// </summary>
-	public void EnableAutoChecker(int interval = 20)
+	public void EnableAutoChecker(int interval = ConstantsNetwork.AUTO_CHECKER_DEFAULT_INTERVAL)
 	{
 		AutoCheckerInterval = interval;
 		CheckServer();

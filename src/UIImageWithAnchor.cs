@@ -17,7 +17,7 @@ public class UIImageWithAnchor : MonoBehaviour
 		
 		// Converts sprite pixels to canvas units at 100 units per world unit; e.g. 200
 		// pixelsPerUnit gives 0.5.
-		float unitSizeInPixel = 100f / sprite.pixelsPerUnit;
+		float unitSizeInPixel = UIConstants.REFERENCE_PIXELS_PER_UNIT / sprite.pixelsPerUnit;
 		// Offsets by the negative pivot so the sprite's pivot lands on the anchor; the scale sign
 		// keeps this right when the image is mirrored.
 		float xPosition = ignoreX ? rectTransform.anchoredPosition.x : - Mathf.Sign( rectTransform.localScale.x ) * sprite.pivot.x * unitSizeInPixel;

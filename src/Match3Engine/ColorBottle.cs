@@ -78,7 +78,7 @@ namespace Match3Engine
 
             // Normal fill speed; OnFilled raises it to 15 to empty quickly, and OnEmptied puts it
             // back to 5.
-            bottleImpl.ProccesSpeed = 5f; // init
+            bottleImpl.ProccesSpeed = Constants.COLOR_BOTTLE_FILLING_SPEED; // init
             SetLiquidSkin(_targetColorIndex); // update target color, update sprites
             SetFilled(0f); // sprite fill, init value is 0
 
@@ -134,7 +134,7 @@ namespace Match3Engine
 
         void OnFilled(LiquidBottle bottle)
         {
-            bottle.ProccesSpeed = 15f; // make fill fast
+            bottle.ProccesSpeed = Constants.COLOR_BOTTLE_UNFILLING_SPEED; // make fill fast
             // After a 0.2 second pause the whole capacity is poured back out, which then raises
             // OnEmptied.
             InvokeHelper.Invoke(FillIn, -Capacity, 0.2f); // empty bottle
@@ -162,7 +162,7 @@ namespace Match3Engine
             // destroyed.
             if (_targetColorIndex < _colorEnumeration.Length)
             {
-                bottle.ProccesSpeed = 5f; // retrieve filling process
+                bottle.ProccesSpeed = Constants.COLOR_BOTTLE_FILLING_SPEED; // retrieve filling process
 
                 SetLiquidSkin(_targetColorIndex);
                 // Passing minus the current reserve clears any reservation left from the previous

@@ -55,7 +55,7 @@ namespace Match3Engine
                 levelSr.enabled = false;
 
                 // temp solution
-                StartCoroutine(ChipConvertRoutine(chipSlots, slot.x, slot.y, id, 5));
+                StartCoroutine(ChipConvertRoutine(chipSlots, slot.x, slot.y, id, Constants.FRUITBOX_CHIP_CHANGE_COUNT));
                 Invoke("Restore", 0.8f);
             }
             else
@@ -67,7 +67,7 @@ namespace Match3Engine
         protected virtual void Restore()
         {
             // Restore always resets to level 3, whatever level the box started with.
-            level = 3;
+            level = Constants.FRUITBOX_MAX_LEVEL;
             levelSr.sprite = levelSprites[level - 1];
             levelSr.enabled = true;
 

@@ -531,7 +531,7 @@ namespace Match3Engine
                     // Energy from a bomb in a chain is scaled by 1.5 and rounded. For example, 2
                     // becomes 3.
                     if (_maxEnergyForRainbow > 0)
-                        StartCoroutine(CollectEnergyFromBombs(chipBeh.transform, (chipBeh as Bomb).Radius + 1, _hasExplosionChain ? Mathf.RoundToInt(energy * 1.5f) : energy));
+                        StartCoroutine(CollectEnergyFromBombs(chipBeh.transform, (chipBeh as Bomb).Radius + 1, _hasExplosionChain ? Mathf.RoundToInt(energy * Constants.BOMBS_CHAIN_ENERGY_BOOST) : energy));
                 }
             }
         }
@@ -598,7 +598,7 @@ namespace Match3Engine
             if (MovesCount == movesCount)
                 _hasExplosionChain = false;
             // The popup appears at the average explosion position, and its length is capped at 5.
-            OnExplosionChainEnd(explosionPos / chainPrevLength, Mathf.Clamp(chainPrevLength, 0, 5));
+            OnExplosionChainEnd(explosionPos / chainPrevLength, Mathf.Clamp(chainPrevLength, 0, Constants.BOMBS_MAX_CHAIN));
         }
 
         public void OnExplosionChainEnd(Vector3 pos, int length)
