@@ -118,6 +118,9 @@ namespace Game.Tests
                        var state = JsonNode.Parse(account.State);
                        state["Progress"]["Coins"] = 900;
                        state["Progress"]["Match3Level"] = 7;
+                       // An older save: the invitations under Progress, before their own block.
+                       state.AsObject().Remove("InviteBlock");
+                       state["Progress"]["Invites"] = 2;
                        account.State = state.ToJsonString();
                    }))
             {
@@ -137,6 +140,7 @@ namespace Game.Tests
                 int coins = keepLocal ? 100 : 900, level = keepLocal ? 1 : 7;
                 Assert.Equal(coins, GameController.Instance.GetCoins());
                 Assert.Equal(level, GameController.Instance.GetMatch3Level());
+                Assert.Equal(keepLocal ? 0 : 2, StorageController.Instance.InvitationHistory.FriendsInvited);
                 // The save the player chose is the server's too (numbers may come quoted, as SimpleJSON writes them).
                 lock (garden.Server.Sync)
                     Assert.Equal(coins.ToString(), JsonNode.Parse(garden.Server.State.Accounts.Single().State)["Progress"]["Coins"].ToString());

@@ -1583,8 +1583,8 @@ namespace Assets.Scripts.Core
 
             if (history == null)
             {
-                this.InvitationHistory.FriendsInvited = Progress.FriendsInvited;
-                this.InvitationHistory.InviterSocialId = Progress.InviterSocialId;
+                this.InvitationHistory.FriendsInvited = _cachedProgress.FriendsInvited;
+                this.InvitationHistory.InviterSocialId = _cachedProgress.InviterSocialId;
                 this.InvitationHistory.UpdateFBInviterId();
                 return;
             }
@@ -1697,14 +1697,14 @@ namespace Assets.Scripts.Core
 
         /// <summary>
         /// Expects a JSON object with a "data" object that maps each bundle name to its integer
-        /// version. Any exception inside the loop is logged and returns false. Bundles registered
+        /// version. Any exception, in the parse or inside the loop, is logged and returns false. Bundles registered
         /// before the failure stay registered.
         /// </summary>
         private bool ReadBundlesJson(string str)
         {
-            var bundlesData = JSON.Parse(str);
             try
             {
+                var bundlesData = JSON.Parse(str);
                 var bundles = bundlesData.AsObject["data"] as JSONClass;
                 foreach (var bundle in bundles)
                 {
