@@ -260,12 +260,12 @@ public class CameraController : MonoBehaviour
                 bool canUseMouseScroll = !CheckUIRaycast(Input.mousePosition);
                 if (inputController.ZoomOut && canUseMouseScroll)
                 {
-                    _targetOrthograpicSize -= zoomSpeed;
+                    _targetOrthograpicSize += zoomSpeed;
                 }
 
                 if (inputController.ZoomIn && canUseMouseScroll)
                 {
-                    _targetOrthograpicSize += zoomSpeed;
+                    _targetOrthograpicSize -= zoomSpeed;
                 }
             }
         }

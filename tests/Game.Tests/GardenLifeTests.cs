@@ -98,6 +98,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMouseWheelZoomsTheGardenCameraInWhenRolledForwardAndOutWhenRolledBack()
+        {
+            using (var garden = new Garden())
+            {
+                Assert.True(garden.Running);
+                var camera = Camera.main;
+                Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f);
+                foreach (float roll in new[] { 1f, -1f })
+                {
+                    float size = camera.orthographicSize;
+                    Input.SetAxis("Mouse ScrollWheel", roll);
+                    Engine.Frame();
+                    Input.SetAxis("Mouse ScrollWheel", 0);
+                    Engine.RunUntil(() => false, 1);
+                    Assert.True(roll > 0 ? camera.orthographicSize < size : camera.orthographicSize > size, "wheel " + roll);
+                }
+            }
+        }
+
+        [Fact]
         public void ALevelLeftByClosingTheGameCostsAHeartThatComesBackForCoins()
         {
             string data;
