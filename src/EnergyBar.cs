@@ -89,8 +89,8 @@ public class EnergyBar : MonoBehaviour
     /// </summary>
     public void PlayRefreshAnim()
     {
-        StartCoroutine(this.PlayRefreshAnimRoutine());
         ShowRainbow();
+        StartCoroutine(this.PlayRefreshAnimRoutine());
     }
 
     IEnumerator PlayRefreshAnimRoutine()
