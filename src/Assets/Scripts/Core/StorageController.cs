@@ -1697,8 +1697,8 @@ namespace Assets.Scripts.Core
 
         /// <summary>
         /// Expects a JSON object with a "data" object that maps each bundle name to its integer
-        /// version. Any exception, in the parse or inside the loop, is logged and returns false. Bundles registered
-        /// before the failure stay registered.
+        /// version. Any exception, in the parse or inside the loop, is logged and returns false.
+        /// Bundles registered before the failure stay registered.
         /// </summary>
         private bool ReadBundlesJson(string str)
         {
